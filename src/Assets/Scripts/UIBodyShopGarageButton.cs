@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+public class UIBodyShopGarageButton : MonoBehaviour 
+{
+	public Action OnPressAction;
+	
+	void OnClick()
+	{
+		if (OnPressAction == null)
+		{
+			return;
+		}
+		
+		OnPressAction();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public class CarClassStruct
+{
+	public string className;
+
+	public GameObject parentObject;
+}

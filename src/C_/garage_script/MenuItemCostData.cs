@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class MenuItemCostData : MonoBehaviour
+{
+	public int costDRP;
+
+	public int costCR;
+
+	public int boostAmount;
+}

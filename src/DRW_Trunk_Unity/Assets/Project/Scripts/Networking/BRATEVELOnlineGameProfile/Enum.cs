@@ -1,0 +1,17 @@
+namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
+{
+	public enum AccountTypeEnum {
+		eGuest, 
+		eReal
+	}
+	
+	public enum eCurrencyType {
+		Regular = 0,
+		Premium = 1
+	}
+	
+	public enum SortingOrderEnum {
+		eAscending = 0,
+		eDescending = 1
+	}
+}

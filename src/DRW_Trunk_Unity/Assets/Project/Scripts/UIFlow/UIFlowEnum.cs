@@ -1,0 +1,4 @@
+namespace Com.BRATEVEL.UIFlow
+{	
+	public delegate void UIFlowNodeDelegate();
+}

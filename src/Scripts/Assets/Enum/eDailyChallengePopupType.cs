@@ -1,0 +1,9 @@
+public enum eDailyChallengePopupType {
+	
+	START,
+	WIN,
+	LOSE,
+	REMINDER,
+	MISSED,
+	PURCHASE
+}

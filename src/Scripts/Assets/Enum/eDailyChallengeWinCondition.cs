@@ -1,0 +1,5 @@
+public enum eDailyChallengeWinCondition {
+	
+	BEAT_TIME,
+	WIN_RACE
+}

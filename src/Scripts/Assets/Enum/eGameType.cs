@@ -1,0 +1,6 @@
+public enum eGameType {
+	
+	DRW,
+	CVA,
+	GB
+}

@@ -1,0 +1,6 @@
+public enum ePopupType {
+	
+	None,
+	MenuPopup,
+	SimplePopup
+}

@@ -1,0 +1,7 @@
+public enum eRaceState {
+	
+	STARTING,
+	STARTED,
+	OVER,
+	POSTEND
+}

@@ -1,0 +1,7 @@
+public enum eServerChallengeStatus {
+	PENDING,
+	ACCEPTED,
+	CHALLENGER_WON,
+	CHALLENGEE_WON,
+	INVALID
+}

@@ -1,0 +1,4 @@
+public enum eShiftStyle {
+	Easy,
+	Med
+}

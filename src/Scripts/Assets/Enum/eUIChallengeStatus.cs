@@ -1,0 +1,9 @@
+public enum eUIChallengeStatus {
+	READY,
+	SENT,
+	RECEIVED,
+	WIN,
+	LOSE,
+	DECLINED,
+	INVALID
+}

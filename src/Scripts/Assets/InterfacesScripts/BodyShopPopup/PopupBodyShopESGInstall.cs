@@ -1,0 +1,8 @@
+namespace Com.BRATEVEL.DRW.BodyShop
+{
+	public interface IPopup
+	{
+		void Activate();
+		void Deactivate();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Swrve
+{
+    public enum WwwDeducedError
+    {
+        NoError,
+        NetworkError,
+        ApplicationErrorHeader,
+        ApplicationErrorBody
+    }
+}

@@ -1,0 +1,8 @@
+namespace Swrve
+{
+    public enum WwwExpectedResponse
+    {
+        BodyExpected,
+        NoBodyExpected
+    }
+}

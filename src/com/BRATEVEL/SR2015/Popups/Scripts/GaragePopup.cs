@@ -1,0 +1,5 @@
+public class GaragePopup : AbstractPopup 
+{
+	
+	
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopupDealershipFactory : PopupAbstractFactory
+{
+	public override AbstractPopup CreatePopup()
+	{
+		return new DealershipPopup();
+	}
+}

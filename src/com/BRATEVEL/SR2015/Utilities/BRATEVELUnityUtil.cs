@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlatformManager
+{	
+	private static string platform = "android";
+	public static string PLATFORM { get { return platform; } }
+}
