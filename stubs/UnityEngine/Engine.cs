@@ -55,7 +55,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+			return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 
 		static IEnumerable<FieldInfo> Fields(Type type)
@@ -66,7 +66,7 @@ namespace UnityEngine
 
 		static bool IsPlainSerializable(Type t)
 		{
-			return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+			return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 		}
 
 		// What Unity's serialization leaves in a fresh script: empty strings, arrays and lists, new [Serializable] objects,
@@ -142,14 +142,13 @@ namespace UnityEngine
 		}
 
 		// Copies every field; references into the copied tree point to the copies; arrays, lists and [Serializable]
-		// objects are copied; a non-serialized field whose initializer made an object keeps its own.
+		// objects are copied; where the copy would share another object (a dictionary...), an object its initializer made stays.
 		static void CopyFields(object source, object copy, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in Fields(source.GetType()))
 			{
-				object own = f.GetValue(copy);
-				if (own != null && !f.FieldType.IsValueType && !(own is string) && !IsSerialized(f)) continue;
-				f.SetValue(copy, Map(f.GetValue(source), map));
+				object own = f.GetValue(copy), value = f.GetValue(source), mapped = Map(value, map);
+				if (own == null || f.FieldType.IsValueType || own is string || value is Object || !ReferenceEquals(mapped, value)) f.SetValue(copy, mapped);
 			}
 		}
 

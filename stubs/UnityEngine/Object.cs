@@ -39,8 +39,9 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-				.Where(c => type.IsInstanceOfType(c) && !c.destroyed).Cast<Object>().ToArray();
+			GameObject[] active = Engine.LiveObjects().Where(g => g.activeInHierarchy).ToArray();
+			if (type == typeof(GameObject)) return active;
+			return active.SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed).Cast<Object>().ToArray();
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
