@@ -8,11 +8,8 @@ namespace UnityEngine
 		static bool Quiet { get { return Environment.GetEnvironmentVariable("UNITY_LOG_QUIET") == "1"; } }
 
 		public static void Log(object message) { if (!Quiet) Console.Out.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { if (!Quiet) Console.Out.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.Out.WriteLine("Exception: " + exception); }
 	}
 }

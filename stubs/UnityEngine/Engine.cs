@@ -15,6 +15,7 @@ namespace UnityEngine
 		static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		internal const int PlaceholderDepth = 3;
+		static readonly List<Type> wiring = new List<Type>();
 
 		internal static GameObject[] LiveObjects() { return live.Where(g => !g.destroyed).ToArray(); }
 
@@ -70,7 +71,8 @@ namespace UnityEngine
 		}
 
 		// What Unity's serialization leaves in a fresh script: empty strings, arrays and lists, new [Serializable] objects,
-		// and, for a component, a blank placeholder child for each unset reference to a GameObject or component.
+		// and, for a component, a blank placeholder child for each unset reference to a GameObject or component
+		// (none for the script's own type or that of a placeholder above it; at most 3 deep).
 		internal static void Wire(object target, int depth)
 		{
 			Component c = target as Component;
@@ -89,11 +91,13 @@ namespace UnityEngine
 					f.SetValue(target, o);
 				}
 				else if (c != null && c.go != null && depth < PlaceholderDepth && (ft == typeof(GameObject) ||
-					(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsAssignableFrom(c.GetType()))))
+					(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsAssignableFrom(c.GetType()) && !wiring.Any(ft.IsAssignableFrom))))
 				{
 					GameObject child = new GameObject(f.Name, c.go.live);
 					child.transform.SetParent(c.transform);
+					wiring.Add(c.GetType());
 					f.SetValue(target, ft == typeof(GameObject) ? child : (object)AddComponent(child, ft, depth + 1));
+					wiring.RemoveAt(wiring.Count - 1);
 				}
 			}
 		}

@@ -20,7 +20,6 @@ namespace UnityEngine
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Transform parent
 		{

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Task.Run(async () =>
 			{
 				try
@@ -42,13 +41,11 @@ namespace UnityEngine
 			lock (inFlight) inFlight.Add(task);
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return task.IsCompleted; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return tex ?? (tex = new Texture2D(64, 64)); } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public void Dispose() { }
 
 		internal static void WaitForRequests()
