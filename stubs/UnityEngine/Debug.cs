@@ -10,6 +10,6 @@ namespace UnityEngine
 		public static void Log(object message) { if (!Quiet) Console.Out.WriteLine(message); }
 		public static void LogWarning(object message) { if (!Quiet) Console.Out.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-		public static void LogException(Exception exception) { Console.Out.WriteLine("Exception: " + exception); }
+		public static void LogException(Exception exception) { Console.Out.WriteLine("Exception: " + exception.ToString().Replace(Environment.NewLine, " | ")); }
 	}
 }
