@@ -212,7 +212,7 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in comps.OfType<MonoBehaviour>().Where(m => m.awoken)) Call(mb, "OnDestroy");
 			foreach (Component c in comps) c.destroyed = true;
-			if (single != null && go == null) { single.go.components.Remove(single); return; }
+			if ((object)single != null && (object)go == null) { single.go.components.Remove(single); return; }
 			foreach (GameObject g in all) { g.destroyed = true; live.Remove(g); }
 			if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
 			go.transform.parentTransform = null;
