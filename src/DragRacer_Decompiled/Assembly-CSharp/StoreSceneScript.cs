@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using EZData;
-using EventParams;
 using Com.BRATEVEL.BRATEVELLib;
 using Com.BRATEVEL.BRATEVELLib.Networking;
 using Prime31;

@@ -1,5 +1,4 @@
 using System.Collections;
-using SimpleJSON;
 using UnityEngine;
 
 public class CarSprite : MonoBehaviour {

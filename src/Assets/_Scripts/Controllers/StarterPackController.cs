@@ -1,4 +1,3 @@
-using EZData;
 using UnityEngine;
 
 

@@ -7,7 +7,6 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
 
     using Com.BRATEVEL.UnityLib.Community;
 
-    using EZData;
 
     public struct BRATEVELAccountInfo
     {

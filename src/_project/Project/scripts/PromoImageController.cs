@@ -1,8 +1,6 @@
 using System;
-using DataTable;
 using Com.BRATEVEL.BRATEVELLib.Networking;
 using Com.BRATEVEL.UIFlow;
-using Com.CynoDor.RestKit;
 using UnityEngine;
 
 public class PromoImageController : MonoBehaviour

@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.ootii.Messages;
-using Com.CynoDor.RestKit;
 using Com.BRATEVEL.BRATEVELLib.Networking;
 
 public class PurchaseBoostScript : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.dorado.rtdp;
 
 public class RaceLayerScript : MonoBehaviour
 {

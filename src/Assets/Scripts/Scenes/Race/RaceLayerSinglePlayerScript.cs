@@ -1,8 +1,6 @@
 using UnityEngine;
 using Com.BRATEVEL.UnityLib.Community;
 using System.Collections.Generic;
-using com.dorado.rtdp;
-using com.dorado.unity;
 
 public class RaceLayerSinglePlayerScript : MonoBehaviour 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using com.ootii.Messages;
 using Com.BRATEVEL.BRATEVELLib.Networking;
 
 public class PurchaseManager : MonoBehaviour {

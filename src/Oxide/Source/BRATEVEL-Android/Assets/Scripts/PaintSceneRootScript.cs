@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Com.BRATEVEL.BRATEVELLib.Data;
-using Com.EZ.ManagerBase.Module;
 using Com.BRATEVEL.UIFlow;
 
 public class PaintSceneRootScript : BRATEVELRootBase

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.EZ.ManagerBase.Module;
 
 public class PlayhavenRewardController : MonoBehaviour {
 

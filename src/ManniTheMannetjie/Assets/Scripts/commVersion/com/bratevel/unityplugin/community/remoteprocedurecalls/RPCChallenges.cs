@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Com.BRATEVEL.UnityLib.Util;
-using EZData;
 
 
 namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
