@@ -28,7 +28,8 @@ namespace CommunityServer
 		}
 
 		readonly Dictionary<string, Board> boards = new Dictionary<string, Board>();
-		long leaderboardsChanged = DateTime.UtcNow.Ticks;
+		// Ticks of the last change, a multiple of 1024 so that the client's JSON (doubles) carries it exactly.
+		long leaderboardsChanged = DateTime.UtcNow.Ticks & ~1023L;
 
 		void AddLeaderboardHandlers()
 		{
@@ -42,7 +43,7 @@ namespace CommunityServer
 
 		void LeaderboardsChanged()
 		{
-			leaderboardsChanged = Math.Max(leaderboardsChanged + 1, DateTime.UtcNow.Ticks);
+			leaderboardsChanged = Math.Max(leaderboardsChanged + 1024, DateTime.UtcNow.Ticks) & ~1023L;
 		}
 
 		static long Ticks(string text)
