@@ -181,7 +181,7 @@ namespace CommunityServer
 			foreach (string user in users)
 			{
 				Account account = FindUser(user);
-				JsonNode gameData = account == null || account.Stats == null ? null : account.Stats["gdata"] ?? account.Stats["game_data"];
+				JsonNode gameData = account == null || account.Stats == null ? null : account.Stats["gdata"];
 				int won, lost;
 				ChallengeRecord(user, out won, out lost);
 				list.Add(new JsonObject
