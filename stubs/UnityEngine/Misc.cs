@@ -119,6 +119,11 @@ namespace UnityEngine
 
 	public class AudioClip : Object { }
 
+	public static class AudioListener
+	{
+		public static float volume = 1f;
+	}
+
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
