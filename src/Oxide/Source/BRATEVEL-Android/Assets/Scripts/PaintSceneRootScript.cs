@@ -5,6 +5,7 @@ using UnityEngine;
 using Com.BRATEVEL.BRATEVELLib.Data;
 using Com.EZ.ManagerBase.Module;
 using Com.BRATEVEL.UIFlow;
+using partsEnum = CarPartsEnum;
 
 public class PaintSceneRootScript : BRATEVELRootBase
 {
@@ -567,18 +568,6 @@ public class PaintSceneRootScript : BRATEVELRootBase
         {
 			ManagerFactory.Instance.PopupManager.CreateMenuPopup("UI/FacebookLoginPopup", ManagerFactory.Instance.PopupManager.gameObject);
         }
-    }
-
-    enum partsEnum
-    {
-        bkit,
-        fkit,
-        frame,
-        hood,
-        skit,
-        wing,
-        window,
-        wholeCar
     }
 
 }
