@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Com.BRATEVEL.BRATEVELLib.Data;
-using Com.EZ.ManagerBase.Module;
 using Com.BRATEVEL.UIFlow;
+using partsEnum = CarPartsEnum;
 
 public class PaintSceneRootScript : BRATEVELRootBase
 {
@@ -567,18 +567,6 @@ public class PaintSceneRootScript : BRATEVELRootBase
         {
 			ManagerFactory.Instance.PopupManager.CreateMenuPopup("UI/FacebookLoginPopup", ManagerFactory.Instance.PopupManager.gameObject);
         }
-    }
-
-    enum partsEnum
-    {
-        bkit,
-        fkit,
-        frame,
-        hood,
-        skit,
-        wing,
-        window,
-        wholeCar
     }
 
 }
