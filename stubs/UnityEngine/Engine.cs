@@ -15,6 +15,7 @@ namespace UnityEngine
 		static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		internal const int PlaceholderDepth = 3;
+		static readonly List<Type> wiring = new List<Type>();
 
 		internal static GameObject[] LiveObjects() { return live.Where(g => !g.destroyed).ToArray(); }
 
@@ -55,7 +56,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+			return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 
 		static IEnumerable<FieldInfo> Fields(Type type)
@@ -66,11 +67,12 @@ namespace UnityEngine
 
 		static bool IsPlainSerializable(Type t)
 		{
-			return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+			return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 		}
 
 		// What Unity's serialization leaves in a fresh script: empty strings, arrays and lists, new [Serializable] objects,
-		// and, for a component, a blank placeholder child for each unset reference to a GameObject or component.
+		// and, for a component, a blank placeholder child for each unset reference to a GameObject or component
+		// (none for the script's own type or that of a placeholder above it; at most 3 deep).
 		internal static void Wire(object target, int depth)
 		{
 			Component c = target as Component;
@@ -89,11 +91,13 @@ namespace UnityEngine
 					f.SetValue(target, o);
 				}
 				else if (c != null && c.go != null && depth < PlaceholderDepth && (ft == typeof(GameObject) ||
-					(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsAssignableFrom(c.GetType()))))
+					(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsAssignableFrom(c.GetType()) && !wiring.Any(ft.IsAssignableFrom))))
 				{
 					GameObject child = new GameObject(f.Name, c.go.live);
 					child.transform.SetParent(c.transform);
+					wiring.Add(c.GetType());
 					f.SetValue(target, ft == typeof(GameObject) ? child : (object)AddComponent(child, ft, depth + 1));
+					wiring.RemoveAt(wiring.Count - 1);
 				}
 			}
 		}
@@ -142,14 +146,13 @@ namespace UnityEngine
 		}
 
 		// Copies every field; references into the copied tree point to the copies; arrays, lists and [Serializable]
-		// objects are copied; a non-serialized field whose initializer made an object keeps its own.
+		// objects are copied; where the copy would share another object (a dictionary...), an object its initializer made stays.
 		static void CopyFields(object source, object copy, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in Fields(source.GetType()))
 			{
-				object own = f.GetValue(copy);
-				if (own != null && !f.FieldType.IsValueType && !(own is string) && !IsSerialized(f)) continue;
-				f.SetValue(copy, Map(f.GetValue(source), map));
+				object own = f.GetValue(copy), value = f.GetValue(source), mapped = Map(value, map);
+				if (own == null || f.FieldType.IsValueType || own is string || value is Object || !ReferenceEquals(mapped, value)) f.SetValue(copy, mapped);
 			}
 		}
 
