@@ -8,6 +8,9 @@ using UnityEngine;
 /// </summary>
 public class AnalyticsManager : MonoBehaviour
 {
+	[SerializeField]
+	private SwrveComponent swrveComponent;
+
 	private string raceSetup = string.Empty;
 
 	public static event SwrveWrapper.ItemUpdatedDelegate ItemsConfigurationUpdated
