@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Com.BRATEVEL.TouchCore;
 using Com.BRATEVEL.UI;
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 public class FacebookLoginPopup : BasePopupScript {
 	

@@ -138,7 +138,7 @@ public class GuiLayer : MonoBehaviour
 	void Update ()
 	{
 		
-		if (curRaceState == eRaceState.WAITING)
+		if (curRaceState == eRaceState.STARTING)
 		{
 			if(gasButton.controlState == UIButton.CONTROL_STATE.ACTIVE || gasButtonPressed)
 			{
@@ -192,7 +192,7 @@ public class GuiLayer : MonoBehaviour
 		gasPedalPressAnimation.Play();
 		
 		if(ManagerFactory.Instance.RaceStatsManager.RaceType == eRaceType.TUTORIAL 
-			&& tutorialScript.TutorialState == eTutorialState.GAS)
+			&& tutorialScript.TutorialState == eTutorialState.STARTING)
 		{
 			 BRATEVELEventManager.Instance.TriggerEvent ("tutorialGasPedalTapped", playerSprite);
 		}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 #region Purchase Success Popup
 public class PurchaseSuccessScript : MonoBehaviour {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile; 
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile; 
 
 public class RootProfileWelcomeBackScript : BRATEVELRootBase {
 	

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 public class XMGJSONResponseHandler
 {

@@ -385,11 +385,11 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 		}
 		if (PlayerManager.ActiveProfile.HasCars)
 		{
-			Com.BRATEVEL.UnityLib.Community.GetNumberOfChallengesSuccessDelegate successDelegate = (int numChallenges) =>
+			Com.BRATEVEL.UnityLib.Community.BRATEVELCommunity.GetNumberOfChallengesSuccessDelegate successDelegate = (int numChallenges) =>
 			{
 				PlayerManager.ActiveProfile.NumChallenges = numChallenges;
 			};
-			Com.BRATEVEL.UnityLib.Community.ChallengesFailDelegate failDelegate = (Com.BRATEVEL.UnityLib.Community.ChallengesError error, string message) =>
+			Com.BRATEVEL.UnityLib.Community.BRATEVELCommunity.ChallengesFailDelegate failDelegate = (Com.BRATEVEL.UnityLib.Community.BRATEVELCommunity.ChallengesError error, string message) =>
 			{
 				Debug.Log("Failed to get number of challenges. " + error + ": " + message);
 			};

@@ -99,7 +99,7 @@ public class DailyChallengePopup : MonoBehaviour
 
         if (ManagerFactory.Instance.PurchaseManager.TryPurchase(adjustedPrice, carStats.PurchaseCurrencyType))
         {
-            string currencyName = carStats.PurchaseCurrencyType == BRATEVELOnlineGameProfile.eCurrencyType.Credits ? "CR" : "DRP";
+            string currencyName = carStats.PurchaseCurrencyType == BRATEVELOnlineGameProfile.eCurrencyType.Regular ? "CR" : "DRP";
             string message = "Would you like to purchase " + carFakeName + " for " + adjustedPrice + currencyName + "?";
             ManagerFactory.Instance.PopupManager.CreateDailyChallengePopup(eDailyChallengePopupType.PURCHASE, challenge, message, "OK", "Cancel", "PurchaseCarAcceptedDailyChallenge", string.Empty);
         }

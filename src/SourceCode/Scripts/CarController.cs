@@ -59,7 +59,7 @@ public class CarController : MonoBehaviour {
 	
 	protected void drawRacer(){
 		float carBody_startingRotation = 5;
-		if(curRaceState == eRaceState.RACING)
+		if(curRaceState == eRaceState.STARTED)
 		{
 			float particleRotationSpeed = wheelRotationSpeed*racerScript.RPM;
 			carSprite.rotateLeftWheel((-particleRotationSpeed));

@@ -19,7 +19,7 @@ namespace Com.BRATEVEL.UnityLib.Community {
   /// Everything returned in the callback happens on the main Unity Thread.
   /// You don't have to use MainThreadBroadcaster.Instance.Enqueue in any callback
   /// </summary>
-  public class BRATEVELCommunity {
+  public partial class BRATEVELCommunity {
     public enum OnlineServiceType : int {
       Facebook = 0,
       Twitter = 1,

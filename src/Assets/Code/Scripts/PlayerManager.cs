@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions; 
 
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 // Class for monitoring account and player information.
 public sealed class PlayerManager
 {
 		#region static
-		private static BRATEVELAccountInfo newPlayerInfo = null;
+		private static BRATEVELAccountInfo newPlayerInfo;
 
 		private static ProfileStatusEnum profileStatus = ProfileStatusEnum.Loading;
 		private static BRATEVELOnlineGameProfile userToSave  = null;

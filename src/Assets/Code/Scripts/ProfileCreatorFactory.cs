@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 public sealed class ProfileCreatorFactory
 {

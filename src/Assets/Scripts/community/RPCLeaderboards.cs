@@ -75,7 +75,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetAllLeaderboardsByTimestamp(DateTime timestamp, GetLeaderboardsByTimestampSuccessDelegate successDelegate, GetLeaderboardsByTimestampUpToDateSuccessDelegate upToDateSuccessDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -167,7 +167,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			
 		public void SetAllLeaderboards(IList<LeaderboardTableEntry> leaderboards, BRATEVELCommunitySuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -217,7 +217,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetUsersByLeaderboard(string leaderboardId, GetUsersByLeaderboardSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -278,7 +278,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetEstimatedLeaderboardsByIds(IList<LeaderboardTableEntry> leaderboardHighScoreEntries, GetEstimatedLeaderboardsByIdsSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -493,7 +493,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void HasLeaderboardRefreshed(DateTime timestamp, HasLeaderboardRefreshedSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -554,7 +554,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetLeaderboardRecordsForUsers(IList<string> leaderboardIds, IList<string> userIds, GetLeaderboardRecordsForUsersSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;

@@ -1,4 +1,5 @@
-namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
+global using Com.BRATEVEL.BRATEVELLib.Networking;
+namespace Com.BRATEVEL.BRATEVELLib.Networking
 {
     using System;
     using System.Text.RegularExpressions;
@@ -7,7 +8,8 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
 
     using Com.BRATEVEL.UnityLib.Community;
 
-
+    public abstract partial class BRATEVELOnlineGameProfile
+    {
     public struct BRATEVELAccountInfo
     {
         public string UserName;
@@ -46,8 +48,6 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
         }
     }
 
-    public abstract class BRATEVELOnlineGameProfile
-    {
         // Profile data
         private string userName = string.Empty;
         private string password = string.Empty;

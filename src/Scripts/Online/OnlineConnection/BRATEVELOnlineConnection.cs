@@ -5,7 +5,7 @@ using UnityEngine;
 using System.Security.Cryptography;
 using System.Text;
 
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 using Com.BRATEVEL.UnityLib.Community;
 using Com.BRATEVEL.UnityLib.Util;
 
@@ -419,7 +419,7 @@ public class BRATEVELOnlineConnection
                 Debug.LogWarning(error + " : " + message);
             };
 
-        BRATEVELCommunity.OnlineServiceType serviceTypeOnline = ((int) serviceType == 0) ? BRATEVELCommunity.OnlineServiceType.Bratevel : BRATEVELCommunity.OnlineServiceType.Facebook;
+        BRATEVELCommunity.OnlineServiceType serviceTypeOnline = ((int) serviceType == 0) ? BRATEVELCommunity.OnlineServiceType.User : BRATEVELCommunity.OnlineServiceType.Facebook;
 
         community.AddFriends(serviceTypeOnline, friends, success, fail);
     }
@@ -771,7 +771,7 @@ public class BRATEVELOnlineConnection
                     PlayerManager.ActiveProfile.IsUpToDate = isUpToDate;
                 }
 
-                community = new BRATEVELCommunity(URL, game, isUpToDate ? VersionStatus.UpToDate : VersionStatus.OutdatedClient);
+                community = new BRATEVELCommunity(URL, game, isUpToDate ? VersionStatus.UpToDate : VersionStatus.NotUpToDate);
 
                 //Check the session that we were using before. Trigger a recover event if we have to.
                 if (isUpToDate)

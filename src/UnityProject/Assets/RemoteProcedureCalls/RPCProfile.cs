@@ -65,7 +65,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls {
                                         ProfileFailDelegate failDelegate) {
       
       // VERSION STATUS CHECK FIRST
-      if (Access.VersionStatus != VersionStatus.Current) {
+      if (Access.VersionStatus != VersionStatus.UpToDate) {
         failDelegate(ProfileError.VersionNotUpToDate, string.Empty);
         return;
       }
@@ -125,7 +125,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls {
                                         ProfileFailDelegate failDelegate) {
       
       // VERSION STATUS CHECK FIRST
-      if (Access.VersionStatus != VersionStatus.Current) {
+      if (Access.VersionStatus != VersionStatus.UpToDate) {
         failDelegate(ProfileError.VersionNotUpToDate, string.Empty);
         return;
       }

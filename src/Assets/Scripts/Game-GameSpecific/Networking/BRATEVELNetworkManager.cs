@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 
 using Com.BRATEVEL.UnityLib.Community;
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 public class BRATEVELNetworkManager {
 

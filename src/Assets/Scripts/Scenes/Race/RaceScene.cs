@@ -10,7 +10,7 @@ public class RaceScene : BRATEVELRootBase {
 	{
 		ManagerFactory.Instance.PopupManager.DoNotDisplayPopups = true;
 		raceType = ManagerFactory.Instance.RaceStatsManager.RaceType;
-		if (raceType == eRaceType.REGULAR_RANK || raceType == eRaceType.CAREER_MODE || raceType == eRaceType.ONLINE || raceType == eRaceType.TUTORIAL_CHALLENGE_RECEIVE)
+		if (raceType == eRaceType.STANDARD || raceType == eRaceType.CAREER_MODE || raceType == eRaceType.ONLINE || raceType == eRaceType.TUTORIAL_CHALLENGE_RECEIVE)
 		{
 			gameObject.AddComponent<RaceLayerScript>();
 		}

@@ -54,7 +54,7 @@ public class RPCFriends
 
 	public void AddFriends(BRATEVELCommunity.OnlineServiceType type, System.Collections.Generic.IList<string> friendIdList, AddFriendsSuccessDelegate successDelegate, FriendsFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(FriendsError.VersionNotUpToDate, string.Empty);
 			return;
@@ -138,7 +138,7 @@ public class RPCFriends
 	
 	public void ConfirmFriendRequest(string userId, bool willAccept, ConfirmFriendRequestSuccessDelegate successDelegate, FriendsFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(FriendsError.VersionNotUpToDate, string.Empty);
 			return;
@@ -199,7 +199,7 @@ public class RPCFriends
 
 	public void GetAllFriendRequests(GetFriendListSuccessDelegate successDelegate, FriendsFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(FriendsError.VersionNotUpToDate, string.Empty);
 			return;
@@ -275,7 +275,7 @@ public class RPCFriends
 
 	public void GetAllFriends(GetFriendListSuccessDelegate successDelegate, FriendsFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(FriendsError.VersionNotUpToDate, string.Empty);
 			return;

@@ -52,7 +52,7 @@ public class RPCGameItems {
 	
 	public void GetGameItem(string itemId, GetGameItemSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -104,7 +104,7 @@ public class RPCGameItems {
 	
 	public void SetGameItem(GameItem gameItem, SetGameItemSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -164,7 +164,7 @@ public class RPCGameItems {
 	
 	public void GetAllGameItems(GetGameItemListSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -244,7 +244,7 @@ public class RPCGameItems {
 	
 	public void GetGameItemByUser(string userId, string itemId, GetGameItemSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -303,7 +303,7 @@ public class RPCGameItems {
 	
 	public void DeleteGameItem(string itemId, BRATEVELCommunitySuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -352,7 +352,7 @@ public class RPCGameItems {
 
 	public void GetFriendsItemsByType(string itemType, GetGameItemListSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;
@@ -421,7 +421,7 @@ public class RPCGameItems {
 	
 	public void GetAllGameItemsFromUserId(string userId, GetGameItemListSuccessDelegate successDelegate, GameItemFailDelegate failDelegate)
 	{
-		if (Access.VersionStatus != CommunityAccess.CommunityVersionStatus.Good)
+		if (Access.VersionStatus != VersionStatus.UpToDate)
 		{
 			failDelegate(GameItemError.VersionNotUpToDate, string.Empty);
 			return;

@@ -1,3 +1,4 @@
+global using static Com.BRATEVEL.UnityLib.Community.BRATEVELCommunity;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -21,6 +22,7 @@ namespace Com.BRATEVEL.UnityLib.Community
 		NoStatsForGame,
 	}
 
+	public partial class BRATEVELCommunity {
 	public enum ChallengesError
     {
 		ServerError,                 // All unknown 500 web errors.
@@ -41,6 +43,11 @@ namespace Com.BRATEVEL.UnityLib.Community
         CannotNudgeAChallanger,
         NothingToNudge
     }
+	public delegate void AddChallengeSuccessDelegate(string challengeId);
+	public delegate void ChallengesFailDelegate(ChallengesError error, string message);
+	public delegate void GetChallengesSuccessDelegate(System.Collections.Generic.IList<Challenge> challengeToOpponentList, System.Collections.Generic.IList<Challenge> challengeFromOpponentList, System.DateTime time);
+	public delegate void GetNumberOfChallengesSuccessDelegate(int numChallenges);
+	}
 	
 	public enum FriendsError
     {
@@ -106,16 +113,13 @@ namespace Com.BRATEVEL.UnityLib.Community
 		SessionIdNotSet,             // Session ID is not set. 
 	}
 	
-	public delegate void AddChallengeSuccessDelegate(string challengeId);
 	public delegate void AddFriendsSuccessDelegate(int numFriendsAdded);
 	public delegate void AuthenticateSuccessDelegate(string bratevelId);
 	public delegate void AuthenticationFailDelegate(AuthenticationError error, string message);
-	public delegate void ChallengesFailDelegate(ChallengesError error, string message);
 	public delegate void CheckGameVersionSuccessDelegate(bool isUpToDate, string message, string url);
 	public delegate void ConfirmFriendRequestSuccessDelegate(bool isConfirmed);
 	public delegate void FriendsFailDelegate(FriendsError error, string message);
 	public delegate void GameItemFailDelegate(GameItemError error, string message);
-	public delegate void GetChallengesSuccessDelegate(System.Collections.Generic.IList<Challenge> challengeToOpponentList, System.Collections.Generic.IList<Challenge> challengeFromOpponentList, System.DateTime time);
 	public delegate void GetEstimatedLeaderboardsByIdsSuccessDelegate(System.Collections.Generic.IList<Leaderboard> leaderboard);
 	public delegate void GetFriendListSuccessDelegate(System.Collections.Generic.IList<string> friends);
 	public delegate void GetGameItemListSuccessDelegate(System.Collections.Generic.IList<GameItem> gameItems);
@@ -124,7 +128,6 @@ namespace Com.BRATEVEL.UnityLib.Community
 	public delegate void GetLeaderboardRecordsForUsersSuccessDelegate(System.Collections.Generic.IList<System.Collections.Generic.IList<LeaderboardTableEntry>> leaderboardRecordsPerUser);
 	public delegate void GetLeaderboardsByTimestampSuccessDelegate(System.Collections.Generic.IList<Leaderboard> leaderboards, System.DateTime serverTimestamp);
 	public delegate void GetLeaderboardsByTimestampUpToDateSuccessDelegate();
-	public delegate void GetNumberOfChallengesSuccessDelegate(int numChallenges);
 	public delegate void GetOpponentGameProfileListSuccessDelegate(System.Collections.Generic.IList<OpponentGameProfile> profiles);
 	public delegate void GetUserProfileListSuccessDelegate(System.Collections.Generic.IList<Profile> profiles);
 	public delegate void GetUsersByLeaderboardSuccessDelegate(System.Collections.Generic.IList<string> users);

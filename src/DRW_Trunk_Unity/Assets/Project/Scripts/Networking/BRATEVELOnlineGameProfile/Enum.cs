@@ -1,5 +1,6 @@
-namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
+namespace Com.BRATEVEL.BRATEVELLib.Networking
 {
+	public abstract partial class BRATEVELOnlineGameProfile {
 	public enum AccountTypeEnum {
 		eGuest, 
 		eReal
@@ -13,5 +14,6 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile
 	public enum SortingOrderEnum {
 		eAscending = 0,
 		eDescending = 1
+	}
 	}
 }

@@ -83,7 +83,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void GetChallenges(BRATEVELCommunity.GetChallengesSuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -163,7 +163,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void AddChallenge(string opponentUserId, JSONObject jChallengeData, BRATEVELCommunity.AddChallengeSuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -218,7 +218,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void CancelChallenge(string challengeId, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -266,7 +266,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void CloseChallenge(string challengeId, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -310,7 +310,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void RejectChallenge(string challengeId, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -354,7 +354,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void AcceptChallenge(string challengeId, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -399,7 +399,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void CompleteChallenge(string challengeId, string status, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -447,7 +447,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate will be called.</param>
 		public void Nudge(string challengeId, BRATEVELCommunitySuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if
@@ -489,7 +489,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 		/// <param name="failDelegate">On fail, this delegate is called.</param>
 		public void GetNumberOfChallenges(BRATEVELCommunity.GetNumberOfChallengesSuccessDelegate successDelegate, BRATEVELCommunity.ChallengesFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != BRATEVELCommunity.BRATEVELVersionStatus.Ok) {
+			if (Access.VersionStatus != VersionStatus.UpToDate) {
 				failDelegate( BRATEVELCommunity.ChallengesError.VersionNotUpToDate, String.Empty );
 				return;
 			} // End if

@@ -131,7 +131,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void Authenticate (string facebookId, string facebookAuthenticationToken, AuthenticateSuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -190,7 +190,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void CreateProfile (string facebookId, string facebookAuthenticationToken, string userId, BRATEVELCommunitySuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -238,7 +238,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetProfile (GetUserProfileSuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -286,7 +286,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void SetProfile (Profile profile, BRATEVELCommunitySuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -328,7 +328,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void SetIsPlayerSubscribedToNewsletter (bool isSubscribed, BRATEVELCommunitySuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -371,7 +371,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetGameStats (GetGameStatsSuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
@@ -423,7 +423,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void SetGameStats (GameStats gameStats, BRATEVELCommunitySuccessDelegate successDelegate, AuthenticationFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != VersionStatus.UP_TO_DATE)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate (AuthenticationError.VersionNotUpToDate, string.Empty);
 				return;
