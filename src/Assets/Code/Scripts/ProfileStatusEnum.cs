@@ -1,0 +1,9 @@
+// What PlayerManager is doing with the active profile.
+public enum ProfileStatusEnum
+{
+	None,
+	Loading,
+	Creating,
+	Recovering,
+	RecreatingGuest
+}

@@ -1,0 +1,6 @@
+// The answer to a friend request.
+public enum FriendConfirmResponseEnum
+{
+	eAccept,
+	eReject
+}
