@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Com.BRATEVEL.UnityLib.Util;
-using Com.BRATEVEL.Community;
 
 namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 {
