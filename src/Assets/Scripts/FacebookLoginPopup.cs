@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Com.BRATEVEL.TouchCore;
-using Com.BRATEVEL.UI;
 using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 public class FacebookLoginPopup : BasePopupScript {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using Com.BRATEVEL.Leaderboards.Common;
 using Com.BRATEVEL.UnityLib.Community;
 using Com.BRATEVEL.UIFlow;
 

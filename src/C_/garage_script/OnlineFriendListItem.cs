@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityLib;
 
 
 public class OnlineFriendListItem : MonoBehaviour

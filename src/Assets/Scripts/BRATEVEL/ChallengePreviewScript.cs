@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DRW.Protocol;
 using UnityEngine;
 using Com.BRATEVEL.UnityLib.Community;
 using Com.BRATEVEL.UIFlow;

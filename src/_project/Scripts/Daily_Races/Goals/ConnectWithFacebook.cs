@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Com.BRATEVEL.UnityLib.Event;
 /// <summary>
 /// Used to allow a player to complete a goal where they have had to
 /// connect their profile with facebook.

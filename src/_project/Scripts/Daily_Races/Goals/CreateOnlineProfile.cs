@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Com.BRATEVEL.UnityLib.Event;
 /// <summary>
 /// Used to allow a player to complete a goal in which they had to create an online profile.
 /// </summary>
