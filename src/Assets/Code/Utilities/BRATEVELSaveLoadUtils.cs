@@ -3,7 +3,7 @@ using System.Collections;
 using System.Text;
 using UnityEngine;
 
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
+using static Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
 
 /// <summary>
 /// Keeps the profiles on the device, in PlayerPrefs, encrypted: the list of profile names under
