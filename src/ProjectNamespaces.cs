@@ -3,10 +3,7 @@ namespace Com.BRATEVEL.ACR.Ads { }
 namespace Com.BRATEVEL.ACR.Data { }
 namespace Com.BRATEVEL.ACR.IAP.GooglePlay { }
 namespace Com.BRATEVEL.BRATEVELLib.Data { }
-namespace Com.BRATEVEL.Community { }
-namespace Com.BRATEVEL.Leaderboards.Common { }
 namespace Com.BRATEVEL.TouchCore { }
 namespace Com.BRATEVEL.UI { }
 namespace Com.BRATEVEL.UnityLib.Event { }
-namespace DRW.Protocol { }
 namespace UnityLib { }

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Text;
 using UnityEngine;
 
-using Com.BRATEVEL.BRATEVELLib.Networking.BRATEVELOnlineGameProfile;
-
 /// <summary>
 /// Keeps the profiles on the device, in PlayerPrefs, encrypted: the list of profile names under
 /// PROFILE_LIST, the last active user under LAST_ACTIVE_USER and each profile's JSON under its user name.
