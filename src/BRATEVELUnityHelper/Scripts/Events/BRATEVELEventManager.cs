@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// String-named events. TriggerEvent calls the listeners at once; QueueEvent delivers at
-/// BRATEVELUnityHelper's next Update. Listeners are called in the order they were added.
+/// String-named events. TriggerEvent calls the listeners at once; QueueEvent delivers on a later frame, from
+/// BRATEVELUnityHelper's Update. Listeners are called in the order they were added.
 /// </summary>
 public class BRATEVELEventManager
 {
@@ -10,6 +11,7 @@ public class BRATEVELEventManager
 	{
 		public string name;
 		public object sender;
+		public int frame;
 	}
 
 	private static BRATEVELEventManager instance = new BRATEVELEventManager();
@@ -70,16 +72,17 @@ public class BRATEVELEventManager
 		QueuedEvent queued;
 		queued.name = eventName;
 		queued.sender = sender;
+		queued.frame = Time.frameCount;
 		queue.Add(queued);
 	}
 
 	/// <summary>
-	/// Delivers the events queued so far; events queued meanwhile wait for the next call.
+	/// Delivers, in order, the events queued before this frame.
 	/// </summary>
 	public void DeliverQueuedEvents()
 	{
-		QueuedEvent[] due = queue.ToArray();
-		queue.Clear();
+		List<QueuedEvent> due = queue.FindAll(queued => queued.frame != Time.frameCount);
+		queue.RemoveAll(queued => queued.frame != Time.frameCount);
 		foreach (QueuedEvent queued in due)
 		{
 			TriggerEvent(queued.name, queued.sender);
