@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Com.BRATEVEL.UnityLib.Util;
-using Com.BRATEVEL.Community;
 
 namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 {
@@ -75,7 +74,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetAllLeaderboardsByTimestamp(DateTime timestamp, GetLeaderboardsByTimestampSuccessDelegate successDelegate, GetLeaderboardsByTimestampUpToDateSuccessDelegate upToDateSuccessDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -167,7 +166,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			
 		public void SetAllLeaderboards(IList<LeaderboardTableEntry> leaderboards, BRATEVELCommunitySuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -217,7 +216,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetUsersByLeaderboard(string leaderboardId, GetUsersByLeaderboardSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -278,7 +277,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetEstimatedLeaderboardsByIds(IList<LeaderboardTableEntry> leaderboardHighScoreEntries, GetEstimatedLeaderboardsByIdsSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -493,7 +492,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void HasLeaderboardRefreshed(DateTime timestamp, HasLeaderboardRefreshedSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;
@@ -554,7 +553,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 		public void GetLeaderboardRecordsForUsers(IList<string> leaderboardIds, IList<string> userIds, GetLeaderboardRecordsForUsersSuccessDelegate successDelegate, LeaderboardsFailDelegate failDelegate)
 		{
-			if (Access.VersionStatus != CommunityAccess.VersionStatusEnum.UpToDate)
+			if (Access.VersionStatus != VersionStatus.UpToDate)
 			{
 				failDelegate(LeaderboardsError.VersionNotUpToDate, string.Empty);
 				return;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Com.BRATEVEL.BRATEVELLib.Data;
 using Com.BRATEVEL.UIFlow;
+using partsEnum = CarPartsEnum;
 
 public class PaintSceneRootScript : BRATEVELRootBase
 {
@@ -566,18 +567,6 @@ public class PaintSceneRootScript : BRATEVELRootBase
         {
 			ManagerFactory.Instance.PopupManager.CreateMenuPopup("UI/FacebookLoginPopup", ManagerFactory.Instance.PopupManager.gameObject);
         }
-    }
-
-    enum partsEnum
-    {
-        bkit,
-        fkit,
-        frame,
-        hood,
-        skit,
-        wing,
-        window,
-        wholeCar
     }
 
 }
