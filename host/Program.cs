@@ -14,6 +14,8 @@ public static class Host
 
 	public static void Main()
 	{
+		// the game's assembly is loaded before the first scene names its scripts
+		Debug.Log("Loading " + typeof(LoadingScript).Assembly.GetName().Name);
 		Application.LoadLevel(FIRST_SCENE);
 		PlayerLoop.Run(2);
 		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");

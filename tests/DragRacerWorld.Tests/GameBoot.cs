@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Test helper: starts the game as the host does (the Loading scene) on a PlayerPrefs folder of its own,
+// and runs frames until a screen is up.
+public static class GameBoot
+{
+	public const int MAX_FRAMES = 3000;
+
+	public static string PrefsDir { get; private set; }
+
+	public static DRWProfile Profile { get { return PlayerManager.ActiveProfile; } }
+
+	public static SceneManager Scenes { get { return ManagerFactory.Instance.SceneManager; } }
+
+	/// <summary>
+	/// A fresh PlayerPrefs folder (or the given one, for a restart), then the Loading scene. With tutorialDone /
+	/// seenStarterPacks set, the profile gets them as soon as it exists (before the splash decides where to go).
+	/// </summary>
+	public static void Start(string prefsDir = null, bool? tutorialDone = null, bool? seenStarterPacks = null)
+	{
+		PrefsDir = prefsDir ?? Directory.CreateTempSubdirectory("drw-prefs").FullName;
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", PrefsDir);
+		PlayerPrefs.Reload();
+		PlayerLoop.Reset();
+		// the game's static state, as a new process has it
+		PlayerManager.PrefsCleared();
+		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		Application.LoadLevel("Loading");
+		PlayerLoop.Frame();
+		if (tutorialDone == null && seenStarterPacks == null) return;
+		RunUntil(() => PlayerManager.HasActiveProfile, "a profile");
+		if (tutorialDone != null) Profile.IsTutorialDone = tutorialDone.Value;
+		if (seenStarterPacks != null) Profile.HasSeenStarterPacks = seenStarterPacks.Value;
+	}
+
+	/// <summary>Boots and runs until the screen (scene name, e.g. "Garage_Scene") is the current one and the transition is over.</summary>
+	public static void StartTo(string scene, bool tutorialDone = true, bool seenStarterPacks = true)
+	{
+		Start(null, tutorialDone, seenStarterPacks);
+		RunUntilScene(scene);
+	}
+
+	public static void RunUntilScene(string scene)
+	{
+		RunUntil(() => Scenes.CurrentScene == scene && !TransitionSceneScript.transitionInProgress, scene);
+	}
+
+	public static void RunUntil(Func<bool> done, string what)
+	{
+		for (int i = 0; !done(); i++)
+		{
+			if (i == MAX_FRAMES) throw new TimeoutException("not reached in " + MAX_FRAMES + " frames: " + what);
+			PlayerLoop.Frame();
+		}
+	}
+}
