@@ -11,6 +11,7 @@ namespace CommunityServer
 	{
 		const string GAME_ID = "1";
 		const string GAME_VERSION = "1.3.0"; // GameParameters.VERSION_NUMBER
+		const string INVALID_FBID = "Invalid facebook ID"; // no one signed in to Facebook
 		static readonly string[] PROFILE_FIELDS = { "username", "email", "age", "gender", "language", "location" };
 
 		void AddAccountHandlers()
@@ -58,6 +59,10 @@ namespace CommunityServer
 			{
 				return Error(MISSING);
 			}
+			if (form["fbid"] == "")
+			{
+				return Error(INVALID_FBID);
+			}
 			Account account = FindFbId(form["fbid"]);
 			if (account == null)
 			{
@@ -73,9 +78,13 @@ namespace CommunityServer
 
 		JsonObject CreateProfileFb(NameValueCollection form)
 		{
-			if (Missing(form, "fbid", "at", "user") || form["fbid"] == "" || form["user"] == "")
+			if (Missing(form, "fbid", "at", "user") || form["user"] == "")
 			{
 				return Error(MISSING);
+			}
+			if (form["fbid"] == "")
+			{
+				return Error(INVALID_FBID);
 			}
 			if (FindFbId(form["fbid"]) != null)
 			{
