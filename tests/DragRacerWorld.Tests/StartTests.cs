@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 using Com.BRATEVEL.BRATEVELLib.Networking;
 
@@ -13,6 +14,7 @@ public class StartTests
 		Assert.StartsWith("Guest", guest.UserName);
 		Assert.False(guest.IsTutorialDone);
 
+		PlayerLoop.Quit();
 		GameBoot.Start(GameBoot.PrefsDir);
 		GameBoot.RunUntil(() => PlayerManager.HasActiveProfile, "the saved profile");
 		Assert.NotSame(guest, GameBoot.Profile);
