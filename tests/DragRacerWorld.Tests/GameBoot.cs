@@ -7,6 +7,7 @@ using UnityEngine;
 public static class GameBoot
 {
 	public const int MAX_FRAMES = 3000;
+	public const string FREE_STARTER_PACK = "drw.starterpack.free";
 
 	public static string PrefsDir { get; private set; }
 
@@ -16,9 +17,10 @@ public static class GameBoot
 
 	/// <summary>
 	/// A fresh PlayerPrefs folder (or the given one, for a restart), then the Loading scene. With tutorialDone /
-	/// seenStarterPacks set, the profile gets them as soon as it exists (before the splash decides where to go).
+	/// seenStarterPacks / starterPack (an IAPManager starter pack id, given as the free pack is) set, the profile
+	/// gets them as soon as it exists, before the splash decides where to go.
 	/// </summary>
-	public static void Start(string prefsDir = null, bool? tutorialDone = null, bool? seenStarterPacks = null)
+	public static void Start(string prefsDir = null, bool? tutorialDone = null, bool? seenStarterPacks = null, string starterPack = null)
 	{
 		PrefsDir = prefsDir ?? Directory.CreateTempSubdirectory("drw-prefs").FullName;
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", PrefsDir);
@@ -29,16 +31,23 @@ public static class GameBoot
 		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
 		Application.LoadLevel("Loading");
 		PlayerLoop.Frame();
-		if (tutorialDone == null && seenStarterPacks == null) return;
+		if (tutorialDone == null && seenStarterPacks == null && starterPack == null) return;
 		RunUntil(() => PlayerManager.HasActiveProfile, "a profile");
 		if (tutorialDone != null) Profile.IsTutorialDone = tutorialDone.Value;
 		if (seenStarterPacks != null) Profile.HasSeenStarterPacks = seenStarterPacks.Value;
+		if (starterPack == null) return;
+		// as the starter pack screen does it: the preloaded garage hears of the new car and makes it the active one
+		RunUntil(() => Scenes.GetSceneFromSceneDictionary("RootGarage_Scene") != null && !Scenes.GetSceneFromSceneDictionary("RootGarage_Scene").activeSelf, "the preloaded garage");
+		Profile.AddStarterPackIAP(ManagerFactory.Instance.IAPManager.GetStarterPackIAPByProductId(starterPack));
 	}
 
-	/// <summary>Boots and runs until the screen (scene name, e.g. "Garage_Scene") is the current one and the transition is over.</summary>
-	public static void StartTo(string scene, bool tutorialDone = true, bool seenStarterPacks = true)
+	/// <summary>
+	/// Boots and runs until the screen (scene name, e.g. "Garage_Scene") is the current one and the transition is over;
+	/// by default as a player who did the tutorial and took the free starter pack (one car).
+	/// </summary>
+	public static void StartTo(string scene = "Garage_Scene", bool tutorialDone = true, string starterPack = FREE_STARTER_PACK)
 	{
-		Start(null, tutorialDone, seenStarterPacks);
+		Start(null, tutorialDone, true, starterPack);
 		RunUntilScene(scene);
 	}
 

@@ -21,4 +21,13 @@ public class StartTests
 		Assert.Equal(guest.UserName, GameBoot.Profile.UserName);
 		Assert.Equal(1, PlayerManager.NumAccounts);
 	}
+
+	[Fact]
+	public void GarageShowsTheActiveCar()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		Assert.Equal(1, GameBoot.Profile.GetPurchasedCars().Count);
+		Assert.Equal("Civik Type S", GameObject.Find("Car Type").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal("200", GameObject.Find("Stats_HP_Amount").GetComponent<tk2dTextMesh>().text);
+	}
 }
