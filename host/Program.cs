@@ -75,7 +75,8 @@ public static class Host
 				ParameterInfo[] ps = m.GetParameters();
 				object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType, argObject, objectName) };
 				receivers.Add(go.name + "." + mb.GetType().Name);
-				m.Invoke(mb, args);
+				try { m.Invoke(mb, args); }
+				catch (TargetInvocationException e) { receivers[receivers.Count - 1] += " (failed: " + e.InnerException.Message + ")"; Debug.LogException(e.InnerException); }
 			}
 		}
 		return receivers.Count == 0 ? "no receiver for " + method : "sent " + method + " to " + string.Join(", ", receivers);
