@@ -30,4 +30,44 @@ public class StartTests
 		Assert.Equal("Civik Type S", GameObject.Find("Car Type").GetComponent<tk2dTextMesh>().text);
 		Assert.Equal("200", GameObject.Find("Stats_HP_Amount").GetComponent<tk2dTextMesh>().text);
 	}
+
+	// The hub as the game uses it: listeners called at once in the order added, each once; one answering true ends the
+	// delivery; a listener may detach itself (or another) while the event is delivered; a queued event arrives, with its
+	// sender, on a later frame, from the helper object's Update.
+	[Fact]
+	public void EventHubTriggersInOrderQueuesToALaterFrameAndLetsListenersDetach()
+	{
+		PlayerLoop.Reset();
+		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		BRATEVELUnityHelper.Init();
+		BRATEVELEventManager hub = BRATEVELEventManager.Instance;
+		System.Collections.Generic.List<string> calls = new System.Collections.Generic.List<string>();
+		NotificationDelegate second = sender => { calls.Add("second " + sender); return false; };
+		NotificationDelegate first = null;
+		first = sender => { calls.Add("first " + sender); hub.DetachListener(first, "e"); return false; };
+		NotificationDelegate stopper = sender => { calls.Add("stopper"); return true; };
+		NotificationDelegate never = sender => { calls.Add("never"); return false; };
+		hub.AddListener(first, "e");
+		hub.AddListener(second, "e");
+		hub.AddListener(second, "e");
+		hub.AddListener(stopper, "e");
+		hub.AddListener(never, "e");
+
+		hub.TriggerEvent("e", "a");
+		Assert.Equal(new[] { "first a", "second a", "stopper" }, calls);
+
+		calls.Clear();
+		hub.QueueEvent("e", "b");
+		Assert.Empty(calls);
+		PlayerLoop.Frame();
+		Assert.Equal(new[] { "second b", "stopper" }, calls);
+
+		calls.Clear();
+		hub.DetachListener(second, "e");
+		hub.DetachListener(stopper, "e");
+		hub.TriggerEvent("e");
+		hub.TriggerEvent("nobody listens");
+		PlayerLoop.Frame();
+		Assert.Equal(new[] { "never" }, calls);
+	}
 }
