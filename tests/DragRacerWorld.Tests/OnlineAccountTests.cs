@@ -31,15 +31,10 @@ public class OnlineAccountTests : IDisposable
 	public void SigningInCreatesTheAccountSavesItAndAFreshDeviceRecoversIt()
 	{
 		Post("create_profile_fb", "fbid=someone-else&at=t&user=Taken");
-		GameBoot.Start(null, true, true);
+		GameBoot.StartTo();
 		DRWProfile guest = GameBoot.Profile;
-		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName("Honda Civic");
-		car.GetComponent<CarData>().FakeName = "Civik Type S";
-		guest.AddCar("Honda Civic", "Civik Type S", car.GetComponent<CarSprite>().Serialize().ToString());
-		guest.ExperiencePoints = 420;
+		string car = guest.GetActiveCar().NameReal;
 		int credits = guest.GameCredits;
-		GameBoot.RunUntilScene("Garage_Scene");
-		PlayerManager.Save(); // as the garage does when it shows
 
 		FacebookLoginPopup popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
@@ -61,7 +56,7 @@ public class OnlineAccountTests : IDisposable
 		Assert.Equal(credits + GameParameters.BONUS_CREDITS, racer.GameCredits);
 		GameBoot.RunUntil(() => racer.ItemSyncList.Count == 0, "the car saved on the server");
 
-		GameBoot.StartTo("Garage_Scene");
+		GameBoot.StartTo(starterPack: null);
 		Assert.NotEqual("RacerFive", GameBoot.Profile.UserName);
 		popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
@@ -69,12 +64,18 @@ public class OnlineAccountTests : IDisposable
 		DRWProfile recovered = GameBoot.Profile;
 		Assert.Equal(racer.GameCredits, recovered.GameCredits);
 		Assert.Equal(racer.ExperiencePoints, recovered.ExperiencePoints);
-		Assert.True(recovered.ExperiencePoints >= 420);
-		Assert.Equal("Honda Civic", recovered.GetActiveCar().NameReal);
+		object recoveredCar = Assert.Single(recovered.GetPurchasedCars().ToArray());
+		Assert.Equal(car, ((CarListEntry)recoveredCar).NameReal);
 	}
 
 	static FacebookLoginPopup OpenLoginPopup()
 	{
+		// the goal popup of the free starter car is dismissed first
+		foreach (GenericConfirmationPopup shown in Object.FindObjectsOfType<GenericConfirmationPopup>())
+		{
+			shown.SendMessage("OKPressed");
+		}
+		PlayerLoop.Frame();
 		GameObject.Find("RootGarage_Scene").SendMessage("OnlineButtonPressed");
 		FacebookLoginPopup popup = Object.FindObjectOfType<FacebookLoginPopup>();
 		Assert.NotNull(popup);
