@@ -68,6 +68,42 @@ public class OnlineAccountTests : IDisposable
 		Assert.Equal(car, ((CarListEntry)recoveredCar).NameReal);
 	}
 
+	[Fact]
+	public void AnAccountRecoveredBesideTheGuestCanBeSwitchedToAndBack()
+	{
+		GameBoot.StartTo();
+		DRWProfile guest = GameBoot.Profile;
+		// an account this Facebook user made on another device, saved with 7777 CR
+		string fbid = Environment.GetEnvironmentVariable("DRW_FACEBOOK_ID");
+		Post("create_profile_fb", "fbid=" + fbid + "&at=t&user=Switcher");
+		string session = Post("authenticate_fb", "fbid=" + fbid + "&at=t").Split('"')[7];
+		int guestCredits = guest.GameCredits;
+		guest.GameCredits = 7777;
+		Post("set_game_stats", "bratevel_id=" + session + "&game_info=" + Uri.EscapeDataString(guest.GameStats.Serialize().ToString()));
+		guest.GameCredits = guestCredits;
+
+		FacebookLoginPopup popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntilScene("OnlineMain_Scene");
+		Assert.Equal("Switcher", GameBoot.Profile.UserName);
+		Assert.Equal(7777, GameBoot.Profile.GameCredits);
+		Assert.Equal(2, PlayerManager.NumAccounts);
+
+		GameObject.Find("RootOnlineMain_Scene").SendMessage("SwitchUserButtonPressed");
+		GameBoot.RunUntilScene("ProfileSelect_Scene");
+		RootProfileSelectScript select = Object.FindObjectOfType<RootProfileSelectScript>();
+		Assert.Equal(GameParameters.GUEST_ACCOUNT_DISPLAY_NAME, select.profileSelected);
+		select.SendMessage("SelectProfileButtonPressed");
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Equal(guest.UserName, GameBoot.Profile.UserName);
+		Assert.Equal(guestCredits, GameBoot.Profile.GameCredits);
+
+		popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntil(() => popup == null && GameBoot.Profile.UserName == "Switcher", "the switch back to the account");
+		Assert.Equal(7777, GameBoot.Profile.GameCredits);
+	}
+
 	static FacebookLoginPopup OpenLoginPopup()
 	{
 		// the goal popup of the free starter car is dismissed first
