@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Test helper: starts the game as the host does (the Loading scene) on a PlayerPrefs folder of its own,
@@ -28,7 +29,7 @@ public static class GameBoot
 		PlayerLoop.Reset();
 		// the game's static state, as a new process has it
 		PlayerManager.PrefsCleared();
-		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		NewEventHub();
 		Application.LoadLevel("Loading");
 		PlayerLoop.Frame();
 		if (tutorialDone == null && seenStarterPacks == null && starterPack == null) return;
@@ -49,6 +50,12 @@ public static class GameBoot
 	{
 		Start(null, tutorialDone, true, starterPack);
 		RunUntilScene(scene);
+	}
+
+	// a new process's event hub (the game keeps it in a static field)
+	public static void NewEventHub()
+	{
+		typeof(BRATEVELEventManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(BRATEVELEventManager), true));
 	}
 
 	public static void RunUntilScene(string scene)

@@ -38,7 +38,7 @@ public class StartTests
 	public void EventHubTriggersInOrderQueuesToALaterFrameAndLetsListenersDetach()
 	{
 		PlayerLoop.Reset();
-		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		GameBoot.NewEventHub();
 		BRATEVELUnityHelper.Init();
 		BRATEVELEventManager hub = BRATEVELEventManager.Instance;
 		System.Collections.Generic.List<string> calls = new System.Collections.Generic.List<string>();
