@@ -104,6 +104,53 @@ public class OnlineAccountTests : IDisposable
 		Assert.Equal(7777, GameBoot.Profile.GameCredits);
 	}
 
+	[Fact]
+	public void TheProfileEntryFormChecksNameEmailAndPasswordThenCreatesTheRacer()
+	{
+		GameBoot.StartTo();
+		// signed in to Facebook as someone with no account yet, the player leaves the popup's name entry
+		FacebookLoginPopup popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		popup.SendMessage("CancelConnectButtonPressed");
+		GameBoot.Scenes.LoadProfileEnterScene(SceneEnum.GARAGE_SCENE);
+		GameBoot.RunUntilScene("ProfileEntry_Scene");
+		Assert.NotNull(ManagerFactory.Instance.PopupManager.ActivePopup.GetComponent<TextDialogScript>()); // the guest's notice
+		ManagerFactory.Instance.PopupManager.SendMessage("CloseButtonPressed");
+		PlayerLoop.Frame();
+
+		Assert.Equal("Invalid UserName", CreateRacer("J", "racer@example.com", "secret1"));
+		Assert.Equal("Invalid Email", CreateRacer("RacerSix", "racer-at-example", "secret1"));
+		Assert.Equal("Invalid Pasword", CreateRacer("RacerSix", "racer@example.com", "12345"));
+		Assert.False(GameBoot.Profile.IsReal);
+
+		Assert.Null(CreateRacer("RacerSix", "racer@example.com", "secret1"));
+		GameBoot.RunUntil(() => GameBoot.Profile.UserName == "RacerSix" && GameBoot.Profile.HasValidXMGID, "the racer created and signed in");
+		Assert.True(GameBoot.Profile.IsReal);
+		Assert.Equal("secret1", GameBoot.Profile.Password);
+	}
+
+	// Fills the entry form and presses Create Racer; the title of the refusal popup, closed again, or null.
+	static string CreateRacer(string name, string email, string password)
+	{
+		UITextField nameField = GameObject.Find("info_entry_spot1").GetComponent<UITextField>();
+		GameBoot.RunUntil(() => nameField.controlIsEnabled, "the form enabled again");
+		nameField.TypeText(name);
+		GameObject.Find("info_entry_spot2").GetComponent<UITextField>().TypeText(email);
+		GameObject.Find("info_entry_spot3").GetComponent<UITextField>().TypeText(password);
+		GameObject.Find("RootProfileEntry_Scene").SendMessage("PressButtonCreateRacer");
+		PlayerLoop.Frame();
+		GameObject shown = ManagerFactory.Instance.PopupManager.ActivePopup;
+		if (shown == null || shown.GetComponent<GenericConfirmationPopup>() == null)
+		{
+			return null;
+		}
+		string title = shown.transform.Find("MessageBoxTitle").GetComponent<SpriteText>().Text;
+		shown.SendMessage("OKPressed");
+		PlayerLoop.Frame();
+		return title;
+	}
+
 	static FacebookLoginPopup OpenLoginPopup()
 	{
 		// the goal popup of the free starter car is dismissed first
