@@ -44,12 +44,26 @@ public static class GameBoot
 
 	/// <summary>
 	/// Boots and runs until the screen (scene name, e.g. "Garage_Scene") is the current one and the transition is over;
-	/// by default as a player who did the tutorial and took the free starter pack (one car).
+	/// by default as a player who did the tutorial and took the free starter pack (one car). The player then closes the
+	/// popups that only tell something (OK without an event: "Goal Completed!").
 	/// </summary>
 	public static void StartTo(string scene = "Garage_Scene", bool tutorialDone = true, string starterPack = FREE_STARTER_PACK)
 	{
 		Start(null, tutorialDone, true, starterPack);
 		RunUntilScene(scene);
+		GenericConfirmationPopup popup;
+		while ((popup = InfoPopup()) != null)
+		{
+			popup.SendMessage("OKPressed");
+			PlayerLoop.Frame();
+		}
+	}
+
+	static GenericConfirmationPopup InfoPopup()
+	{
+		GameObject active = ManagerFactory.Instance.PopupManager.ActivePopup;
+		GenericConfirmationPopup popup = active != null ? active.GetComponent<GenericConfirmationPopup>() : null;
+		return popup != null && string.IsNullOrEmpty(popup.okMessage) ? popup : null;
 	}
 
 	// a new process's event hub (the game keeps it in a static field)
