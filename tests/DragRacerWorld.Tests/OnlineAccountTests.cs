@@ -153,12 +153,6 @@ public class OnlineAccountTests : IDisposable
 
 	static FacebookLoginPopup OpenLoginPopup()
 	{
-		// the goal popup of the free starter car is dismissed first
-		foreach (GenericConfirmationPopup shown in Object.FindObjectsOfType<GenericConfirmationPopup>())
-		{
-			shown.SendMessage("OKPressed");
-		}
-		PlayerLoop.Frame();
 		GameObject.Find("RootGarage_Scene").SendMessage("OnlineButtonPressed");
 		FacebookLoginPopup popup = Object.FindObjectOfType<FacebookLoginPopup>();
 		Assert.NotNull(popup);
