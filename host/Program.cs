@@ -16,7 +16,7 @@ public static class Host
 	{
 		Application.LoadLevel(FIRST_SCENE);
 		PlayerLoop.Run(2);
-		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");
+		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, slide OBJECT VALUE, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");
 		string line;
 		while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -45,6 +45,7 @@ public static class Host
 		case "send": answer = Send(words[1], words.Length > 2 ? words[2] : null); break;
 		case "type": answer = Type(words[1], words.Length > 2 ? words[2] : ""); break;
 		case "finger": answer = Finger(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); break;
+		case "slide": answer = Slide(words[1], words[2]); break;
 		case "hold": answer = Button(words[1]).Hold(); break;
 		case "release": answer = Button(words[1]).Release(); break;
 		case "wait": PlayerLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture)); return "ok";
@@ -121,6 +122,17 @@ public static class Host
 		default: return "finger down|move|up|tap X Y";
 		}
 		return "finger " + w[1];
+	}
+
+	// A slider dragged to VALUE and let go (EZ GUI's slider input RELEASE).
+	static string Slide(string objectName, string value)
+	{
+		GameObject go = GameObject.Find(objectName);
+		UISlider slider = go != null ? go.GetComponent<UISlider>() : null;
+		if (slider == null) return "no slider " + objectName;
+		slider.Value = float.Parse(value, CultureInfo.InvariantCulture);
+		typeof(AutoSpriteControlBase).GetMethod("OnInput", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(slider, new object[] { POINTER_INFO.INPUT_EVENT.RELEASE });
+		return "slid " + objectName + " to " + value;
 	}
 
 	static HeldButton Button(string objectName)

@@ -118,7 +118,7 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).LastOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }
