@@ -97,6 +97,7 @@ public class OnlineAccountTests : IDisposable
 		GameBoot.RunUntilScene("Garage_Scene");
 		Assert.Equal(guest.UserName, GameBoot.Profile.UserName);
 		Assert.Equal(guestCredits, GameBoot.Profile.GameCredits);
+		PlayerLoop.RunSeconds(1); // the switch's sign-in attempt (no Facebook session) is answered
 
 		popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
