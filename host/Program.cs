@@ -14,6 +14,8 @@ public static class Host
 
 	public static void Main()
 	{
+		// the game's assembly is loaded before the first scene names its scripts
+		Debug.Log("Loading " + typeof(LoadingScript).Assembly.GetName().Name);
 		Application.LoadLevel(FIRST_SCENE);
 		PlayerLoop.Run(2);
 		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");
@@ -93,6 +95,7 @@ public static class Host
 	static object Argument(System.Type type, GameObject go, string text)
 	{
 		if (go == null) return type == typeof(string) ? text : null;
+		if (type == typeof(object) && go.GetComponent<tk2dButton>() != null) return go.GetComponent<tk2dButton>(); // handlers (object sender) get the pressed button
 		if (type.IsAssignableFrom(typeof(GameObject))) return go;
 		if (type == typeof(string)) return text;
 		return go.GetComponent(type);
