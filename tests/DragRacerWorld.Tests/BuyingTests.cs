@@ -24,6 +24,7 @@ public class BuyingTests
 		Assert.Equal(2000, GameBoot.Profile.GameCredits);
 		CarListEntry car = GameBoot.Profile.GetPurchasedCars().Cast<CarListEntry>().Single(c => c.NameFake == "Golfo GTi");
 		Assert.Equal("Volkswagen Golf", car.NameReal);
+		Assert.Equal(2, GameBoot.Profile.GetPurchasedCars().Count);
 
 		GameObject.Find("RootDealership_Scene").SendMessage("BackButtonPressed");
 		GameBoot.RunUntilScene("Garage_Scene");
@@ -142,13 +143,13 @@ public class BuyingTests
 		Assert.Equal("270 DRP", Label("Rotary 8/priceLabel"));
 
 		Press("Rotary 8");
-		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
+		Assert.Single(GameBoot.Profile.GetPurchasedCars());
 		Assert.Equal(100000, GameBoot.Profile.GameCredits);
 		Assert.Contains("You need more DRP", ScreenText());
 
 		GameBoot.Profile.PremiumCredits = 270;
 		Press("Rotary 8");
-		Assert.Equal("Rotary 8", GameBoot.Profile.GetPurchasedCars().Cast<CarListEntry>().Single().NameFake);
+		Assert.Equal("Rotary 8", GameBoot.Profile.GetPurchasedCars().Cast<CarListEntry>().Last().NameFake);
 		Assert.Equal(0, GameBoot.Profile.PremiumCredits);
 		Assert.Equal(100000, GameBoot.Profile.GameCredits);
 	}
@@ -161,7 +162,7 @@ public class BuyingTests
 		GameObject.Find("RootGarage_Scene").SendMessage("DealershipButtonPressed");
 		GameBoot.RunUntilScene("Dealership_Scene");
 		Press("Golfo GTi");
-		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
+		Assert.Single(GameBoot.Profile.GetPurchasedCars());
 		Assert.Equal(7999, GameBoot.Profile.GameCredits);
 		Assert.Contains("You need more CR", ScreenText());
 
@@ -170,10 +171,10 @@ public class BuyingTests
 		Assert.Equal("PURCHASE CR", Label("RootStore_Scene/title"));
 	}
 
+	// A player who did the tutorial and took the free starter pack (one car).
 	static void StartToGarage()
 	{
-		GameBoot.Start(null, true, true);
-		GameBoot.RunUntilScene("Garage_Scene");
+		GameBoot.StartTo("Garage_Scene");
 	}
 
 	static void StartToStore()
