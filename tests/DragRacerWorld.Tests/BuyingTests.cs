@@ -59,6 +59,7 @@ public class BuyingTests
 			GameBoot.RunUntil(() => !ManagerFactory.Instance.IAPManager.IsPurchasing, "the purchase's end");
 			Assert.Equal(drp, GameBoot.Profile.PremiumCredits);
 			Assert.Contains("There was a problem completing this purchase", ScreenText());
+			Press("OK button");
 
 			IABAndroid.TestMakeNextPurchaseSucceed();
 			Press("DRP1 button");
@@ -97,6 +98,8 @@ public class BuyingTests
 		GameBoot.RunUntil(() => !ManagerFactory.Instance.IAPManager.IsPurchasing, "the purchase's end");
 		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
 		Assert.False(GameBoot.Profile.HasPurchasedStarterPack);
+		Assert.Contains("There was a problem completing this purchase", ScreenText());
+		Press("OK button");
 
 		root.SendMessage("RestorePurchasesButtonPressed");
 		Assert.Contains("All of your purchases have been successfully restored.", ScreenText());
@@ -146,6 +149,7 @@ public class BuyingTests
 		Assert.Single(GameBoot.Profile.GetPurchasedCars());
 		Assert.Equal(100000, GameBoot.Profile.GameCredits);
 		Assert.Contains("You need more DRP", ScreenText());
+		Press("Cancel button");
 
 		GameBoot.Profile.PremiumCredits = 270;
 		Press("Rotary 8");
@@ -171,10 +175,14 @@ public class BuyingTests
 		Assert.Equal("PURCHASE CR", Label("RootStore_Scene/title"));
 	}
 
-	// A player who did the tutorial and took the free starter pack (one car).
+	// A player who did the tutorial and took the free starter pack (one car), the popups of the start closed.
 	static void StartToGarage()
 	{
 		GameBoot.StartTo("Garage_Scene");
+		for (int i = 0; i < 5 && GameObject.Find("OK button") != null; i++)
+		{
+			Press("OK button");
+		}
 	}
 
 	static void StartToStore()
@@ -184,11 +192,12 @@ public class BuyingTests
 		GameBoot.RunUntilScene("Store_Scene");
 	}
 
-	// A press as the button delivers it, then a frame.
+	// A press as the button delivers it, then the frames that pass on its queued events (a closed popup's
+	// "PopupsOffScreen" turns the screen's buttons back on).
 	static void Press(string button)
 	{
 		GameObject.Find(button).GetComponent<tk2dButton>().OnClick();
-		PlayerLoop.Frame();
+		PlayerLoop.Run(3);
 	}
 
 	static string Label(string path)

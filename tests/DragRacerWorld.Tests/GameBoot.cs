@@ -28,7 +28,10 @@ public static class GameBoot
 		PlayerLoop.Reset();
 		// the game's static state, as a new process has it
 		PlayerManager.PrefsCleared();
-		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		// (re-running the static constructor does not replace the hub: a new one is set, or the last run's dead screens keep listening)
+		typeof(BRATEVELEventManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(BRATEVELEventManager), true));
+		// the billing events are static: the last run's dead managers would still get (and swallow) the purchases
+		foreach (System.Reflection.FieldInfo f in typeof(IABAndroidManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
 		Application.LoadLevel("Loading");
 		PlayerLoop.Frame();
 		if (tutorialDone == null && seenStarterPacks == null && starterPack == null) return;
