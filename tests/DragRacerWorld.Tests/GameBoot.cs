@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Test helper: starts the game as the host does (the Loading scene) on a PlayerPrefs folder of its own,
@@ -28,8 +29,7 @@ public static class GameBoot
 		PlayerLoop.Reset();
 		// the game's static state, as a new process has it
 		PlayerManager.PrefsCleared();
-		// (re-running the static constructor does not replace the hub: a new one is set, or the last run's dead screens keep listening)
-		typeof(BRATEVELEventManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(BRATEVELEventManager), true));
+		NewEventHub();
 		// the billing events are static: the last run's dead managers would still get (and swallow) the purchases
 		foreach (System.Reflection.FieldInfo f in typeof(IABAndroidManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
 		Application.LoadLevel("Loading");
@@ -52,6 +52,12 @@ public static class GameBoot
 	{
 		Start(null, tutorialDone, true, starterPack);
 		RunUntilScene(scene);
+	}
+
+	// a new process's event hub (the game keeps it in a static field)
+	public static void NewEventHub()
+	{
+		typeof(BRATEVELEventManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(BRATEVELEventManager), true));
 	}
 
 	public static void RunUntilScene(string scene)
