@@ -107,7 +107,7 @@ public class BuyingTests
 	}
 
 	[Fact]
-	public void FuelIsUsedPerRaceAndRechargedOverTimeAndAfterARestart()
+	public void FuelIsUsedPerRaceAndRefilledOverTimeAfterARestartOnLevelUpAndInTheStore()
 	{
 		StartToGarage();
 		DRWProfile profile = GameBoot.Profile;
@@ -132,6 +132,16 @@ public class BuyingTests
 
 		GameBoot.Profile.LevelUpBonus();
 		Assert.Equal(100, GameBoot.Profile.FuelPercentage);
+
+		// the store's fuel page: one race's fuel for fuelIap.drp (5 DRP)
+		GameBoot.Profile.ConsumeFuel();
+		GameBoot.Profile.PremiumCredits = 5;
+		Press("Fuel button");
+		GameBoot.RunUntilScene("Store_Scene");
+		Assert.Equal("PURCHASE Fuel", Label("RootStore_Scene/title"));
+		Press("Fuel0 button");
+		Assert.Equal(100, GameBoot.Profile.FuelPercentage);
+		Assert.Equal(0, GameBoot.Profile.PremiumCredits);
 	}
 
 	[Fact]
