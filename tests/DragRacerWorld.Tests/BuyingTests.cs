@@ -78,8 +78,9 @@ public class BuyingTests
 			.Single(b => b.senderTag == "drw.starterpack.free");
 		GameObject.Find("RootStarterPack_Scene").SendMessage("BuyStarterPackButtonPressed", free);
 		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
+		Assert.Contains("Are you sure you want this starter pack?", ScreenText());
 
-		BRATEVELEventManager.Instance.TriggerEvent("StarterPackOK");
+		Press("OK button");
 		Assert.Equal("Civik Type S", GameBoot.Profile.GetPurchasedCars().Cast<CarListEntry>().Single().NameFake);
 		Assert.Equal(boosts + 3, GameBoot.Profile.NitrousCount);
 		Assert.True(GameBoot.Profile.HasSeenStarterPacks);
@@ -180,7 +181,7 @@ public class BuyingTests
 		Assert.Equal(7999, GameBoot.Profile.GameCredits);
 		Assert.Contains("You need more CR", ScreenText());
 
-		BRATEVELEventManager.Instance.TriggerEvent("BuyMoreCRDealership");
+		Press("OK button");
 		GameBoot.RunUntilScene("Store_Scene");
 		Assert.Equal("PURCHASE CR", Label("RootStore_Scene/title"));
 	}
