@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
-using Com.BRATEVEL.BRATEVELLib.Networking;
 using Object = UnityEngine.Object;
 
 // J1/J2: the online account (Facebook sign-in, racer name, save, recovery) and the local profiles, against the
@@ -64,8 +63,7 @@ public class OnlineAccountTests : IDisposable
 		DRWProfile recovered = GameBoot.Profile;
 		Assert.Equal(racer.GameCredits, recovered.GameCredits);
 		Assert.Equal(racer.ExperiencePoints, recovered.ExperiencePoints);
-		object recoveredCar = Assert.Single(recovered.GetPurchasedCars().ToArray());
-		Assert.Equal(car, ((CarListEntry)recoveredCar).NameReal);
+		Assert.Equal(car, ((CarListEntry)Assert.Single(recovered.GetPurchasedCars())).NameReal);
 	}
 
 	[Fact]
@@ -76,7 +74,7 @@ public class OnlineAccountTests : IDisposable
 		// an account this Facebook user made on another device, saved with 7777 CR
 		string fbid = Environment.GetEnvironmentVariable("DRW_FACEBOOK_ID");
 		Post("create_profile_fb", "fbid=" + fbid + "&at=t&user=Switcher");
-		string session = Post("authenticate_fb", "fbid=" + fbid + "&at=t").Split('"')[7];
+		string session = JsonDocument.Parse(Post("authenticate_fb", "fbid=" + fbid + "&at=t")).RootElement.GetProperty("bratevel_id").GetString();
 		int guestCredits = guest.GameCredits;
 		guest.GameCredits = 7777;
 		Post("set_game_stats", "bratevel_id=" + session + "&game_info=" + Uri.EscapeDataString(guest.GameStats.Serialize().ToString()));
