@@ -12,9 +12,12 @@ public static class Host
 {
 	public const string FIRST_SCENE = "Loading";
 
-	public static void Main()
+	public static void Main(string[] args)
 	{
-		Application.LoadLevel(FIRST_SCENE);
+		// the game's assembly is loaded before the first scene names its scripts
+		Debug.Log("Loading " + typeof(LoadingScript).Assembly.GetName().Name);
+		// `dotnet run --project host -- SCENE` loads that scene instead of the first one (the balancing simulator: RaceSimulation)
+		Application.LoadLevel(args.Length > 0 ? args[0] : FIRST_SCENE);
 		PlayerLoop.Run(2);
 		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");
 		string line;

@@ -32,7 +32,7 @@ public class SimulationController : MonoBehaviour {
 	}
 	
 	bool endSimRace(object sender) {
-		
+		Debug.Log("Simulation run: HP " + HPSimStruct.val + " TQ " + TQSimStruct.val + " WT " + WTSimStruct.val + " accel " + ACSimStruct.val + " time " + ((RaceScript)sender).OpponentScript.RacerT);
 		incrementValues();	
 		
 		return false;
