@@ -96,6 +96,7 @@ public static class Host
 	static object Argument(System.Type type, GameObject go, string text)
 	{
 		if (go == null) return type == typeof(string) ? text : null;
+		if (type == typeof(object) && go.GetComponent<tk2dButton>() != null) return go.GetComponent<tk2dButton>(); // a tk2dButtonWithSender's message carries the button
 		if (type.IsAssignableFrom(typeof(GameObject))) return go;
 		if (type == typeof(string)) return text;
 		return go.GetComponent(type);

@@ -13,6 +13,19 @@ public class AnalyticsManager : MonoBehaviour
 
 	private string raceSetup = string.Empty;
 
+	private void Awake()
+	{
+		SwrveWrapper.LoadCachedConfig();
+		BRATEVELEventManager.Instance.AddListener(StartSwrve, "PlayerAuthenticated");
+		BRATEVELEventManager.Instance.AddListener(StartSwrve, "LoadingIsDone");
+	}
+
+	private bool StartSwrve(object sender)
+	{
+		SwrveWrapper.Initialize(0, "SWRVE_API_KEY", PlayerManager.ActiveProfile.SWRVID, "SWRVE_PERSONAL_KEY");
+		return false;
+	}
+
 	public static event SwrveWrapper.ItemUpdatedDelegate ItemsConfigurationUpdated
 	{
 		add { SwrveWrapper.ItemsConfigurationUpdated += value; }

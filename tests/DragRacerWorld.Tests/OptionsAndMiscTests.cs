@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class OptionsAndMiscTests
+{
+	[Fact]
+	public void SimulatorRacesItsPlayerPrefsStats_StrongerCarsFinishSooner()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Directory.CreateTempSubdirectory("drw-sim").FullName);
+		PlayerPrefs.Reload();
+		PlayerLoop.Reset();
+		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		PlayerPrefs.SetInt("carHP", 300);
+		PlayerPrefs.SetInt("carTQ", 280);
+		PlayerPrefs.SetInt("carWT", 3000);
+		PlayerPrefs.SetInt("carCL", 1);
+		PlayerPrefs.SetInt("hpIncrement", 50);
+		PlayerPrefs.SetInt("tqIncrement", 40);
+		PlayerPrefs.SetInt("wtIncrement", -100);
+		PlayerPrefs.SetFloat("accelCoefficient", 1f);
+		PlayerPrefs.SetFloat("accelIncrement", 0.1f);
+		PlayerPrefs.SetFloat("racerDelay", 0.1f);
+		PlayerPrefs.SetInt("numSimulationRuns", 3);
+		List<float> times = new List<float>();
+		BRATEVELEventManager.Instance.AddListener(race => { times.Add(((RaceScript)race).OpponentScript.RacerT); return false; }, "endRaceEvent");
+
+		Application.LoadLevel("RaceSimulation");
+		PlayerLoop.Run(20);
+
+		Assert.Equal(3, times.Count);
+		Assert.True(times[0] > times[1] && times[1] > times[2], string.Join(", ", times));
+		Assert.Equal(400, PlayerPrefs.GetInt("carHP"));
+		Assert.Equal(360, PlayerPrefs.GetInt("carTQ"));
+		Assert.Equal(2800, PlayerPrefs.GetInt("carWT"));
+		Assert.Equal(1.2f, PlayerPrefs.GetFloat("accelCoefficient"), 3);
+		Assert.Equal(1, PlayerPrefs.GetInt("numSimulationRuns"));
+	}
+}
