@@ -7,6 +7,42 @@ using Xunit;
 public class OptionsAndMiscTests
 {
 	[Fact]
+	public void OptionsAreSavedInTheProfileAndComeBackAfterARestart()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		GameBoot.Scenes.LoadOptionsScene();
+		GameBoot.RunUntilScene("Options_Scene");
+		Assert.Equal(eShiftStyle.Easy, GameBoot.Profile.ShiftStyle);
+		Press("ShifterMedButton");
+		Press("SoundOnButton");
+		Press("AlertsOnButton");
+		Assert.Equal(eShiftStyle.Med, GameBoot.Profile.ShiftStyle);
+		Assert.Equal(0f, AudioListener.volume);
+		Assert.NotNull(GameObject.Find("AlertsOffButton"));
+		PlayerLoop.Quit();
+
+		GameBoot.Start(GameBoot.PrefsDir);
+		AudioListener.volume = 1f;
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Equal(eShiftStyle.Med, GameBoot.Profile.ShiftStyle);
+		Assert.False(GameBoot.Profile.IsSoundOn);
+		Assert.False(GameBoot.Profile.IsAlertsOn);
+		Assert.Equal(0f, AudioListener.volume);
+		GameBoot.Scenes.LoadOptionsScene();
+		GameBoot.RunUntilScene("Options_Scene");
+		Assert.NotNull(GameObject.Find("SoundOffButton"));
+		Assert.Null(GameObject.Find("SoundOnButton"));
+		Assert.Equal(1, GameObject.Find("ShifterMedButton").GetComponent<tk2dSprite>().spriteId);
+		Assert.Equal(0, GameObject.Find("ShifterEasyButton").GetComponent<tk2dSprite>().spriteId);
+	}
+
+	static void Press(string button)
+	{
+		GameObject.Find(button).GetComponent<tk2dButton>().OnClick();
+		PlayerLoop.Frame();
+	}
+
+	[Fact]
 	public void SimulatorRacesItsPlayerPrefsStats_StrongerCarsFinishSooner()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Directory.CreateTempSubdirectory("drw-sim").FullName);
