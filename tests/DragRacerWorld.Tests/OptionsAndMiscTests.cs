@@ -36,6 +36,29 @@ public class OptionsAndMiscTests
 		Assert.Equal(0, GameObject.Find("ShifterEasyButton").GetComponent<tk2dSprite>().spriteId);
 	}
 
+	[Fact]
+	public void CachedSwrveItemsAreAppliedAtStart_GameParametersAndIAPs()
+	{
+		string prefs = Directory.CreateTempSubdirectory("drw-swrve").FullName;
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", prefs);
+		PlayerPrefs.Reload();
+		BRATEVELSaveLoadUtils.Instance.SaveEncryptedField("SWRVE.AB_RESOURCES.DATA",
+			"[{\"uid\":\"Config.GameParameters\",\"item_class\":\"Config\",\"START_CREDITS\":\"5000\"}," +
+			"{\"uid\":\"drw.drp.50\",\"item_class\":\"IAP\",\"drp\":\"60\"}]");
+		try
+		{
+			GameBoot.Start(prefs);
+			GameBoot.RunUntil(() => PlayerManager.HasActiveProfile, "a profile");
+			Assert.Equal(5000, GameBoot.Profile.GameCredits);
+			Assert.Equal(60, ManagerFactory.Instance.IAPManager.drpIaps[0].drp);
+		}
+		finally
+		{
+			GameParameters.START_CREDITS = 3500;
+			((System.Collections.IDictionary)typeof(SwrveWrapper).GetField("swrveResources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		}
+	}
+
 	static void Press(string button)
 	{
 		GameObject.Find(button).GetComponent<tk2dButton>().OnClick();
