@@ -10,6 +10,7 @@ public class OptionsAndMiscTests
 	public void OptionsAreSavedInTheProfileAndComeBackAfterARestart()
 	{
 		GameBoot.StartTo("Garage_Scene");
+		Press("OK button"); // "Goal Completed!" (the first car)
 		GameBoot.Scenes.LoadOptionsScene();
 		GameBoot.RunUntilScene("Options_Scene");
 		Assert.Equal(eShiftStyle.Easy, GameBoot.Profile.ShiftStyle);
@@ -71,7 +72,7 @@ public class OptionsAndMiscTests
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Directory.CreateTempSubdirectory("drw-sim").FullName);
 		PlayerPrefs.Reload();
 		PlayerLoop.Reset();
-		typeof(BRATEVELEventManager).TypeInitializer.Invoke(null, null);
+		GameBoot.NewEventHub();
 		PlayerPrefs.SetInt("carHP", 300);
 		PlayerPrefs.SetInt("carTQ", 280);
 		PlayerPrefs.SetInt("carWT", 3000);
