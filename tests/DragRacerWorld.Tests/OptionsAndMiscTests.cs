@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class OptionsAndMiscTests
@@ -35,6 +36,20 @@ public class OptionsAndMiscTests
 		Assert.Null(GameObject.Find("SoundOnButton"));
 		Assert.Equal(1, GameObject.Find("ShifterMedButton").GetComponent<tk2dSprite>().spriteId);
 		Assert.Equal(0, GameObject.Find("ShifterEasyButton").GetComponent<tk2dSprite>().spriteId);
+
+		// the next race shows the medium shifter
+		Press("BackButton");
+		GameBoot.RunUntilScene("Garage_Scene");
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		GameObject.Find("RootRaceOptions_Scene").SendMessage("RaceButtonPressed");
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the start");
+		PlayerLoop.Frame();
+		GuiLayer gui = Object.FindObjectOfType<GuiLayer>();
+		Assert.True(gui.shifterMediumBg.activeSelf);
+		Assert.False(gui.shifterEasyBg.activeSelf);
 	}
 
 	[Fact]
