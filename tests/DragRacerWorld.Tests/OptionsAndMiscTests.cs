@@ -11,7 +11,6 @@ public class OptionsAndMiscTests
 	public void OptionsAreSavedInTheProfileAndComeBackAfterARestart()
 	{
 		GameBoot.StartTo("Garage_Scene");
-		Press("OK button"); // "Goal Completed!" (the first car)
 		GameBoot.Scenes.LoadOptionsScene();
 		GameBoot.RunUntilScene("Options_Scene");
 		Assert.Equal(eShiftStyle.Easy, GameBoot.Profile.ShiftStyle);
