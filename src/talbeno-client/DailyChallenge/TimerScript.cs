@@ -31,7 +31,7 @@ public class TimerScript : MonoBehaviour
 		get
 		{
 			int seconds = RoundedRestSeconds;
-			return string.Format("{0:00}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60);
+			return string.Format("{0}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60);
 		}
 	}
 
