@@ -407,41 +407,43 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 						continue;
 					}
 
-					if(hasPlayerBeenInserted)
+					if(!hasPlayerBeenInserted)
 					{
-						entry.Rank = (entryRank + 1).ToString();
-						updatedRankings.Add(entry);
-						continue;
+						// Insert the player in the list
+						updatedRankings.Add(playerEntry);
+						hasPlayerBeenInserted = true;
 					}
-					
-					// Insert the player in the list
-					updatedRankings.Add(playerEntry);
-					hasPlayerBeenInserted = true;
-					leaderboardCount--;
+
+					entry.Rank = (entryRank + 1).ToString();
+					updatedRankings.Add(entry);
 					
 				}
 				else
 				{
-					//  Entries with a higher rank or a higher value stay ahead of the player
-					if(entryRank > playerRank || entryValue > playerValue)
+					//  Entries with a lower rank or a higher value stay ahead of the player
+					if(entryRank < playerRank || entryValue > playerValue)
 					{
 						// Append to list
 						updatedRankings.Add(entry);
 						continue;
 					}
 					
-					if(hasPlayerBeenInserted)
+					if(!hasPlayerBeenInserted)
 					{
-						entry.Rank = (entryRank + 1).ToString();
-						updatedRankings.Add(entry);
-						continue;
+						// Insert the player in the list
+						updatedRankings.Add(playerEntry);
+						hasPlayerBeenInserted = true;
 					}
-				
-					// Insert the player in the list
-					updatedRankings.Add(playerEntry);
-					hasPlayerBeenInserted = true;
-					leaderboardCount--;
+
+					entry.Rank = (entryRank + 1).ToString();
+					updatedRankings.Add(entry);
 				}
+			}
+
+			// A player behind every entry comes last
+			if(!hasPlayerBeenInserted)
+			{
+				updatedRankings.Add(playerEntry);
 			}
 
 			return updatedRankings;
@@ -476,8 +478,8 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 				}
 				else
 				{
-					//  Entries with an equal or lower rank and an equal or lower value move down
-					if(entryRank <= playerRank && entryValue <= playerValue)
+					//  Entries with an equal or higher rank and an equal or lower value move down
+					if(entryRank >= playerRank && entryValue <= playerValue)
 					{
 						entry.Rank = (entryRank + 1).ToString();
 					}

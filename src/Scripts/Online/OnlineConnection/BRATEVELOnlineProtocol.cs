@@ -8,8 +8,8 @@ using Com.BRATEVEL.UnityLib.Community;
 public class BRATEVELOnlineProtocol
 {
 	// The server's base URL, from the setting DRW_SERVER_URL (default: the server stand-in on this machine),
-	// ending in '/' so that function names can be appended to it.
-	public static readonly string SERVER_URL = (Environment.GetEnvironmentVariable("DRW_SERVER_URL") ?? "http://127.0.0.1:8080").TrimEnd('/') + "/";
+	// ending in '/' so that function names can be appended to it; read at each use.
+	public static string SERVER_URL { get { return (Environment.GetEnvironmentVariable("DRW_SERVER_URL") ?? "http://127.0.0.1:8080").TrimEnd('/') + "/"; } }
 
 	// Shared with the community server constants
 	public static readonly string ACCOUNT_INFO = BRATEVELCommunityServerConstants.ACCOUNT_INFO;
