@@ -290,6 +290,7 @@ public class OpponentSelectEnemyItem : MonoBehaviour, IOpponentDisplay, INextBut
     {
 
         this.parent.SetActiveRecursively(false);
+        this.parent.active = true;
 
         switch (status)
         {
