@@ -17,6 +17,35 @@ public class DailyAndGoalsTests
 		return popup.transform.Find("MessageBoxTitle").GetComponent<SpriteText>().Text;
 	}
 
+	// Drives the race to the post-race screen: gas held to the perfect band at the lights, an up-shift (a swipe
+	// on the shifter) at each blue RPM, NOS from second gear.
+	static void WinRace()
+	{
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "the race screen");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		RacerScript player = race.PlayerScript;
+		UIButton gas = GameObject.Find("gasButton").GetComponent<UIButton>();
+		UIButton nos = GameObject.Find("nosButton").GetComponent<UIButton>();
+		for (; race.State == eRaceState.STARTING; PlayerLoop.Frame())
+		{
+			if (player.RPM < GameParameters.WHEELIE_PERFECT_RPM) gas.Hold(); else gas.Release();
+		}
+		GameBoot.RunUntil(() =>
+		{
+			if (player.RPM >= GameParameters.WHEELIE_PERFECT_RPM && player.Gear < GameParameters.NUM_GEARS)
+			{
+				FingerGestures.RaiseFingerMove(0, new Vector2(900, 200));
+				FingerGestures.RaiseFingerUp(0, new Vector2(900, 200));
+			}
+			if (player.Gear == 2 && !player.IsNosUsed && !player.IsNosPressed)
+			{
+				nos.Hold();
+				nos.Release();
+			}
+			return GameBoot.Scenes.CurrentScene == "PostRace_Scene" && !TransitionSceneScript.transitionInProgress;
+		}, "the post-race screen");
+	}
+
 	static CommunityServer.Server StartServer()
 	{
 		CommunityServer.Server server = new CommunityServer.Server();
@@ -36,19 +65,112 @@ public class DailyAndGoalsTests
 			GameBoot.Scenes.LoadRaceWall();
 			GameBoot.RunUntilScene("RaceWall_Scene");
 			GameObject entry = GameBoot.Scenes.ActiveRootObject.GetComponentsInChildren<RaceWallDailyChallengeItemScript>(true).Last().gameObject;
+			// the starter car completed the goal "Purchase 1 car."
+			ManagerFactory.Instance.PopupManager.ActivePopup.SendMessage("OKPressed");
+			PlayerLoop.Frame();
 			// what the entry's RACE button does
 			Daily.GetDailyChallengeFromServer(entry, true, true);
 			GameBoot.RunUntil(() => Popup("Daily Challenge time standard Popup Green surround") != null, "the start popup");
 			GameObject start = Popup("Daily Challenge time standard Popup Green surround");
 			Assert.Equal("Race a " + Daily.DailyChallengeCarName + " and win!", start.transform.Find("MessageBoxMessage").GetComponent<SpriteText>().Text);
 			int fuel = GameBoot.Profile.FuelPercentage;
+			PlayerLoop.Frame();
 			start.SendMessage("OKPressed");
-			GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive(), "the race");
 			Assert.Equal(eRaceType.DAILY_CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
+			int credits = GameBoot.Profile.GameCredits;
+			WinRace();
+			Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+			Assert.Equal(fuel, GameBoot.Profile.FuelPercentage);
+			Assert.Equal(10, Daily.DailyChallengeDiscount);
+			Assert.Equal(credits + 50 + GameParameters.DAILY_CHALLENGE_CR_REWARD * 2, GameBoot.Profile.GameCredits); // + the goal "Win your first race."
+
+			// the win popup offers the car at 10% off
+			PlayerLoop.Frame();
+			GameObject win = Popup("Daily Challenge Popup Green surround");
+			Assert.Equal("Daily Challenge Complete", Title(win));
+			Assert.Equal("10%", win.transform.Find("percentageOff").GetComponent<tk2dTextMesh>().text);
+			GameBoot.Profile.GameCredits = GameBoot.Profile.PremiumCredits = 1000000;
+			win.SendMessage("OKPressed");
+			PlayerLoop.Frame();
+			// the race's goal popup was queued behind it, the purchase offer comes next
+			GameObject goal = Popup("PopupDialogNoCancel");
+			Assert.Equal("Goal Completed!", Title(goal));
+			goal.SendMessage("OKPressed");
+			PlayerLoop.Frame();
+			GameObject offer = Popup("Daily Challenge Popup");
+			CarStats stats = ManagerFactory.Instance.CarDatabase.GetCarDataModelByFakeName(Daily.DailyChallengeCarName).CarStats;
+			int price = (int)(0.9f * stats.CalculateCostIfCarHigherLevelThanPlayer());
+			Assert.StartsWith("Would you like to purchase " + Daily.DailyChallengeCarName + " for " + price, Title(offer));
+			PlayerLoop.Frame();
+			offer.SendMessage("OKPressed");
+			Assert.Equal(1000000 - price, GameBoot.Profile.GameCredits);
+			Assert.Equal(2, GameBoot.Profile.GetPurchasedCars().Count);
+			Assert.Equal(0, Daily.DailyChallengeDiscount);
 		}
 		finally
 		{
 			server.Stop();
 		}
+	}
+
+	static string[] ActiveGoals()
+	{
+		return GameBoot.Profile.GoalController.ActiveGoals.Select(g => g.Id).OrderBy(id => id).ToArray();
+	}
+
+	[Fact]
+	public void GoalCompletedPaysAndIsSaved()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		PlayerLoop.Frame();
+		GameObject popup = ManagerFactory.Instance.PopupManager.ActivePopup;
+		Assert.Equal("Goal Completed!", Title(popup));
+		Assert.Equal("Purchase 1 car.\n\nYou earned 50CR and 50XP!!", popup.transform.Find("MessageBoxMessage").GetComponent<SpriteText>().Text);
+		Assert.Equal(50, GameBoot.Profile.CrEarnedAchievements);
+		Assert.Equal(50, GameBoot.Profile.ExperiencePoints);
+
+		PlayerLoop.Quit();
+		GameBoot.Start(GameBoot.PrefsDir);
+		GameBoot.RunUntil(() => PlayerManager.HasActiveProfile, "the saved profile");
+		Assert.Equal("Buy1Car", GameBoot.Profile.GoalController.GetCompletedIds());
+		Assert.False(GameBoot.Profile.GoalController.IsGoalActive("Buy1Car"));
+	}
+
+	[Fact]
+	public void DailyChallengeDiscountStopsAt80()
+	{
+		CommunityServer.Server server = StartServer();
+		try
+		{
+			GameBoot.StartTo("Garage_Scene");
+			GameBoot.RunUntil(() => Daily.CurrentChallenge != null, "today's challenge fetched by the garage");
+			for (int win = 1; win <= 9; win++)
+			{
+				Daily.Complete(true);
+				Assert.Equal(Math.Min(10 * win, 80), Daily.DailyChallengeDiscount);
+			}
+			Assert.Equal(9, Daily.DailyChallengeDayCompleted);
+			Daily.Complete(false);
+			Assert.Equal(80, Daily.DailyChallengeDiscount);
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void ThreeGoalsRunAndTheNextStartsWhenOneIsCompleted()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		// the starter car completed Buy1Car: the next goal in the list took its place
+		Assert.Equal(new[] { "PurchaseLevel1Upgrade", "ReachLevel2", "WinFirstRace" }, ActiveGoals());
+		Assert.Equal(3, GameBoot.Profile.GoalController.NumActiveGoals);
+
+		// a level up completes ReachLevel2 (and the XP of its bonus does not complete ReachLevel5)
+		GameBoot.Profile.AddBonusExperience(ManagerFactory.Instance.LevelsData.levelsList[2] - GameBoot.Profile.ExperiencePoints);
+		PlayerLoop.Run(3);
+		Assert.Equal(new[] { "BeatBestTime", "PurchaseLevel1Upgrade", "WinFirstRace" }, ActiveGoals());
+		Assert.Equal("Buy1Car,ReachLevel2", string.Join(",", GameBoot.Profile.GoalController.GetCompletedIds().Split(',').OrderBy(id => id)));
 	}
 }
