@@ -65,9 +65,6 @@ public class DailyAndGoalsTests
 			GameBoot.Scenes.LoadRaceWall();
 			GameBoot.RunUntilScene("RaceWall_Scene");
 			GameObject entry = GameBoot.Scenes.ActiveRootObject.GetComponentsInChildren<RaceWallDailyChallengeItemScript>(true).Last().gameObject;
-			// the starter car completed the goal "Purchase 1 car."
-			ManagerFactory.Instance.PopupManager.ActivePopup.SendMessage("OKPressed");
-			PlayerLoop.Frame();
 			// what the entry's RACE button does
 			Daily.GetDailyChallengeFromServer(entry, true, true);
 			GameBoot.RunUntil(() => Popup("Daily Challenge time standard Popup Green surround") != null, "the start popup");
@@ -82,7 +79,8 @@ public class DailyAndGoalsTests
 			Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 			Assert.Equal(fuel, GameBoot.Profile.FuelPercentage);
 			Assert.Equal(10, Daily.DailyChallengeDiscount);
-			Assert.Equal(credits + 50 + GameParameters.DAILY_CHALLENGE_CR_REWARD * 2, GameBoot.Profile.GameCredits); // + the goal "Win your first race."
+			// day 2 of the challenge now: 2 x 100 CR, and 50 CR for the goal "Win your first race."
+			Assert.Equal(credits + GameParameters.DAILY_CHALLENGE_CR_REWARD * 2 + 50, GameBoot.Profile.GameCredits);
 
 			// the win popup offers the car at 10% off
 			PlayerLoop.Frame();
@@ -110,6 +108,7 @@ public class DailyAndGoalsTests
 		finally
 		{
 			server.Stop();
+			Environment.SetEnvironmentVariable("DRW_SERVER_URL", null);
 		}
 	}
 
@@ -121,19 +120,32 @@ public class DailyAndGoalsTests
 	[Fact]
 	public void GoalCompletedPaysAndIsSaved()
 	{
-		GameBoot.StartTo("Garage_Scene");
+		GameBoot.Start(null, true, true, GameBoot.FREE_STARTER_PACK);
+		GameBoot.RunUntilScene("Garage_Scene");
 		PlayerLoop.Frame();
 		GameObject popup = ManagerFactory.Instance.PopupManager.ActivePopup;
 		Assert.Equal("Goal Completed!", Title(popup));
 		Assert.Equal("Purchase 1 car.\n\nYou earned 50CR and 50XP!!", popup.transform.Find("MessageBoxMessage").GetComponent<SpriteText>().Text);
 		Assert.Equal(50, GameBoot.Profile.CrEarnedAchievements);
 		Assert.Equal(50, GameBoot.Profile.ExperiencePoints);
+		Assert.Equal("Buy1Car", JSONObject.GetString(GameBoot.Profile.SerializeGameData().GetField(DRWProtocol.GOALS_COMPLETED)));
+	}
+
+	[Fact]
+	public void CompletedGoalsStayCompletedAfterARestartAndThreeOthersRun()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		Assert.Equal(new[] { "PurchaseLevel1Upgrade", "ReachLevel2", "WinFirstRace" }, ActiveGoals());
+		int credits = GameBoot.Profile.GameCredits;
 
 		PlayerLoop.Quit();
 		GameBoot.Start(GameBoot.PrefsDir);
-		GameBoot.RunUntil(() => PlayerManager.HasActiveProfile, "the saved profile");
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Equal(new[] { "PurchaseLevel1Upgrade", "ReachLevel2", "WinFirstRace" }, ActiveGoals());
 		Assert.Equal("Buy1Car", GameBoot.Profile.GoalController.GetCompletedIds());
-		Assert.False(GameBoot.Profile.GoalController.IsGoalActive("Buy1Car"));
+		// a new car does not pay Buy1Car again
+		BRATEVELEventManager.Instance.TriggerEvent("NewCarPurchased", "Dodge Viper");
+		Assert.Equal(credits, GameBoot.Profile.GameCredits);
 	}
 
 	[Fact]
@@ -156,6 +168,7 @@ public class DailyAndGoalsTests
 		finally
 		{
 			server.Stop();
+			Environment.SetEnvironmentVariable("DRW_SERVER_URL", null);
 		}
 	}
 
