@@ -17,31 +17,29 @@ public class OnlineRacingTests
 		return s;
 	}
 
-	// Boots the game on a PlayerPrefs folder (a fresh one when null) and signs in through the Facebook login popup
-	// as the racer fbid/name; on a restart (a folder given) it waits for the saved account's session.
-	static string SignIn(CommunityServer.Server server, string prefsDir, string fbid, string racerName)
+	// A player signed in through the garage's online button and the Facebook login popup as the racer fbid/name,
+	// on a fresh PlayerPrefs folder; or, with the folder of a signed-in player, that player's restart.
+	static string SignIn(string prefsDir, string fbid, string racerName)
 	{
-		Environment.SetEnvironmentVariable("DRW_SERVER_URL", server.Url);
 		Environment.SetEnvironmentVariable("DRW_FACEBOOK_ID", fbid);
-		Environment.SetEnvironmentVariable("DRW_FACEBOOK_NAME", racerName);
-		if (prefsDir == null)
-		{
-			try { GameBoot.StartTo("Garage_Scene"); } catch (TimeoutException) { System.IO.File.WriteAllText("/tmp/i10/probe.txt", GameBoot.Scenes.CurrentScene + " " + TransitionSceneScript.transitionInProgress + " " + (GameBoot.Profile == null ? "noprofile" : GameBoot.Profile.UserName + " tut " + GameBoot.Profile.IsTutorialDone)); throw; }
-			GameObject popup = ManagerFactory.Instance.PopupManager.CreateMenuPopup("UI/FacebookLoginPopup", ManagerFactory.Instance.PopupManager.gameObject);
-			PlayerLoop.Frame();
-			GameBoot.RunUntil(() => popup.transform.Find("nodeFacebookConnect").gameObject.activeInHierarchy, "the Facebook connect question");
-			popup.SendMessage("ConnectBtnPressed");
-			GameBoot.RunUntil(() => popup == null || popup.transform.Find("nodeDragracerName").gameObject.activeInHierarchy, "the racer name entry");
-			Assert.True(popup != null, "login popup closed: " + Tree(GameBoot.Scenes.ActiveRootObject.transform, ""));
-			popup.GetComponentInChildren<UITextField>().Text = racerName;
-			popup.SendMessage("CreateRacerBtnPressed");
-		}
-		else
+		BRATEVELFacebookManager.Instance.Logout();
+		if (prefsDir != null)
 		{
 			GameBoot.Start(prefsDir);
+			GameBoot.RunUntil(() => PlayerManager.HasActiveProfile && GameBoot.Profile.HasValidXMGID && GameBoot.Profile.UserName == racerName, racerName + " back");
+			return prefsDir;
 		}
-		GameBoot.RunUntil(() => PlayerManager.HasActiveProfile && GameBoot.Profile.HasValidXMGID && GameBoot.Profile.IsReal, "signed in as " + racerName);
-		PlayerLoop.RunSeconds(2);
+		GameBoot.StartTo("Garage_Scene");
+		GameObject.Find("RootGarage_Scene").SendMessage("OnlineButtonPressed");
+		FacebookLoginPopup popup = UnityEngine.Object.FindObjectOfType<FacebookLoginPopup>();
+		PlayerLoop.Frame();
+		GameBoot.RunUntil(() => popup.nodeFacebookConnect.activeSelf, "the Facebook connect screen");
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		popup.textFieldName.TypeText(racerName);
+		popup.SendMessage("CreateRacerBtnPressed");
+		GameBoot.RunUntil(() => popup == null && GameBoot.Profile.HasValidXMGID, racerName + " signed in");
+		GameBoot.RunUntil(() => GameBoot.Profile.ItemSyncList.Count == 0, racerName + "'s car saved");
 		return GameBoot.PrefsDir;
 	}
 
@@ -63,8 +61,9 @@ public class OnlineRacingTests
 		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/i10/test.log") { AutoFlush = true }; Console.SetOut(log); Console.SetError(log);
 		CommunityServer.Server server = new CommunityServer.Server();
 		server.Start(0);
-		SignIn(server, null, "2001", "Bob");
-		SignIn(server, null, "2002", "Alice");
+		Environment.SetEnvironmentVariable("DRW_SERVER_URL", server.Url);
+		SignIn(null, "2001", "Bob");
+		SignIn(null, "2002", "Alice");
 		System.IO.File.WriteAllText("/tmp/i10/labels.txt", GameBoot.Profile.UserName + " " + GameBoot.Profile.XMGID);
 		server.Stop();
 	}
