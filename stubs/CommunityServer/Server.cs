@@ -118,10 +118,10 @@ namespace CommunityServer
 				}
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
-			context.Response.ContentType = "application/json; charset=utf-8";
-			context.Response.ContentLength64 = bytes.Length;
 			try
 			{
+				context.Response.ContentType = "application/json; charset=utf-8";
+				context.Response.ContentLength64 = bytes.Length;
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();
 			}
