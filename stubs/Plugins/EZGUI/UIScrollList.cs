@@ -110,6 +110,7 @@ public class UIScrollList : MonoBehaviour
 	public IUIListObject CreateItem(GameObject prefab, int position)
 	{
 		GameObject go = (GameObject)Instantiate(prefab);
+		go.SetActiveRecursively(true); // the game hides its item templates in the scene and lists their copies
 		IUIListObject item = ListObjectOf(go);
 		InsertItem(item, position);
 		return item;
