@@ -101,6 +101,7 @@ public class DailyAndGoalsTests
 			Assert.StartsWith("Would you like to purchase " + Daily.DailyChallengeCarName + " for " + price, Title(offer));
 			PlayerLoop.Frame();
 			offer.SendMessage("OKPressed");
+			// the game takes the offer's price in CR, whatever the car's currency
 			Assert.Equal(1000000 - price, GameBoot.Profile.GameCredits);
 			Assert.Equal(2, GameBoot.Profile.GetPurchasedCars().Count);
 			Assert.Equal(0, Daily.DailyChallengeDiscount);
