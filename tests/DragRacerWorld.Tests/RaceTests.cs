@@ -36,7 +36,7 @@ public class RaceTests
 
 	// Drives a race from its screen to the post-race screen: gas held to the perfect band at the lights, an up-shift
 	// (a swipe up on the Easy shifter) at each blue RPM, NOS from second gear.
-	internal static RaceScript DriveRace()
+	static RaceScript DriveRace()
 	{
 		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
 		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
@@ -97,5 +97,89 @@ public class RaceTests
 		Assert.True(profile.ExperiencePoints >= xp + 125);
 		Assert.Equal(100 - GameParameters.FUEL_PER_RACE, profile.FuelPercentage);
 		Assert.Equal(profile.CurrentRaceData.credits.ToString(), GameObject.Find("RootPostRace_Scene/crEarned").GetComponent<tk2dTextMesh>().text);
+	}
+
+	static tk2dButtonWithIndex CareerIcon(int index)
+	{
+		foreach (tk2dButtonWithIndex icon in Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>())
+		{
+			if (icon.index == index)
+			{
+				return icon;
+			}
+		}
+		return null;
+	}
+
+	[Fact]
+	public void CareerWinOverOpponentOneUnlocksTwoAndLockedOpponentsAreRefused()
+	{
+		DRWProfile profile = BootWithCar();
+		GameBoot.Scenes.LoadCareerModeScene(SceneEnum.GARAGE_SCENE);
+		GameBoot.RunUntilScene("CareerMode_Scene");
+		GameObject infoPopup = Root("CareerMode_Scene").GetComponent<CareerModeScript>().opponentInfoPopup;
+		Assert.Equal(10, Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>().Length);
+
+		CareerIcon(2).OnClick();
+		Assert.False(infoPopup.activeSelf);
+
+		CareerIcon(1).OnClick();
+		Assert.True(infoPopup.activeSelf);
+		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentNameText").GetComponent<tk2dTextMesh>().text);
+		Root("CareerMode_Scene").SendMessage("RaceButtonOpponentInfoPressed");
+		Root("CareerMode_Scene").SendMessage("RaceButtonRacerVsOpponentPressed");
+		DriveRace();
+
+		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Equal(2, profile.CareerModeOpponentProgressNumber);
+		Root("PostRace_Scene").SendMessage("CareerModeButtonPressed");
+		GameBoot.RunUntilScene("CareerMode_Scene");
+		Assert.False(CareerIcon(2).ButtonDisabled);
+		Assert.True(CareerIcon(3).ButtonDisabled);
+	}
+
+	[Fact]
+	public void TutorialPromptsGasShiftAndNosThenEndsDone()
+	{
+		GameBoot.Start();
+		GameBoot.RunUntilScene("Tutorial_Scene");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		TutorialScript tutorial = race.GetComponent<TutorialScript>();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("Press Gas", GameObject.Find("SimplePopup(Clone)/MessageBoxTitle").GetComponent<SpriteText>().Text);
+
+		Press("gasButton");
+		GameBoot.RunUntil(() => GameObject.FindWithTag("shifterEasyKnob") != null, "the green light and the shifter");
+		PlayerLoop.Frame();
+		while (race.PlayerScript.Gear < 5)
+		{
+			Swipe(900, 150, 200);
+			PlayerLoop.Frame();
+		}
+		GameBoot.RunUntil(() => tutorial.TutorialState == eTutorialState.NOS_PRESSING, "the boost prompt");
+		Press("nosButton");
+		GameBoot.RunUntil(() => Root("PostRace_Scene") != null && !TransitionSceneScript.transitionInProgress, "the post-race screen");
+
+		Assert.True(GameBoot.Profile.IsTutorialDone);
+		Assert.Equal(GameParameters.START_CREDITS, GameBoot.Profile.GameCredits);
+	}
+
+	[Fact]
+	public void LevelUpAtTheThresholdAddsTheBonusAndShowsThePopup()
+	{
+		DRWProfile profile = BootWithCar();
+		profile.ExperiencePoints = ManagerFactory.Instance.LevelsData.levelsList[2] - 1;
+		profile.FuelPercentage = 50;
+		int nos = profile.NitrousCount;
+		int drp = profile.PremiumCredits;
+
+		profile.AddExperience();
+		PlayerLoop.Frame();
+
+		Assert.Equal(2, profile.PlayerLevel);
+		Assert.Equal(nos + GameParameters.LEVEL_UP_NITROUS, profile.NitrousCount);
+		Assert.Equal(drp + GameParameters.LEVEL_UP_DRP, profile.PremiumCredits);
+		Assert.Equal(100, profile.FuelPercentage);
+		Assert.Equal("2", GameObject.Find("LevelUp(Clone)/levelNumberLabel").GetComponent<tk2dTextMesh>().text);
 	}
 }
