@@ -182,4 +182,84 @@ public class RaceTests
 		Assert.Equal(100, profile.FuelPercentage);
 		Assert.Equal("2", GameObject.Find("LevelUp(Clone)/levelNumberLabel").GetComponent<tk2dTextMesh>().text);
 	}
+
+	// A player racer with the starter car, outside a race screen.
+	static RacerScript Racer()
+	{
+		GameObject racer = new GameObject("Player");
+		racer.tag = "playerSprite";
+		RacePhysicsScript physics = racer.AddComponent<RacePhysicsScript>();
+		RacerScript script = racer.AddComponent<RacerScript>();
+		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName("Honda Civic");
+		car.GetComponent<CarData>().CopyData(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName("Honda Civic"));
+		car.transform.parent = racer.transform;
+		physics.Init();
+		script.Init();
+		return script;
+	}
+
+	[Fact]
+	public void UpShiftsAreGradedByTheRpmBands()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		RacerScript racer = Racer();
+		string grade = null;
+		foreach (string name in new[] { "earlyShift", "goodShift", "perfectShift", "lateShift", "badShift", "downShift" })
+		{
+			string n = name;
+			BRATEVELEventManager.Instance.AddListener(sender => { grade = n; return false; }, n);
+		}
+		float[] rpms = { 0.5f, 0.75f, 0.76f, 0.8f, 0.81f, 0.82f, 0.91f, 0.93f };
+		string[] grades = { "earlyShift", "earlyShift", "goodShift", "perfectShift", "perfectShift", "lateShift", "lateShift", "badShift" };
+		for (int i = 0; i < rpms.Length; i++)
+		{
+			racer.RPM = rpms[i];
+			racer.setGear(2);
+			Assert.Equal(grades[i] + " at " + rpms[i], grade + " at " + rpms[i]);
+			racer.setGear(1);
+			Assert.Equal("downShift", grade);
+		}
+	}
+
+	[Fact]
+	public void TheStartBonusFollowsTheRpmAtGreen()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		float[] rpms = { 0.5f, 0.75f, 0.76f, 0.8f, 0.81f, 0.82f, 0.83f, 1f };
+		RacerScript.RaceStartType[] bonuses =
+		{
+			RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Good, RacerScript.RaceStartType.Good,
+			RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.BurnOut, RacerScript.RaceStartType.BurnOut
+		};
+		for (int i = 0; i < rpms.Length; i++)
+		{
+			RacerScript racer = Racer();
+			racer.RPM = rpms[i];
+			racer.checkStartBonus();
+			Assert.Equal(bonuses[i] + " at " + rpms[i], racer.RaceStartBonus + " at " + rpms[i]);
+			Assert.Equal(bonuses[i] == RacerScript.RaceStartType.BurnOut, racer.BonusAccel == GameParameters.BURNOUT_ACCEL_BONUS);
+		}
+	}
+
+	[Fact]
+	public void TheRacerFurtherDownTheStripWinsEvenWhenBothCross()
+	{
+		DRWProfile profile = BootWithCar();
+		int credits = profile.GameCredits;
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the green light");
+
+		race.PlayerScript.RacerDistance = race.Length + 1;
+		race.OpponentScript.RacerDistance = race.Length + 2;
+		GameBoot.RunUntil(() => Root("PostRace_Scene") != null && !TransitionSceneScript.transitionInProgress, "the post-race screen");
+
+		Assert.Equal(eRaceResult.LOST_RACE, race.Result);
+		Assert.False(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Equal(credits + profile.CurrentRaceData.credits, profile.GameCredits);
+		Assert.Equal("--.---", GameObject.Find("RootPostRace_Scene/raceTimeLabel").GetComponent<tk2dTextMesh>().text);
+	}
 }
