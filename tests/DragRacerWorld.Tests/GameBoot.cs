@@ -30,6 +30,8 @@ public static class GameBoot
 		// the game's static state, as a new process has it
 		PlayerManager.PrefsCleared();
 		NewEventHub();
+		// the billing events are static: the last run's dead managers would still get (and swallow) the purchases
+		foreach (System.Reflection.FieldInfo f in typeof(IABAndroidManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
 		Application.LoadLevel("Loading");
 		PlayerLoop.Frame();
 		if (tutorialDone == null && seenStarterPacks == null && starterPack == null) return;
