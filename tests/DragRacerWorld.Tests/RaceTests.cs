@@ -36,7 +36,7 @@ public class RaceTests
 
 	// Drives a race from its screen to the post-race screen: gas held to the perfect band at the lights, an up-shift
 	// (a swipe up on the Easy shifter) at each blue RPM, NOS from second gear.
-	internal static RaceScript DriveRace()
+	static RaceScript DriveRace()
 	{
 		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
 		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
@@ -97,5 +97,169 @@ public class RaceTests
 		Assert.True(profile.ExperiencePoints >= xp + 125);
 		Assert.Equal(100 - GameParameters.FUEL_PER_RACE, profile.FuelPercentage);
 		Assert.Equal(profile.CurrentRaceData.credits.ToString(), GameObject.Find("RootPostRace_Scene/crEarned").GetComponent<tk2dTextMesh>().text);
+	}
+
+	static tk2dButtonWithIndex CareerIcon(int index)
+	{
+		foreach (tk2dButtonWithIndex icon in Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>())
+		{
+			if (icon.index == index)
+			{
+				return icon;
+			}
+		}
+		return null;
+	}
+
+	[Fact]
+	public void CareerWinOverOpponentOneUnlocksTwoAndLockedOpponentsAreRefused()
+	{
+		DRWProfile profile = BootWithCar();
+		GameBoot.Scenes.LoadCareerModeScene(SceneEnum.GARAGE_SCENE);
+		GameBoot.RunUntilScene("CareerMode_Scene");
+		GameObject infoPopup = Root("CareerMode_Scene").GetComponent<CareerModeScript>().opponentInfoPopup;
+		Assert.Equal(10, Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>().Length);
+
+		CareerIcon(2).OnClick();
+		Assert.False(infoPopup.activeSelf);
+
+		CareerIcon(1).OnClick();
+		Assert.True(infoPopup.activeSelf);
+		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentNameText").GetComponent<tk2dTextMesh>().text);
+		Root("CareerMode_Scene").SendMessage("RaceButtonOpponentInfoPressed");
+		Root("CareerMode_Scene").SendMessage("RaceButtonRacerVsOpponentPressed");
+		DriveRace();
+
+		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Equal(2, profile.CareerModeOpponentProgressNumber);
+		Root("PostRace_Scene").SendMessage("CareerModeButtonPressed");
+		GameBoot.RunUntilScene("CareerMode_Scene");
+		Assert.False(CareerIcon(2).ButtonDisabled);
+		Assert.True(CareerIcon(3).ButtonDisabled);
+	}
+
+	[Fact]
+	public void TutorialPromptsGasShiftAndNosThenEndsDone()
+	{
+		GameBoot.Start();
+		GameBoot.RunUntilScene("Tutorial_Scene");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		TutorialScript tutorial = race.GetComponent<TutorialScript>();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("Press Gas", GameObject.Find("SimplePopup(Clone)/MessageBoxTitle").GetComponent<SpriteText>().Text);
+
+		Press("gasButton");
+		GameBoot.RunUntil(() => GameObject.FindWithTag("shifterEasyKnob") != null, "the green light and the shifter");
+		PlayerLoop.Frame();
+		while (race.PlayerScript.Gear < 5)
+		{
+			Swipe(900, 150, 200);
+			PlayerLoop.Frame();
+		}
+		GameBoot.RunUntil(() => tutorial.TutorialState == eTutorialState.NOS_PRESSING, "the boost prompt");
+		Press("nosButton");
+		GameBoot.RunUntil(() => Root("PostRace_Scene") != null && !TransitionSceneScript.transitionInProgress, "the post-race screen");
+
+		Assert.True(GameBoot.Profile.IsTutorialDone);
+		Assert.Equal(GameParameters.START_CREDITS, GameBoot.Profile.GameCredits);
+	}
+
+	[Fact]
+	public void LevelUpAtTheThresholdAddsTheBonusAndShowsThePopup()
+	{
+		DRWProfile profile = BootWithCar();
+		profile.ExperiencePoints = ManagerFactory.Instance.LevelsData.levelsList[2] - 1;
+		profile.FuelPercentage = 50;
+		int nos = profile.NitrousCount;
+		int drp = profile.PremiumCredits;
+
+		profile.AddExperience();
+		PlayerLoop.Frame();
+
+		Assert.Equal(2, profile.PlayerLevel);
+		Assert.Equal(nos + GameParameters.LEVEL_UP_NITROUS, profile.NitrousCount);
+		Assert.Equal(drp + GameParameters.LEVEL_UP_DRP, profile.PremiumCredits);
+		Assert.Equal(100, profile.FuelPercentage);
+		Assert.Equal("2", GameObject.Find("LevelUp(Clone)/levelNumberLabel").GetComponent<tk2dTextMesh>().text);
+	}
+
+	// A player racer with the starter car, outside a race screen.
+	static RacerScript Racer()
+	{
+		GameObject racer = new GameObject("Player");
+		racer.tag = "playerSprite";
+		RacePhysicsScript physics = racer.AddComponent<RacePhysicsScript>();
+		RacerScript script = racer.AddComponent<RacerScript>();
+		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName("Honda Civic");
+		car.GetComponent<CarData>().CopyData(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName("Honda Civic"));
+		car.transform.parent = racer.transform;
+		physics.Init();
+		script.Init();
+		return script;
+	}
+
+	[Fact]
+	public void UpShiftsAreGradedByTheRpmBands()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		RacerScript racer = Racer();
+		string grade = null;
+		foreach (string name in new[] { "earlyShift", "goodShift", "perfectShift", "lateShift", "badShift", "downShift" })
+		{
+			string n = name;
+			BRATEVELEventManager.Instance.AddListener(sender => { grade = n; return false; }, n);
+		}
+		float[] rpms = { 0.5f, 0.75f, 0.76f, 0.8f, 0.81f, 0.82f, 0.91f, 0.93f };
+		string[] grades = { "earlyShift", "earlyShift", "goodShift", "perfectShift", "perfectShift", "lateShift", "lateShift", "badShift" };
+		for (int i = 0; i < rpms.Length; i++)
+		{
+			racer.RPM = rpms[i];
+			racer.setGear(2);
+			Assert.Equal(grades[i] + " at " + rpms[i], grade + " at " + rpms[i]);
+			racer.setGear(1);
+			Assert.Equal("downShift", grade);
+		}
+	}
+
+	[Fact]
+	public void TheStartBonusFollowsTheRpmAtGreen()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		float[] rpms = { 0.5f, 0.75f, 0.76f, 0.8f, 0.81f, 0.82f, 0.83f, 1f };
+		RacerScript.RaceStartType[] bonuses =
+		{
+			RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Good, RacerScript.RaceStartType.Good,
+			RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.BurnOut, RacerScript.RaceStartType.BurnOut
+		};
+		for (int i = 0; i < rpms.Length; i++)
+		{
+			RacerScript racer = Racer();
+			racer.RPM = rpms[i];
+			racer.checkStartBonus();
+			Assert.Equal(bonuses[i] + " at " + rpms[i], racer.RaceStartBonus + " at " + rpms[i]);
+			Assert.Equal(bonuses[i] == RacerScript.RaceStartType.BurnOut, racer.BonusAccel == GameParameters.BURNOUT_ACCEL_BONUS);
+		}
+	}
+
+	[Fact]
+	public void TheRacerFurtherDownTheStripWinsEvenWhenBothCross()
+	{
+		DRWProfile profile = BootWithCar();
+		int credits = profile.GameCredits;
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the green light");
+
+		race.PlayerScript.RacerDistance = race.Length + 1;
+		race.OpponentScript.RacerDistance = race.Length + 2;
+		GameBoot.RunUntil(() => Root("PostRace_Scene") != null && !TransitionSceneScript.transitionInProgress, "the post-race screen");
+
+		Assert.Equal(eRaceResult.LOST_RACE, race.Result);
+		Assert.False(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Equal(credits + profile.CurrentRaceData.credits, profile.GameCredits);
+		Assert.Equal("--.---", GameObject.Find("RootPostRace_Scene/raceTimeLabel").GetComponent<tk2dTextMesh>().text);
 	}
 }
