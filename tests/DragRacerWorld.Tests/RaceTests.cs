@@ -125,7 +125,7 @@ public class RaceTests
 
 		CareerIcon(1).OnClick();
 		Assert.True(infoPopup.activeSelf);
-		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentNameText").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentInfoPopup/opponentNameText").GetComponent<tk2dTextMesh>().text);
 		Root("CareerMode_Scene").SendMessage("RaceButtonOpponentInfoPressed");
 		Root("CareerMode_Scene").SendMessage("RaceButtonRacerVsOpponentPressed");
 		DriveRace();
