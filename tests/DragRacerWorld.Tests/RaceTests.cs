@@ -262,4 +262,33 @@ public class RaceTests
 		Assert.Equal(credits + profile.CurrentRaceData.credits, profile.GameCredits);
 		Assert.Equal("--.---", GameObject.Find("RootPostRace_Scene/raceTimeLabel").GetComponent<tk2dTextMesh>().text);
 	}
+
+	[Fact]
+	public void TooLittleFuelOpensTheFuelStoreAndNosWithNoneLeftDoesNothing()
+	{
+		DRWProfile profile = BootWithCar();
+		profile.FuelPercentage = GameParameters.FUEL_PER_RACE - 1;
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		PlayerLoop.Run(60);
+		Assert.NotNull(Root("Store_Scene"));
+		Assert.False(GameBoot.Scenes.IsRaceSceneActive());
+		Assert.Equal(GameParameters.FUEL_PER_RACE - 1, profile.FuelPercentage);
+
+		profile.FuelPercentage = 100;
+		profile.NitrousCount = 0;
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
+		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED && GameObject.FindWithTag("shifterEasyKnob") != null, "the green light");
+		PlayerLoop.Frame();
+		Swipe(900, 150, 200);
+		Assert.Equal(2, race.PlayerScript.Gear);
+		Press("nosButton");
+		Assert.False(race.PlayerScript.IsNosPressed);
+		Assert.Equal(0, profile.NitrousCount);
+	}
 }
