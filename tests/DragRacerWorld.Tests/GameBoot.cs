@@ -32,6 +32,8 @@ public static class GameBoot
 		NewEventHub();
 		// the billing events are static: the last run's dead managers would still get (and swallow) the purchases
 		foreach (System.Reflection.FieldInfo f in typeof(IABAndroidManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) f.SetValue(null, null);
+		// so are the finger events: a race screen left running would still take the swipes
+		foreach (System.Reflection.FieldInfo f in typeof(FingerGestures).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)) if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 		Application.LoadLevel("Loading");
 		PlayerLoop.Frame();
 		if (tutorialDone == null && seenStarterPacks == null && starterPack == null) return;
