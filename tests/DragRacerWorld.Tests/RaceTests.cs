@@ -28,6 +28,26 @@ public class RaceTests
 		b.Release();
 	}
 
+	// The race options' race button.
+	static void PressRace()
+	{
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+	}
+
+	static RaceScript QuickRace()
+	{
+		PressRace();
+		return RaceScreen();
+	}
+
+	static RaceScript RaceScreen()
+	{
+		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
+		return GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+	}
+
 	static void Swipe(float x, float fromY, float toY)
 	{
 		FingerGestures.RaiseFingerMove(0, new Vector2(x, toY));
@@ -38,8 +58,7 @@ public class RaceTests
 	// (a swipe up on the Easy shifter) at each blue RPM, NOS from second gear.
 	static RaceScript DriveRace()
 	{
-		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
-		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		RaceScript race = RaceScreen();
 		RacerScript player = race.PlayerScript;
 		UIButton gas = GameObject.Find("gasButton").GetComponent<UIButton>();
 		while (race.State == eRaceState.STARTING)
@@ -77,9 +96,7 @@ public class RaceTests
 		int xp = profile.ExperiencePoints;
 		int goalCredits = profile.CrEarnedAchievements;
 		profile.OfflineDifficulty = 0.5f;
-		GameBoot.Scenes.LoadRaceOptionsScene();
-		GameBoot.RunUntilScene("RaceOptions_Scene");
-		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		PressRace();
 		string shifts = "";
 		foreach (string grade in new[] { "earlyShift", "goodShift", "perfectShift", "lateShift", "badShift" })
 		{
@@ -246,11 +263,7 @@ public class RaceTests
 	{
 		DRWProfile profile = BootWithCar();
 		int credits = profile.GameCredits;
-		GameBoot.Scenes.LoadRaceOptionsScene();
-		GameBoot.RunUntilScene("RaceOptions_Scene");
-		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
-		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
-		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		RaceScript race = QuickRace();
 		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the green light");
 
 		race.PlayerScript.RacerDistance = race.Length + 1;
@@ -268,9 +281,7 @@ public class RaceTests
 	{
 		DRWProfile profile = BootWithCar();
 		profile.FuelPercentage = GameParameters.FUEL_PER_RACE - 1;
-		GameBoot.Scenes.LoadRaceOptionsScene();
-		GameBoot.RunUntilScene("RaceOptions_Scene");
-		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
+		PressRace();
 		PlayerLoop.Run(60);
 		Assert.NotNull(Root("Store_Scene"));
 		Assert.False(GameBoot.Scenes.IsRaceSceneActive());
@@ -278,11 +289,7 @@ public class RaceTests
 
 		profile.FuelPercentage = 100;
 		profile.NitrousCount = 0;
-		GameBoot.Scenes.LoadRaceOptionsScene();
-		GameBoot.RunUntilScene("RaceOptions_Scene");
-		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
-		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "a race screen");
-		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
+		RaceScript race = QuickRace();
 		GameBoot.RunUntil(() => race.State == eRaceState.STARTED && GameObject.FindWithTag("shifterEasyKnob") != null, "the green light");
 		PlayerLoop.Frame();
 		Swipe(900, 150, 200);
@@ -290,5 +297,23 @@ public class RaceTests
 		Press("nosButton");
 		Assert.False(race.PlayerScript.IsNosPressed);
 		Assert.Equal(0, profile.NitrousCount);
+	}
+
+	[Fact]
+	public void MediumShifterFollowsTheHPattern()
+	{
+		BootWithCar().ShiftStyle = eShiftStyle.Med;
+		RaceScript race = QuickRace();
+		GameBoot.RunUntil(() => GameObject.FindWithTag("shifterMediumKnob") != null, "the green light and the shifter");
+		PlayerLoop.Frame();
+		// knob at (880, 300): down, up-right, down, up-right, down; then up again from sixth is fifth
+		float[] xs = { 880, 930, 930, 980, 980, 980 }, ys = { 250, 320, 250, 320, 250, 320 };
+		int[] gears = { 2, 3, 4, 5, 6, 5 };
+		for (int i = 0; i < xs.Length; i++)
+		{
+			FingerGestures.RaiseFingerMove(0, new Vector2(xs[i], ys[i]));
+			FingerGestures.RaiseFingerUp(0, new Vector2(xs[i], ys[i]));
+			Assert.Equal(gears[i], race.PlayerScript.Gear);
+		}
 	}
 }
