@@ -3,8 +3,25 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class OnlineRacingTests
+// J18-J21 against the community server stand-in started in-process: friends, leaderboards, race wall challenges
+// (ghost races) and online versus races; then the rules they rest on.
+public class OnlineRacingTests : IDisposable
 {
+	readonly CommunityServer.Server server = new CommunityServer.Server();
+
+	public OnlineRacingTests()
+	{
+		server.Start(0);
+		Environment.SetEnvironmentVariable("DRW_SERVER_URL", server.Url);
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Environment.SetEnvironmentVariable("DRW_SERVER_URL", null);
+		Environment.SetEnvironmentVariable("DRW_FACEBOOK_ID", null);
+	}
+
 	static string[] Labels(GameObject root)
 	{
 		return root.GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).ToArray();
@@ -56,15 +73,63 @@ public class OnlineRacingTests
 	}
 
 	[Fact]
-	public void FriendAddedByRacerName()
+	public void FriendAddedByRacerNameAcceptedAndListed()
 	{
-		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/i10/test.log") { AutoFlush = true }; Console.SetOut(log); Console.SetError(log);
-		CommunityServer.Server server = new CommunityServer.Server();
-		server.Start(0);
-		Environment.SetEnvironmentVariable("DRW_SERVER_URL", server.Url);
-		SignIn(null, "2001", "Bob");
+		string bob = SignIn(null, "2001", "Bob");
 		SignIn(null, "2002", "Alice");
-		System.IO.File.WriteAllText("/tmp/i10/labels.txt", GameBoot.Profile.UserName + " " + GameBoot.Profile.XMGID);
-		server.Stop();
+		GameBoot.Scenes.LoadRaceWall();
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		RaceWallScript wall = GameBoot.Scenes.ActiveRootObject.GetComponent<RaceWallScript>();
+		wall.SendMessage("AddFriendButtonPressed");
+		wall.SendMessage("BRATEVELFriendButtonPressed");
+		wall.fieldFriendName.Text = "Nobody";
+		wall.SendMessage("PressButtonAddFriendByUserName");
+		GameBoot.RunUntil(() => wall.userNotExistsText.activeSelf, "the not-exists text");
+		wall.fieldFriendName.Text = "Bob";
+		wall.SendMessage("PressButtonAddFriendByUserName");
+		GameBoot.RunUntil(() => wall.userAddedText.activeSelf, "the user-added text");
+		Assert.False(wall.userNotExistsText.activeSelf);
+
+		SignIn(bob, "2001", "Bob");
+		Assert.False(GameBoot.Profile.FriendExists("Alice"));
+		BRATEVELUnityHelper.Instance.NetworkManager.AcceptFriendRequest("Alice");
+		GameBoot.RunUntil(() => GameBoot.Profile.FriendExists("Alice"), "Alice in Bob's friends");
+		GameBoot.Scenes.LoadScene(SceneEnum.ONLINE_FRIEND_SCENE);
+		GameBoot.RunUntilScene("OnlineFriend_Scene");
+		Assert.Equal(new[] { "Bob", "Alice" }, GameBoot.Scenes.ActiveRootObject.GetComponentsInChildren<OnlineFriendListItem>().Select(i => i.playerNameMesh.text));
+
+		SignIn(null, "2003", "Carol");
+		BRATEVELUnityHelper.Instance.NetworkManager.GetAllFriends();
+		PlayerLoop.RunSeconds(1);
+		Assert.Empty(GameBoot.Profile.FriendsList);
+	}
+
+	[Fact]
+	public void BestTimeAfterARaceIsOnTheBoardWithItsRankAndListed()
+	{
+		SignIn(null, "2001", "Alice");
+		GameBoot.Scenes.LoadRaceOptionsScene();
+		GameBoot.RunUntilScene("RaceOptions_Scene");
+		GameBoot.Scenes.ActiveRootObject.SendMessage("RaceButtonPressed");
+		RaceTests.DriveRace();
+		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		float time = ManagerFactory.Instance.RaceStatsManager.RacerTime;
+		// the profile goes to the server every PROFILE_SAVE_INTERVAL seconds, its new bests with it
+		PlayerLoop.RunSeconds(GameParameters.PROFILE_SAVE_INTERVAL + 2);
+		Assert.Equal(time, BRATEVELSocialGamingManager.Instance.GetTopTimeFromLeaderboard(), 3);
+
+		SignIn(null, "2002", "Bob");
+		GameBoot.RunUntil(() => GameBoot.Profile.LeaderboardList.Count == 2, "the boards");
+		GameBoot.Scenes.LoadLeaderboardScene();
+		GameBoot.RunUntilScene("Leaderboard_Scene");
+		GameObject screen = GameBoot.Scenes.ActiveRootObject;
+		Assert.Equal(new[] { "Global Time", "Global Speed" }, screen.GetComponentsInChildren<LeaderboardListItemScript>().Select(i => i.leaderNameMesh.text).OrderByDescending(n => n.Contains("Time")));
+		screen.GetComponentsInChildren<LeaderboardListItemScript>().First(i => i.leaderNameMesh.text == "Global Time").SendMessage("LeaderboardButtonPressed");
+		PlayerLoop.Frame();
+		PlayerLoop.Frame();
+		LeaderboardEntryItemScript entry = Assert.Single(screen.GetComponentsInChildren<LeaderboardEntryItemScript>());
+		Assert.Equal("1", entry.rankMesh.text);
+		Assert.Equal("Alice", entry.userNameMesh.text);
+		Assert.Equal(((long)(time * 1000) / 1000f).ToString(), entry.scoreMesh.text);
 	}
 }
