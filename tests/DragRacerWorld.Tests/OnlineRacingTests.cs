@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using Com.BRATEVEL.UnityLib.Community;
 using UnityEngine;
 using Xunit;
 
@@ -131,5 +135,90 @@ public class OnlineRacingTests : IDisposable
 		Assert.Equal("1", entry.rankMesh.text);
 		Assert.Equal("Alice", entry.userNameMesh.text);
 		Assert.Equal(((long)(time * 1000) / 1000f).ToString(), entry.scoreMesh.text);
+	}
+
+	[Fact]
+	public void ChallengeStatusFollowsTheServerStatusAndASentChallengeExpiresAfterFiveDays()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		DRWProfile me = GameBoot.Profile;
+		Queue<ChallengeEventData> events = new Queue<ChallengeEventData>();
+		events.Enqueue(new ChallengeEventData { time = 9.5f, distance = 2501f, eventType = DRWChallenge.EVENT_TYPE_SNAPSHOT_STRING });
+		string cdata = new DRWChallenge("Rival", 0.8f, 300, events, me.GetActiveCar()).Serialize().ToString();
+		DateTime now = new DateTime(2026, 12, 10, 12, 0, 0);
+		Func<string, eServerChallengeStatus, double, Challenge> challenge = (id, status, daysOld) => new Challenge(new JSONObject(
+			"{\"cid\":\"" + id + "\",\"user\":\"Rival\",\"status\":\"" + (int)status + "\",\"notified\":\"0\",\"modified\":\""
+			+ now.AddDays(-daysOld).ToString("yyyy-MM-dd HH:mm:ss") + "\",\"cdata\":" + cdata + "}"));
+		List<Challenge> sent = new List<Challenge>
+		{
+			challenge("s-pending", eServerChallengeStatus.PENDING, 1),
+			challenge("s-accepted", eServerChallengeStatus.ACCEPTED, 4.9),
+			challenge("s-old", eServerChallengeStatus.PENDING, 5.1),
+			challenge("s-old-accepted", eServerChallengeStatus.ACCEPTED, 6),
+			challenge("s-won", eServerChallengeStatus.CHALLENGER_WON, 9),
+			challenge("s-lost", eServerChallengeStatus.CHALLENGEE_WON, 1),
+			challenge("s-invalid", eServerChallengeStatus.INVALID, 1)
+		};
+		List<Challenge> received = new List<Challenge>
+		{
+			challenge("r-pending", eServerChallengeStatus.PENDING, 9),
+			challenge("r-lost", eServerChallengeStatus.CHALLENGER_WON, 1),
+			challenge("r-won", eServerChallengeStatus.CHALLENGEE_WON, 1)
+		};
+
+		DRWChallenge.SaveChallengesFromServer(sent, received, now);
+
+		Dictionary<string, eUIChallengeStatus> expected = new Dictionary<string, eUIChallengeStatus>
+		{
+			{ "s-pending", eUIChallengeStatus.SENT }, { "s-accepted", eUIChallengeStatus.SENT },
+			{ "s-old", eUIChallengeStatus.DECLINED }, { "s-old-accepted", eUIChallengeStatus.DECLINED },
+			{ "s-won", eUIChallengeStatus.WIN }, { "s-lost", eUIChallengeStatus.LOSE },
+			{ "r-pending", eUIChallengeStatus.RECEIVED }, { "r-lost", eUIChallengeStatus.LOSE }, { "r-won", eUIChallengeStatus.WIN }
+		};
+		Assert.Equal(expected.Keys.OrderBy(k => k), me.ChallengesDict.Keys.OrderBy(k => k));
+		foreach (KeyValuePair<string, eUIChallengeStatus> pair in expected)
+		{
+			Assert.True(pair.Value == me.ChallengesDict[pair.Key].Opponent.status, pair.Key + ": " + me.ChallengesDict[pair.Key].Opponent.status);
+		}
+		Assert.Equal(9, me.NumChallenges);
+		Assert.Equal(9.5f, me.ChallengesDict["r-pending"].RaceEndTime);
+		Assert.Equal(300, me.ChallengesDict["r-pending"].Credits);
+	}
+
+	[Fact]
+	public void AnEstimatedBestIsRankedIntoTheBoardsAndEveryoneBehindMovesDownOne()
+	{
+		foreach (string[] racer in new[] { new[] { "Ann", "10000", "250000" }, new[] { "Ben", "12000", "200000" }, new[] { "Cid", "14000", "150000" } })
+		{
+			Post("create_profile_fb", "fbid=fb" + racer[0] + "&at=t&user=" + racer[0]);
+			string session = (string)JsonNode.Parse(Post("authenticate_fb", "fbid=fb" + racer[0] + "&at=t"))["bratevel_id"];
+			Post("set_all_leaderboards", "bratevel_id=" + session + "&leaderboards=" + Uri.EscapeDataString(
+				"{\"leaderboards\":[{\"id\":\"Global Time\",\"oval\":\"" + racer[1] + "\",\"oname\":\"Civik\"},{\"id\":\"Global Speed\",\"oval\":\"" + racer[2] + "\",\"oname\":\"Civik\"}]}"));
+		}
+		SignIn(null, "2001", "Dee");
+
+		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3", "Cid 4" }, Estimate("Global Time", "11000"));
+		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3", "Cid 4" }, Estimate("Global Speed", "210000"));
+		Assert.Equal(new[] { "Dee 1", "Ann 2", "Ben 3", "Cid 4" }, Estimate("Global Speed", "300000"));
+		Assert.Equal(new[] { "Ann 1", "Ben 2", "Cid 3", "Dee 4" }, Estimate("Global Time", "20000"));
+	}
+
+	// The global table of the board as the client estimates it with the player's new best: "user rank" in order.
+	static string[] Estimate(string board, string value)
+	{
+		List<LeaderboardTableEntry> mine = new List<LeaderboardTableEntry> { new LeaderboardTableEntry(board, board, "Civik", "", value, GameBoot.Profile.UserName) };
+		IList<Leaderboard> estimated = null;
+		BRATEVELUnityHelper.Instance.NetworkManager.Community.GetEstimatedLeaderboardsByIds(mine, boards => estimated = boards, (error, message) => Assert.Fail(error + " " + message));
+		GameBoot.RunUntil(() => estimated != null, "the estimate");
+		return Assert.Single(estimated).LeaderboardTablesByRanking[Leaderboard.RankingEnum.Global].Table.Select(e => e.UserName + " " + e.Rank).ToArray();
+	}
+
+	string Post(string function, string form)
+	{
+		using (HttpClient client = new HttpClient())
+		{
+			StringContent content = new StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+			return client.PostAsync(server.Url + function, content).Result.Content.ReadAsStringAsync().Result;
+		}
 	}
 }
