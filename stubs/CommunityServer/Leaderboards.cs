@@ -1,5 +1,6 @@
 // Stand-in for the game's community server (the BRATEVEL community server): leaderboards (RPCLeaderboards).
-// A board is made on the first score posted to its id; the id is also its name. Boards whose id contains "time"
+// The game's two global boards exist from the start; another board is made on the first score posted to its id;
+// the id is also its name. Boards whose id contains "time"
 // (any case) rank ascending in "sec", the others descending in "mph". Each user keeps their best value
 // (the client's value x 1000).
 using System;
@@ -33,6 +34,9 @@ namespace CommunityServer
 
 		void AddLeaderboardHandlers()
 		{
+			// the game's boards (LeaderBoardData) exist before anyone posts to them
+			GetBoard("Global Time");
+			GetBoard("Global Speed");
 			Add("get_all_leaderboards_by_timestamp", GetAllLeaderboards, "client_ts");
 			Add("set_all_leaderboards", SetAllLeaderboards, "leaderboards");
 			Add("get_users_by_leaderboard", GetUsersByLeaderboard, "id");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Com.BRATEVEL.UnityLib.Community;
 using UnityEngine;
@@ -135,6 +136,114 @@ public class OnlineRacingTests : IDisposable
 		Assert.Equal("1", entry.rankMesh.text);
 		Assert.Equal("Alice", entry.userNameMesh.text);
 		Assert.Equal(((long)(time * 1000) / 1000f).ToString(), entry.scoreMesh.text);
+	}
+
+	// The race wall, once the player's challenges and friends are on it; its list item for a racer.
+	static RaceWallScript RaceWall()
+	{
+		GameBoot.Scenes.LoadRaceWall();
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		RaceWallScript wall = GameBoot.Scenes.ActiveRootObject.GetComponent<RaceWallScript>();
+		FieldInfo challengesReturned = typeof(RaceWallScript).GetField("challengesReturnedFromServer", BindingFlags.NonPublic | BindingFlags.Instance);
+		GameBoot.RunUntil(() => (bool)challengesReturned.GetValue(wall), "the race wall's challenges");
+		PlayerLoop.RunSeconds(2);
+		return wall;
+	}
+
+	static OpponentSelectEnemyItem Item(string user)
+	{
+		return GameBoot.Scenes.ActiveRootObject.GetComponent<RaceWallScript>().scrollList.GetComponentsInChildren<OpponentSelectEnemyItem>().Single(i => i.opponent.userName == user);
+	}
+
+	// A challenge sent to a racer from the race wall: the preview, then the recorded time trial.
+	static void SendChallenge(string user)
+	{
+		RaceWall();
+		Assert.Equal(eUIChallengeStatus.READY, Item(user).opponent.status);
+		Item(user).SendMessage("ChallengeButtonPressed");
+		GameBoot.RunUntilScene("ChallengePreview_Scene");
+		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
+		RaceTests.DriveRace();
+		Assert.Equal(eRaceType.TIME_TRIAL, ManagerFactory.Instance.RaceStatsManager.RaceType);
+		PlayerLoop.RunSeconds(1);
+	}
+
+	[Fact]
+	public void ChallengeSentNudgedAcceptedRacedAgainstTheGhostAndCollected_OthersDeletedAndDeclined()
+	{
+		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/i10/test.log") { AutoFlush = true }; Console.SetOut(log); Console.SetError(log);
+		string bob = SignIn(null, "2001", "Bob");
+		string carol = SignIn(null, "2003", "Carol");
+		string alice = SignIn(null, "2002", "Alice");
+		BRATEVELUnityHelper.Instance.NetworkManager.AddFriendByUser("Bob");
+		BRATEVELUnityHelper.Instance.NetworkManager.AddFriendByUser("Carol");
+		PlayerLoop.RunSeconds(1);
+		BRATEVELUnityHelper.Instance.NetworkManager.GetAllFriends();
+		GameBoot.RunUntil(() => GameBoot.Profile.FriendsList.Count == 2, "Alice's friends");
+		SendChallenge("Bob");
+		SendChallenge("Carol");
+		RaceWall();
+		OpponentSelectEnemyItem toBob = Item("Bob");
+		Assert.Equal(eUIChallengeStatus.SENT, toBob.opponent.status);
+		Assert.True(toBob.nudgeButton.activeSelf);
+		toBob.SendMessage("NudgeButtonPressed");
+		Assert.True(toBob.nudgeButtonSent.activeSelf);
+		Item("Carol").SendMessage("DeleteRacerButtonPressed");
+		GameBoot.RunUntil(() => Item("Carol").opponent.status == eUIChallengeStatus.READY, "the challenge to Carol deleted");
+		SendChallenge("Carol");
+
+		SignIn(carol, "2003", "Carol");
+		RaceWall();
+		Assert.Equal(eUIChallengeStatus.RECEIVED, Item("Alice").opponent.status);
+		Item("Alice").SendMessage("AcceptChallengeButtonPressed");
+		GameBoot.RunUntilScene("ChallengePreview_Scene");
+		GameBoot.Scenes.ActiveRootObject.SendMessage("DeclineButtonPressed");
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		Assert.Empty(GameBoot.Profile.ChallengesDict);
+		RaceWall();
+		Assert.Empty(GameBoot.Profile.ChallengesDict);
+
+		SignIn(bob, "2001", "Bob");
+		RaceWall();
+		OpponentSelectEnemyItem fromAlice = Item("Alice");
+		Assert.Equal(eUIChallengeStatus.RECEIVED, fromAlice.opponent.status);
+		DRWChallenge received = GameBoot.Profile.ChallengesDict[fromAlice.opponent.challengeId];
+		Assert.True(received.HasBeenNudged);
+		Assert.Contains(received.GhostRaceQueue, e => e.eventType == DRWChallenge.EVENT_TYPE_GEAR_SHIFT_STRING);
+		Assert.Contains(received.GhostRaceQueue, e => e.eventType == DRWChallenge.EVENT_TYPE_NOS_PRESS_STRING);
+		Assert.Contains(received.GhostRaceQueue, e => e.eventType == DRWChallenge.EVENT_TYPE_SNAPSHOT_STRING);
+		fromAlice.SendMessage("AcceptChallengeButtonPressed");
+		GameBoot.RunUntilScene("ChallengePreview_Scene");
+		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
+		RaceScript race = RaceTests.DriveRace();
+		Assert.Equal(eRaceType.CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
+		bool bobWon = race.PlayerScript.RacerT <= received.RaceEndTime;
+		Assert.Equal(bobWon, ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		PlayerLoop.RunSeconds(1);
+		RaceWall();
+		Assert.Equal(bobWon ? eUIChallengeStatus.WIN : eUIChallengeStatus.LOSE, Item("Alice").opponent.status);
+
+		SignIn(alice, "2002", "Alice");
+		RaceWall();
+		Assert.Equal(bobWon ? eUIChallengeStatus.LOSE : eUIChallengeStatus.WIN, Item("Bob").opponent.status);
+		if (bobWon)
+		{
+			SignIn(bob, "2001", "Bob");
+			RaceWall();
+		}
+		OpponentSelectEnemyItem winner = Item(bobWon ? "Alice" : "Bob");
+		int credits = GameBoot.Profile.GameCredits;
+		int prize = GameBoot.Profile.ChallengesDict[winner.opponent.challengeId].Credits;
+		Assert.True(prize > 0);
+		winner.SendMessage("CollectCreditsButtonPressed");
+		GameBoot.RunUntil(() => winner.opponent.status == eUIChallengeStatus.READY, "the credits collected");
+		Assert.Equal(credits + prize, GameBoot.Profile.GameCredits);
+		RaceWall();
+		Assert.Equal(eUIChallengeStatus.READY, Item(bobWon ? "Alice" : "Bob").opponent.status);
+		if (!bobWon)
+		{
+			Assert.Equal(eUIChallengeStatus.READY, Item("Carol").opponent.status);
+		}
 	}
 
 	[Fact]
