@@ -32,13 +32,6 @@ public class OnlineRacingTests : IDisposable
 		return root.GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).ToArray();
 	}
 
-	static string Tree(Transform t, string ind)
-	{
-		string s = ind + t.name + (t.gameObject.activeInHierarchy ? "" : " (off)") + "\n";
-		foreach (Transform c in t) s += Tree(c, ind + "  ");
-		return s;
-	}
-
 	// A player signed in through the garage's online button and the Facebook login popup as the racer fbid/name,
 	// on a fresh PlayerPrefs folder; or, with the folder of a signed-in player, that player's restart.
 	static string SignIn(string prefsDir, string fbid, string racerName)
@@ -71,10 +64,22 @@ public class OnlineRacingTests : IDisposable
 		GameBoot.StartTo("Garage_Scene");
 		GameBoot.Scenes.LoadRaceWall();
 		GameBoot.RunUntilScene("RaceWall_Scene");
-		GameObject wall = GameBoot.Scenes.ActiveRootObject;
-		string[] labels = Labels(wall);
+		string[] labels = Labels(GameBoot.Scenes.ActiveRootObject);
 		Assert.Contains("OFFLINE RACE WALL", labels);
 		Assert.Contains("Level 1", labels);
+		Assert.Contains("CAREER: NEXT OPPONENT", labels);
+		Assert.Empty(GameBoot.Scenes.ActiveRootObject.GetComponentsInChildren<TutorialChallengeListItem>());
+
+		GameBoot.Scenes.LoadGarageScene();
+		GameBoot.RunUntilScene("Garage_Scene");
+		ManagerFactory.Instance.NextButtonUIFlowManager.JumpToNode(Com.BRATEVEL.UIFlow.NextButtonUIFlowEnum.RaceWall_Intro);
+		GameBoot.Scenes.LoadRaceWall();
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		TutorialChallengeListItem tutorial = Assert.Single(GameBoot.Scenes.ActiveRootObject.GetComponentsInChildren<TutorialChallengeListItem>());
+		Assert.Equal(RaceWallScript.PRIMARY_TUTORIAL_OPPONENT_NAME, tutorial.playerNameMesh.text);
+		Assert.Equal(eUIChallengeStatus.RECEIVED, tutorial.opponent.status);
+		Assert.Contains("CHALLENGED YOU", Labels(GameBoot.Scenes.ActiveRootObject));
+		Assert.DoesNotContain("YOU WON", Labels(GameBoot.Scenes.ActiveRootObject));
 	}
 
 	[Fact]
@@ -171,7 +176,6 @@ public class OnlineRacingTests : IDisposable
 	[Fact]
 	public void ChallengeSentNudgedAcceptedRacedAgainstTheGhostAndCollected_OthersDeletedAndDeclined()
 	{
-		System.IO.StreamWriter log = new System.IO.StreamWriter("/tmp/i10/test.log") { AutoFlush = true }; Console.SetOut(log); Console.SetError(log);
 		string bob = SignIn(null, "2001", "Bob");
 		string carol = SignIn(null, "2003", "Carol");
 		string alice = SignIn(null, "2002", "Alice");
@@ -244,6 +248,35 @@ public class OnlineRacingTests : IDisposable
 		{
 			Assert.Equal(eUIChallengeStatus.READY, Item("Carol").opponent.status);
 		}
+	}
+
+	[Fact]
+	public void OnlineVersusRaceAgainstTheOpponentsStoredCarIsRecordedAsAnOnlineResult()
+	{
+		SignIn(null, "2001", "Bob");
+		CarListEntry bobsCar = GameBoot.Profile.GetActiveCar();
+		SignIn(null, "2002", "Alice");
+		BRATEVELUnityHelper.Instance.NetworkManager.AddFriendByUser("Bob");
+		PlayerLoop.RunSeconds(1);
+		BRATEVELUnityHelper.Instance.NetworkManager.GetAllFriends();
+		GameBoot.RunUntil(() => GameBoot.Profile.FriendsList.Count == 1, "Alice's friend");
+		SendChallenge("Bob");
+		RaceWall();
+		Assert.Equal(eUIChallengeStatus.SENT, Item("Bob").opponent.status);
+		Item("Bob").SendMessage("OpponentButtonPressed");
+		GameBoot.RunUntilScene("OnlineVs_Scene");
+		Assert.Equal("Bob", GameBoot.Profile.CurrentOpponentInfo.userName);
+		Assert.Equal(bobsCar.Id, GameBoot.Profile.CurrentOpponentInfo.itemID);
+		Assert.Equal(bobsCar.NameFake, GameBoot.Profile.CurrentOpponentInfo.itemNameFake);
+		int wins = GameBoot.Profile.OnlineWins, losses = GameBoot.Profile.OnlineLosses, offline = GameBoot.Profile.OfflineWins + GameBoot.Profile.OfflineLosses;
+		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
+		Assert.Equal(bobsCar.NameFake, ManagerFactory.Instance.CarManager.CurOpponentCar.GetComponent<CarData>().FakeName);
+		RaceTests.DriveRace();
+		Assert.Equal(eRaceType.ONLINE, ManagerFactory.Instance.RaceStatsManager.RaceType);
+		bool won = ManagerFactory.Instance.RaceStatsManager.IsRaceWon;
+		Assert.Equal(wins + (won ? 1 : 0), GameBoot.Profile.OnlineWins);
+		Assert.Equal(losses + (won ? 0 : 1), GameBoot.Profile.OnlineLosses);
+		Assert.Equal(offline, GameBoot.Profile.OfflineWins + GameBoot.Profile.OfflineLosses);
 	}
 
 	[Fact]
