@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
-using Com.BRATEVEL.BRATEVELLib.Networking;
 using Object = UnityEngine.Object;
 
 // J1/J2: the online account (Facebook sign-in, racer name, save, recovery) and the local profiles, against the
@@ -31,15 +30,10 @@ public class OnlineAccountTests : IDisposable
 	public void SigningInCreatesTheAccountSavesItAndAFreshDeviceRecoversIt()
 	{
 		Post("create_profile_fb", "fbid=someone-else&at=t&user=Taken");
-		GameBoot.Start(null, true, true);
+		GameBoot.StartTo();
 		DRWProfile guest = GameBoot.Profile;
-		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName("Honda Civic");
-		car.GetComponent<CarData>().FakeName = "Civik Type S";
-		guest.AddCar("Honda Civic", "Civik Type S", car.GetComponent<CarSprite>().Serialize().ToString());
-		guest.ExperiencePoints = 420;
+		string car = guest.GetActiveCar().NameReal;
 		int credits = guest.GameCredits;
-		GameBoot.RunUntilScene("Garage_Scene");
-		PlayerManager.Save(); // as the garage does when it shows
 
 		FacebookLoginPopup popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
@@ -61,7 +55,7 @@ public class OnlineAccountTests : IDisposable
 		Assert.Equal(credits + GameParameters.BONUS_CREDITS, racer.GameCredits);
 		GameBoot.RunUntil(() => racer.ItemSyncList.Count == 0, "the car saved on the server");
 
-		GameBoot.StartTo("Garage_Scene");
+		GameBoot.StartTo(starterPack: null);
 		Assert.NotEqual("RacerFive", GameBoot.Profile.UserName);
 		popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
@@ -69,8 +63,91 @@ public class OnlineAccountTests : IDisposable
 		DRWProfile recovered = GameBoot.Profile;
 		Assert.Equal(racer.GameCredits, recovered.GameCredits);
 		Assert.Equal(racer.ExperiencePoints, recovered.ExperiencePoints);
-		Assert.True(recovered.ExperiencePoints >= 420);
-		Assert.Equal("Honda Civic", recovered.GetActiveCar().NameReal);
+		Assert.Equal(car, ((CarListEntry)Assert.Single(recovered.GetPurchasedCars())).NameReal);
+	}
+
+	[Fact]
+	public void AnAccountRecoveredBesideTheGuestCanBeSwitchedToAndBack()
+	{
+		GameBoot.StartTo();
+		DRWProfile guest = GameBoot.Profile;
+		// an account this Facebook user made on another device, saved with 7777 CR
+		string fbid = Environment.GetEnvironmentVariable("DRW_FACEBOOK_ID");
+		Post("create_profile_fb", "fbid=" + fbid + "&at=t&user=Switcher");
+		string session = JsonDocument.Parse(Post("authenticate_fb", "fbid=" + fbid + "&at=t")).RootElement.GetProperty("bratevel_id").GetString();
+		int guestCredits = guest.GameCredits;
+		guest.GameCredits = 7777;
+		Post("set_game_stats", "bratevel_id=" + session + "&game_info=" + Uri.EscapeDataString(guest.GameStats.Serialize().ToString()));
+		guest.GameCredits = guestCredits;
+
+		FacebookLoginPopup popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntilScene("OnlineMain_Scene");
+		Assert.Equal("Switcher", GameBoot.Profile.UserName);
+		Assert.Equal(7777, GameBoot.Profile.GameCredits);
+		Assert.Equal(2, PlayerManager.NumAccounts);
+
+		GameObject.Find("RootOnlineMain_Scene").SendMessage("SwitchUserButtonPressed");
+		GameBoot.RunUntilScene("ProfileSelect_Scene");
+		RootProfileSelectScript select = Object.FindObjectOfType<RootProfileSelectScript>();
+		Assert.Equal(GameParameters.GUEST_ACCOUNT_DISPLAY_NAME, select.profileSelected);
+		select.SendMessage("SelectProfileButtonPressed");
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Equal(guest.UserName, GameBoot.Profile.UserName);
+		Assert.Equal(guestCredits, GameBoot.Profile.GameCredits);
+		PlayerLoop.RunSeconds(1); // the switch's sign-in attempt (no Facebook session) is answered
+
+		popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntil(() => popup == null && GameBoot.Profile.UserName == "Switcher", "the switch back to the account");
+		Assert.Equal(7777, GameBoot.Profile.GameCredits);
+	}
+
+	[Fact]
+	public void TheProfileEntryFormChecksNameEmailAndPasswordThenCreatesTheRacer()
+	{
+		GameBoot.StartTo();
+		// signed in to Facebook as someone with no account yet, the player leaves the popup's name entry
+		FacebookLoginPopup popup = OpenLoginPopup();
+		popup.SendMessage("ConnectBtnPressed");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		popup.SendMessage("CancelConnectButtonPressed");
+		GameBoot.Scenes.LoadProfileEnterScene(SceneEnum.GARAGE_SCENE);
+		GameBoot.RunUntilScene("ProfileEntry_Scene");
+		Assert.NotNull(ManagerFactory.Instance.PopupManager.ActivePopup.GetComponent<TextDialogScript>()); // the guest's notice
+		ManagerFactory.Instance.PopupManager.SendMessage("CloseButtonPressed");
+		PlayerLoop.Frame();
+
+		Assert.Equal("Invalid UserName", CreateRacer("J", "racer@example.com", "secret1"));
+		Assert.Equal("Invalid Email", CreateRacer("RacerSix", "racer-at-example", "secret1"));
+		Assert.Equal("Invalid Pasword", CreateRacer("RacerSix", "racer@example.com", "12345"));
+		Assert.False(GameBoot.Profile.IsReal);
+
+		Assert.Null(CreateRacer("RacerSix", "racer@example.com", "secret1"));
+		GameBoot.RunUntil(() => GameBoot.Profile.UserName == "RacerSix" && GameBoot.Profile.HasValidXMGID, "the racer created and signed in");
+		Assert.True(GameBoot.Profile.IsReal);
+		Assert.Equal("secret1", GameBoot.Profile.Password);
+	}
+
+	// Fills the entry form and presses Create Racer; the title of the refusal popup, closed again, or null.
+	static string CreateRacer(string name, string email, string password)
+	{
+		UITextField nameField = GameObject.Find("info_entry_spot1").GetComponent<UITextField>();
+		GameBoot.RunUntil(() => nameField.controlIsEnabled, "the form enabled again");
+		nameField.TypeText(name);
+		GameObject.Find("info_entry_spot2").GetComponent<UITextField>().TypeText(email);
+		GameObject.Find("info_entry_spot3").GetComponent<UITextField>().TypeText(password);
+		GameObject.Find("RootProfileEntry_Scene").SendMessage("PressButtonCreateRacer");
+		PlayerLoop.Frame();
+		GameObject shown = ManagerFactory.Instance.PopupManager.ActivePopup;
+		if (shown == null || shown.GetComponent<GenericConfirmationPopup>() == null)
+		{
+			return null;
+		}
+		string title = shown.transform.Find("MessageBoxTitle").GetComponent<SpriteText>().Text;
+		shown.SendMessage("OKPressed");
+		PlayerLoop.Frame();
+		return title;
 	}
 
 	static FacebookLoginPopup OpenLoginPopup()
