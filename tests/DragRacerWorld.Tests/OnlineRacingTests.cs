@@ -121,7 +121,7 @@ public class OnlineRacingTests : IDisposable
 		GameBoot.Scenes.LoadRaceOptionsScene();
 		GameBoot.RunUntilScene("RaceOptions_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("RaceButtonPressed");
-		RaceTests.DriveRace();
+		DriveRace();
 		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 		float time = ManagerFactory.Instance.RaceStatsManager.RacerTime;
 		// the profile goes to the server every PROFILE_SAVE_INTERVAL seconds, its new bests with it
@@ -141,6 +141,12 @@ public class OnlineRacingTests : IDisposable
 		Assert.Equal("1", entry.rankMesh.text);
 		Assert.Equal("Alice", entry.userNameMesh.text);
 		Assert.Equal(((long)(time * 1000) / 1000f).ToString(), entry.scoreMesh.text);
+	}
+
+	// A race driven from its screen to the post-race screen, as the race tests drive one.
+	static RaceScript DriveRace()
+	{
+		return (RaceScript)typeof(RaceTests).GetMethod("DriveRace", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 	}
 
 	// The race wall, once the player's challenges and friends are on it; its list item for a racer.
@@ -168,7 +174,7 @@ public class OnlineRacingTests : IDisposable
 		Item(user).SendMessage("ChallengeButtonPressed");
 		GameBoot.RunUntilScene("ChallengePreview_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
-		RaceTests.DriveRace();
+		DriveRace();
 		Assert.Equal(eRaceType.TIME_TRIAL, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		PlayerLoop.RunSeconds(1);
 	}
@@ -219,7 +225,7 @@ public class OnlineRacingTests : IDisposable
 		fromAlice.SendMessage("AcceptChallengeButtonPressed");
 		GameBoot.RunUntilScene("ChallengePreview_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
-		RaceScript race = RaceTests.DriveRace();
+		RaceScript race = DriveRace();
 		Assert.Equal(eRaceType.CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		bool bobWon = race.PlayerScript.RacerT <= received.RaceEndTime;
 		Assert.Equal(bobWon, ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
@@ -271,7 +277,7 @@ public class OnlineRacingTests : IDisposable
 		int wins = GameBoot.Profile.OnlineWins, losses = GameBoot.Profile.OnlineLosses, offline = GameBoot.Profile.OfflineWins + GameBoot.Profile.OfflineLosses;
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
 		Assert.Equal(bobsCar.NameFake, ManagerFactory.Instance.CarManager.CurOpponentCar.GetComponent<CarData>().FakeName);
-		RaceTests.DriveRace();
+		DriveRace();
 		Assert.Equal(eRaceType.ONLINE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		bool won = ManagerFactory.Instance.RaceStatsManager.IsRaceWon;
 		Assert.Equal(wins + (won ? 1 : 0), GameBoot.Profile.OnlineWins);
