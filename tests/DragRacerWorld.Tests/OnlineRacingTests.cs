@@ -227,6 +227,9 @@ public class OnlineRacingTests : IDisposable
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
 		RaceScript race = DriveRace();
 		Assert.Equal(eRaceType.CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
+		// the ghost drove Alice's recorded race (the result is decided by her recorded end time)
+		Assert.IsType<GhostRaceAI>(race.RaceAIScript);
+		Assert.True(race.OpponentScript.RacerDistance > 0.9f * GameParameters.RACE_400M, "ghost at " + race.OpponentScript.RacerDistance);
 		bool bobWon = race.PlayerScript.RacerT <= received.RaceEndTime;
 		Assert.Equal(bobWon, ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 		PlayerLoop.RunSeconds(1);
