@@ -71,7 +71,10 @@ public static class Host
 				MethodInfo m = FindMethod(mb.GetType(), method);
 				if (m == null) continue;
 				ParameterInfo[] ps = m.GetParameters();
-				object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType, argObject, objectName) };
+				// a press (OnClick, OnPress(true)) on OBJECT reaches OBJECT only, as NGUI sends it to the touched object
+				bool press = ps.Length == 0 || ps[0].ParameterType == typeof(bool);
+				if (press && argObject != null && go != argObject) continue;
+				object[] args = ps.Length == 0 ? null : new[] { press ? true : Argument(ps[0].ParameterType, argObject, objectName) };
 				receivers.Add(go.name + "." + mb.GetType().Name);
 				m.Invoke(mb, args);
 			}
@@ -105,6 +108,7 @@ public static class Host
 		UITextField field = go.GetComponent<UITextField>();
 		if (field != null) field.TypeText(text);
 		else if (go.GetComponent<UILabel>() != null) go.GetComponent<UILabel>().text = text;
+		else if (go.GetComponent<UISlider>() != null) go.GetComponent<UISlider>().Value = float.Parse(text, CultureInfo.InvariantCulture);
 		else return objectName + " is not a text field";
 		return "typed into " + objectName;
 	}

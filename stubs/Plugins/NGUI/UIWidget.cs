@@ -5,4 +5,9 @@ public class UIWidget : MonoBehaviour
 {
 	public Color color = Color.white;
 	public int depth;
+
+	// NGUI widgets refresh in Update; the body shop's bonus panel broadcasts it after a change.
+	public void Update()
+	{
+	}
 }

@@ -315,6 +315,7 @@ public class UIBSBonusInfoPanel : MonoBehaviour
 	private void HideAll()
 	{
 		gameObject.SetActiveRecursively(false);	
+		gameObject.active = true;
 	}
 	
 	private void HideAllTitles()
