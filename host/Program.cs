@@ -110,7 +110,6 @@ public static class Host
 		UITextField field = go.GetComponent<UITextField>();
 		if (field != null) field.TypeText(text);
 		else if (go.GetComponent<UILabel>() != null) go.GetComponent<UILabel>().text = text;
-		else if (go.GetComponent<UISlider>() != null) go.GetComponent<UISlider>().Value = float.Parse(text, CultureInfo.InvariantCulture);
 		else return objectName + " is not a text field";
 		return "typed into " + objectName;
 	}
