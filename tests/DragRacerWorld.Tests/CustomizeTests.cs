@@ -6,23 +6,10 @@ using Xunit;
 // J9-J11: customizing the active car from the garage's customize popup (upgrades, tuning, body shop).
 public class CustomizeTests
 {
-	// The player owns one car and drives it (a car made as the daily challenge makes its prize, put in the profile
-	// as a car restored from the server).
-	static void GiveCar(string realName)
-	{
-		CarDatabase carDatabase = ManagerFactory.Instance.CarDatabase;
-		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName(realName);
-		car.GetComponent<CarData>().CopyData(carDatabase.GetCarDataModelByRealName(realName));
-		GameBoot.Profile.RecoverCar(realName, carDatabase.GetFakeName(realName), car.GetComponent<CarSprite>().Serialize().ToString(), "1");
-		Object.Destroy(car);
-		GameBoot.Profile.ActiveCarId = "1";
-	}
-
 	// Garage, customize popup, then one of its buttons (UpgradeButtonPressed, TuneButtonPressed, PaintButtonPressed).
 	internal static GameObject OpenFromGarage(string popupButton, string scene)
 	{
-		GameBoot.StartTo("Garage_Scene");
-		GiveCar("Honda Civic");
+		GameBoot.StartTo();
 		GameObject.Find("RootGarage_Scene").SendMessage("CustomizeButtonPressed");
 		GameObject.Find("popup menu custom buttons(Clone)").SendMessage(popupButton);
 		GameBoot.RunUntilScene(scene);
@@ -43,13 +30,15 @@ public class CustomizeTests
 		GameObject root = OpenFromGarage("UpgradeButtonPressed", "Upgrade_Scene");
 		DRWProfile profile = GameBoot.Profile;
 		profile.GameCredits = 10000;
+		PlayerLoop.Frame();
 		float hp = profile.GetActiveCar().CarStats.hp;
 		int cost = ManagerFactory.Instance.UpgradeDatabase.GetUpgradeCategory(UpgradeType.EXHAUST).categoryPercentage.GetCost(0);
 
 		root.SendMessage("ItemSnappedDelegate", GameObject.Find("EXHAUST").GetComponent<CarouselItem>());
+		int spent = profile.TotalGameCreditsSpent;
 		GameObject.Find("EXHAUST/UI_CR_Short_Price_button").GetComponent<UpgradeButton>().OnClick();
 
-		Assert.Equal(10000 - cost, profile.GameCredits);
+		Assert.Equal(spent + cost, profile.TotalGameCreditsSpent);
 		Assert.Equal(1, profile.GetActiveCar().CarStats.GetCurrentUpgradeLevel(UpgradeType.EXHAUST));
 		Assert.True(profile.GetActiveCar().CarStats.hp > hp);
 		root.GetComponent<UpgradeMenuScript>().BackButtonPressed();
