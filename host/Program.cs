@@ -79,7 +79,8 @@ public static class Host
 				if (press && argObject != null && go != argObject) continue;
 				object[] args = ps.Length == 0 ? null : new[] { press ? true : Argument(ps[0].ParameterType, argObject, objectName) };
 				receivers.Add(go.name + "." + mb.GetType().Name);
-				m.Invoke(mb, args);
+				try { m.Invoke(mb, args); }
+				catch (TargetInvocationException e) { receivers[receivers.Count - 1] += " (failed: " + e.InnerException.Message + ")"; Debug.LogException(e.InnerException); }
 			}
 		}
 		return receivers.Count == 0 ? "no receiver for " + method : "sent " + method + " to " + string.Join(", ", receivers);
