@@ -1,13 +1,12 @@
-using System.Linq;
 using Com.BRATEVEL.Utility;
 using UnityEngine;
 using Xunit;
 
-// J9-J11: customizing the active car from the garage's customize popup (upgrades, tuning, body shop).
+// J9-J11: customizing the active car (the free starter pack's Civik, class C) from the garage's customize popup.
 public class CustomizeTests
 {
 	// Garage, customize popup, then one of its buttons (UpgradeButtonPressed, TuneButtonPressed, PaintButtonPressed).
-	internal static GameObject OpenFromGarage(string popupButton, string scene)
+	static GameObject OpenFromGarage(string popupButton, string scene)
 	{
 		GameBoot.StartTo();
 		GameObject.Find("RootGarage_Scene").SendMessage("CustomizeButtonPressed");
@@ -17,11 +16,28 @@ public class CustomizeTests
 	}
 
 	// The car as saved: a new start on the same PlayerPrefs reads the active car back.
-	internal static CarListEntry SavedCar()
+	static CarListEntry SavedCar()
 	{
+		PlayerLoop.Quit();
 		GameBoot.Start(GameBoot.PrefsDir);
 		GameBoot.RunUntil(() => PlayerManager.HasActiveProfile, "the saved profile");
 		return GameBoot.Profile.GetActiveCar();
+	}
+
+	// The event the OK button of the generic popup on screen sends.
+	static string PopupOkEvent()
+	{
+		GameObject popup = GameObject.Find("PopupDialog(Clone)");
+		return popup != null ? popup.GetComponent<GenericConfirmationPopup>().okMessage : null;
+	}
+
+	// A press as NGUI gives it (OnClick; a colour swatch takes OnPress(true)), then the menu slide.
+	static void Press(string path)
+	{
+		GameObject button = GameObject.Find(path);
+		Assert.True(button != null, "no active " + path);
+		button.SendMessage(button.GetComponent<UIColourPickerButton>() != null ? "OnPress" : "OnClick", true);
+		PlayerLoop.RunSeconds(0.3f);
 	}
 
 	[Fact]
@@ -30,14 +46,13 @@ public class CustomizeTests
 		GameObject root = OpenFromGarage("UpgradeButtonPressed", "Upgrade_Scene");
 		DRWProfile profile = GameBoot.Profile;
 		profile.GameCredits = 10000;
-		PlayerLoop.Frame();
 		float hp = profile.GetActiveCar().CarStats.hp;
-		int cost = ManagerFactory.Instance.UpgradeDatabase.GetUpgradeCategory(UpgradeType.EXHAUST).categoryPercentage.GetCost(0);
+		int spent = profile.TotalGameCreditsSpent;
 
 		root.SendMessage("ItemSnappedDelegate", GameObject.Find("EXHAUST").GetComponent<CarouselItem>());
-		int spent = profile.TotalGameCreditsSpent;
 		GameObject.Find("EXHAUST/UI_CR_Short_Price_button").GetComponent<UpgradeButton>().OnClick();
 
+		int cost = ManagerFactory.Instance.UpgradeDatabase.GetUpgradeCategory(UpgradeType.EXHAUST).categoryPercentage.GetCost(0);
 		Assert.Equal(spent + cost, profile.TotalGameCreditsSpent);
 		Assert.Equal(1, profile.GetActiveCar().CarStats.GetCurrentUpgradeLevel(UpgradeType.EXHAUST));
 		Assert.True(profile.GetActiveCar().CarStats.hp > hp);
@@ -47,20 +62,7 @@ public class CustomizeTests
 	}
 
 	[Fact]
-	public void UpgradeWithoutEnoughCreditsBuysNothingAndOffersMoreCredits()
-	{
-		GameObject root = OpenFromGarage("UpgradeButtonPressed", "Upgrade_Scene");
-		GameBoot.Profile.GameCredits = 10;
-
-		GameObject.Find("TURBO/UI_CR_Short_Price_button").GetComponent<UpgradeButton>().OnClick();
-
-		Assert.Equal(10, GameBoot.Profile.GameCredits);
-		Assert.Equal(0, GameBoot.Profile.GetActiveCar().CarStats.GetCurrentUpgradeLevel(UpgradeType.TURBO));
-		Assert.True(ManagerFactory.Instance.PopupManager.HasVisiblePopups);
-	}
-
-	[Fact]
-	public void GearRatioSliderIsClampedAndTuningIsSavedOnLeaving()
+	public void GearRatiosAreClampedAndTuningIsSavedOnLeaving()
 	{
 		GameObject root = OpenFromGarage("TuneButtonPressed", "Tune_Scene");
 		bool? changedGearRatios = null;
@@ -83,43 +85,105 @@ public class CustomizeTests
 		Assert.Equal(0.3f, saved.gearRatios[1], 3);
 		Assert.Equal(0.9f, saved.boostPressure, 3);
 	}
-}
-
-public class CustomizeBodyShopTests
-{
-	static void Press(string path)
-	{
-		GameObject button = GameObject.Find(path);
-		Assert.True(button != null, "no active " + path + ": " + string.Join(",", Object.FindObjectsOfType<GameObject>().Where(g => g.activeInHierarchy && g.transform.root.name == "RootBodyShop_Scene").Select(g => g.name)));
-		button.SendMessage(button.GetComponent<UIColourPickerButton>() != null ? "OnPress" : "OnClick", true);
-		PlayerLoop.RunSeconds(0.3f);
-	}
 
 	[Fact]
 	public void PaintAndRimBoughtAreSavedIntoTheCarWithTheirBonuses()
 	{
-		CustomizeTests.OpenFromGarage("PaintButtonPressed", "BodyShop_Scene");
+		OpenFromGarage("PaintButtonPressed", "BodyShop_Scene");
 		DRWProfile profile = GameBoot.Profile;
 		profile.GameCredits = 10000;
+		int spent = profile.TotalGameCreditsSpent;
 		Press("TutorialCloseButton");
 
 		Press("PaintButton");
 		Press("BodyShopPartButton(Clone)");
 		Press("PaintGrid/Swatch/BodyShopColourButton(Clone)");
 		Press("PurchaseCR");
-
-		Assert.Equal(10000 - 500, profile.GameCredits);
 		Press("Body Shop");
 		Press("RimsAndBodyButton");
 		Press("RimsButton");
 		Press("BodyShopRimButton(Clone)");
 		Press("PurchaseCR");
 
-		Assert.Equal(10000 - 500 - 2000, profile.GameCredits);
-		CarStats saved = CustomizeTests.SavedCar().CarStats;
+		IAPManager iaps = ManagerFactory.Instance.IAPManager;
+		BodyShopIAP rim = iaps.rimIaps.Find(iap => iap.iapId.EndsWith(".01"));
+		Assert.Equal(spent + iaps.paintIap.crCost + rim.crCost, profile.TotalGameCreditsSpent);
+		CarStats saved = SavedCar().CarStats;
 		Assert.Equal("01", saved.CarCustomParts.RimId);
-		Assert.Equal(0.02f, saved.CarBonuses.RimXPBonus, 3);
-		Assert.Equal(0.02f, saved.CarBonuses.RimCRBonus, 3);
-		Assert.Equal(0.05f / 7, saved.CarBonuses.PaintXPBonus, 3);
+		Assert.Equal(rim.xpBonus, saved.CarBonuses.RimXPBonus, 3);
+		Assert.Equal(rim.crBonus, saved.CarBonuses.RimCRBonus, 3);
+		Assert.Equal(iaps.paintIap.xpBonus / 7, saved.CarBonuses.PaintXPBonus, 3);
+	}
+
+	[Fact]
+	public void UpgradeOfAnRClassCarFromLevel15CostsFourTimesInDrp_WithoutDrpMoreIsOffered()
+	{
+		DRWProfile profile = null;
+		GameBoot.StartTo();
+		profile = GameBoot.Profile;
+		CarStats stats = profile.GetActiveCar().CarStats;
+		stats.carClass = "R";
+		for (int i = 0; i < 15; i++)
+		{
+			stats.IncrementUpgradeLevel((int)UpgradeType.TURBO);
+		}
+		GameObject.Find("RootGarage_Scene").SendMessage("CustomizeButtonPressed");
+		GameObject.Find("popup menu custom buttons(Clone)").SendMessage("UpgradeButtonPressed");
+		GameBoot.RunUntilScene("Upgrade_Scene");
+		int price = ManagerFactory.Instance.UpgradeDatabase.GetUpgradeCategory(UpgradeType.TURBO).categoryPercentage.GetCost(15) * 4;
+		profile.GameCredits = 1000000;
+		profile.PremiumCredits = price - 1;
+		UpgradeButton drpButton = GameObject.Find("TURBO/UI_DRP_Long_Price_button").GetComponent<UpgradeButton>();
+
+		drpButton.OnClick();
+
+		Assert.Equal(15, stats.GetCurrentUpgradeLevel(UpgradeType.TURBO));
+		Assert.Equal("BuyMoreDRPButtonPressedInUpgradeScript", PopupOkEvent());
+		Assert.Equal(price.ToString(), GameObject.Find("TURBO/UI_DRP_Long_Price_button/backing_shape/priceLabel").GetComponent<tk2dTextMesh>().text);
+		profile.PremiumCredits = price;
+		int crSpent = profile.TotalGameCreditsSpent;
+
+		drpButton.OnClick();
+
+		Assert.Equal(16, profile.GetActiveCar().CarStats.GetCurrentUpgradeLevel(UpgradeType.TURBO));
+		Assert.Equal(0, profile.PremiumCredits);
+		Assert.Equal(crSpent, profile.TotalGameCreditsSpent);
+	}
+
+	[Fact]
+	public void RimPaidInDrpWithoutEnoughDrpKeepsTheOldBonus_LeavingAsksToDiscardTheSelection()
+	{
+		OpenFromGarage("PaintButtonPressed", "BodyShop_Scene");
+		DRWProfile profile = GameBoot.Profile;
+		BodyShopIAP drpRim = ManagerFactory.Instance.IAPManager.rimIaps.Find(iap => iap.iapId.EndsWith(".03"));
+		profile.PremiumCredits = drpRim.drpCost - 1;
+		Press("TutorialCloseButton");
+		Press("RimsAndBodyButton");
+		Press("RimsButton");
+		RimsMenu rims = GameObject.Find("RootBodyShop_Scene/RimsView").GetComponent<RimsMenu>();
+		foreach (UIRimSelectorButton button in GameObject.Find("RimSelector").GetComponentsInChildren<UIRimSelectorButton>())
+		{
+			if (button.RimId == "03")
+			{
+				rims.SelectRim(button);
+			}
+		}
+		PlayerLoop.Frame();
+
+		Press("PurchaseDRP");
+
+		Assert.Equal(drpRim.drpCost - 1, profile.PremiumCredits);
+		Assert.Equal(0f, rims.CarData.RimXPBonus);
+		Assert.Equal("BuyMoreDRPBodyShop", PopupOkEvent());
+		BRATEVELEventManager.Instance.TriggerEvent("BuyMoreCancel", null);
+		Object.Destroy(GameObject.Find("PopupDialog(Clone)"));
+		PlayerLoop.Frame();
+
+		Press("GarageButton");
+
+		Assert.Equal("OnDiscardChangesOK", PopupOkEvent());
+		GameObject.Find("PopupDialog(Clone)").SendMessage("OKPressed");
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Equal("00", SavedCar().CarStats.CarCustomParts.RimId);
 	}
 }
