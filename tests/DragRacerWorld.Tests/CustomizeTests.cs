@@ -108,7 +108,10 @@ public class CustomizeTests
 		IAPManager iaps = ManagerFactory.Instance.IAPManager;
 		BodyShopIAP rim = iaps.rimIaps.Find(iap => iap.iapId.EndsWith(".01"));
 		Assert.Equal(spent + iaps.paintIap.crCost + rim.crCost, profile.TotalGameCreditsSpent);
-		CarStats saved = SavedCar().CarStats;
+		CarListEntry savedCar = SavedCar();
+		CarStats saved = savedCar.CarStats;
+		Color window = ManagerFactory.Instance.CarManager.LoadCar(savedCar).transform.Find("body/window/window").GetComponent<tk2dSprite>().color;
+		Assert.Equal(new Color(0.8f, 0.1f, 0.1f), window);
 		Assert.Equal("01", saved.CarCustomParts.RimId);
 		Assert.Equal(rim.xpBonus, saved.CarBonuses.RimXPBonus, 3);
 		Assert.Equal(rim.crBonus, saved.CarBonuses.RimCRBonus, 3);
