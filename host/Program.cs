@@ -75,7 +75,10 @@ public static class Host
 				MethodInfo m = FindMethod(mb.GetType(), method);
 				if (m == null) continue;
 				ParameterInfo[] ps = m.GetParameters();
-				object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType, argObject, objectName) };
+				// a press (OnClick, OnPress(true)) on OBJECT reaches OBJECT only, as NGUI sends it to the touched object
+				bool press = ps.Length == 0 || ps[0].ParameterType == typeof(bool);
+				if (press && argObject != null && go != argObject) continue;
+				object[] args = ps.Length == 0 ? null : new[] { press ? true : Argument(ps[0].ParameterType, argObject, objectName) };
 				receivers.Add(go.name + "." + mb.GetType().Name);
 				try { m.Invoke(mb, args); }
 				catch (TargetInvocationException e) { receivers[receivers.Count - 1] += " (failed: " + e.InnerException.Message + ")"; Debug.LogException(e.InnerException); }
