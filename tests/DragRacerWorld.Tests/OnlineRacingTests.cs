@@ -337,7 +337,7 @@ public class OnlineRacingTests : IDisposable
 	}
 
 	[Fact]
-	public void AnEstimatedBestIsRankedIntoTheBoardsAndEveryoneBehindMovesDownOne()
+	public void AnEstimatedBestIsRankedIntoTheBoardsWhichKeepTheirSize()
 	{
 		foreach (string[] racer in new[] { new[] { "Ann", "10000", "250000" }, new[] { "Ben", "12000", "200000" }, new[] { "Cid", "14000", "150000" } })
 		{
@@ -348,10 +348,10 @@ public class OnlineRacingTests : IDisposable
 		}
 		SignIn(null, "2001", "Dee");
 
-		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3", "Cid 4" }, Estimate("Global Time", "11000"));
-		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3", "Cid 4" }, Estimate("Global Speed", "210000"));
-		Assert.Equal(new[] { "Dee 1", "Ann 2", "Ben 3", "Cid 4" }, Estimate("Global Speed", "300000"));
-		Assert.Equal(new[] { "Ann 1", "Ben 2", "Cid 3", "Dee 4" }, Estimate("Global Time", "20000"));
+		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3" }, Estimate("Global Time", "11000"));
+		Assert.Equal(new[] { "Ann 1", "Dee 2", "Ben 3" }, Estimate("Global Speed", "210000"));
+		Assert.Equal(new[] { "Dee 1", "Ann 2", "Ben 3" }, Estimate("Global Speed", "300000"));
+		Assert.Equal(new[] { "Ann 1", "Ben 2", "Cid 3" }, Estimate("Global Time", "20000"));
 	}
 
 	// The global table of the board as the client estimates it with the player's new best: "user rank" in order.

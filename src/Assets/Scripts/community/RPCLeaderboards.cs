@@ -407,20 +407,24 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 						continue;
 					}
 
-					if(!hasPlayerBeenInserted)
+					if(hasPlayerBeenInserted)
 					{
-						// Insert the player in the list
-						updatedRankings.Add(playerEntry);
-						hasPlayerBeenInserted = true;
+						entry.Rank = (entryRank + 1).ToString();
+						updatedRankings.Add(entry);
+						continue;
 					}
-
+					
+					// Insert the player in the list
+					updatedRankings.Add(playerEntry);
+					hasPlayerBeenInserted = true;
+					leaderboardCount--;
 					entry.Rank = (entryRank + 1).ToString();
 					updatedRankings.Add(entry);
 					
 				}
 				else
 				{
-					//  Entries with a lower rank or a higher value stay ahead of the player
+					//  Entries with a higher rank or a higher value stay ahead of the player
 					if(entryRank < playerRank || entryValue > playerValue)
 					{
 						// Append to list
@@ -428,22 +432,20 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 						continue;
 					}
 					
-					if(!hasPlayerBeenInserted)
+					if(hasPlayerBeenInserted)
 					{
-						// Insert the player in the list
-						updatedRankings.Add(playerEntry);
-						hasPlayerBeenInserted = true;
+						entry.Rank = (entryRank + 1).ToString();
+						updatedRankings.Add(entry);
+						continue;
 					}
-
+				
+					// Insert the player in the list
+					updatedRankings.Add(playerEntry);
+					hasPlayerBeenInserted = true;
+					leaderboardCount--;
 					entry.Rank = (entryRank + 1).ToString();
 					updatedRankings.Add(entry);
 				}
-			}
-
-			// A player behind every entry comes last
-			if(!hasPlayerBeenInserted)
-			{
-				updatedRankings.Add(playerEntry);
 			}
 
 			return updatedRankings;
