@@ -29,6 +29,12 @@ public class StartTests
 		Assert.Equal(1, GameBoot.Profile.GetPurchasedCars().Count);
 		Assert.Equal("Civik Type S", GameObject.Find("Car Type").GetComponent<tk2dTextMesh>().text);
 		Assert.Equal("200", GameObject.Find("Stats_HP_Amount").GetComponent<tk2dTextMesh>().text);
+
+		GameObject.Find("RootGarage_Scene").SendMessage("OptionsButtonPressed");
+		GameBoot.RunUntilScene("Options_Scene");
+		GameObject.Find("RootOptions_Scene").SendMessage("BackButtonPressed");
+		GameBoot.RunUntilScene("Garage_Scene");
+		Assert.Single(Object.FindObjectsOfType<CarouselItem>());
 	}
 
 	// The hub as the game uses it: listeners called at once in the order added, each once; one answering true ends the

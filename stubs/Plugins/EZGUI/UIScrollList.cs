@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's UIScrollList (the project's version, with DIRECTION.LEFT_TO_RIGHT).
 // It really holds its items, in order, each knowing its Index: made from a prefab (CreateItem),
-// added, inserted, removed (destroyed, or else deactivated) and cleared. Items already under the
+// added, inserted, removed (destroyed, or else deactivated and unparented) and cleared. Items already under the
 // list in the scene (below its "Mover" child, or the list itself) are taken as its first items.
 // Scrolling lands at once: ScrollToItem calls the item-snapped delegates straight away. There is
 // no layout, so no mover and no clipping.
@@ -236,6 +236,7 @@ public class UIScrollList : MonoBehaviour
 		else
 		{
 			item.gameObject.SetActiveRecursively(false);
+			item.transform.parent = null;
 		}
 	}
 }
