@@ -31,7 +31,12 @@ public class OnlineAccountTests : IDisposable
 	{
 		Post("create_profile_fb", "fbid=someone-else&at=t&user=Taken");
 		GameBoot.StartTo();
+		string carId = GameBoot.Profile.ActiveCarId;
+		// the starter pack car was picked up in an earlier session: still waiting to be uploaded after the restart
+		GameBoot.Start(GameBoot.PrefsDir);
+		GameBoot.RunUntilScene("Garage_Scene");
 		DRWProfile guest = GameBoot.Profile;
+		Assert.Equal(carId, Assert.Single(guest.ItemSyncList));
 		string car = guest.GetActiveCar().NameReal;
 		int credits = guest.GameCredits;
 

@@ -1015,14 +1015,14 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking
             DeserializeLeaderboards(new JSONObject(SerializedLeaderboards));
 
             // Get unsynced item list
-            JSONObject jList = jObj.GetField(BRATEVELOnlineProtocol.UNSYNCED_ITEMS_LIST);
+            JSONObject jList = new JSONObject(JSONObject.GetString(jObj.GetField(BRATEVELOnlineProtocol.UNSYNCED_ITEMS_LIST)));
 
             if (jList != null)
             {
                 foreach (JSONObject item in jList.list)
                 {
                     string itemId = JSONObject.GetString(item.GetField(BRATEVELOnlineProtocol.UNSYNCED_ITEM));
-                    PlayerManager.ActiveProfile.AddItemToSyncList(itemId);
+                    ((DRWProfile)this).AddItemToSyncList(itemId);
                 }
             }
         }
