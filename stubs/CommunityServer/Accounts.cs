@@ -181,32 +181,28 @@ namespace CommunityServer
 		// One entry per user asked for, in order: the game data (gdata) of their stats and their challenge record.
 		JsonObject GetGameProfiles(Account me, NameValueCollection form)
 		{
-			List<string> users = UserList(form["ulist"], "ulist");
-			if (users == null)
+			return InfoList(form, (user, account) =>
 			{
-				return Error(BAD_JSON);
-			}
-			JsonArray list = new JsonArray();
-			foreach (string user in users)
-			{
-				Account account = FindUser(user);
 				JsonNode gameData = account == null || account.Stats == null ? null : account.Stats["gdata"];
 				int won, lost;
 				ChallengeRecord(user, out won, out lost);
-				list.Add(new JsonObject
+				return new JsonObject
 				{
 					["user"] = user,
 					["gdata"] = gameData == null ? new JsonObject() : gameData.DeepClone(),
 					["chwin"] = won,
 					["chlose"] = lost
-				});
-			}
-			JsonObject r = Ok();
-			r["infolist"] = list;
-			return r;
+				};
+			});
 		}
 
 		JsonObject GetUserProfiles(Account me, NameValueCollection form)
+		{
+			return InfoList(form, (user, account) => account == null ? new JsonObject { ["user"] = user } : ProfileJson(account));
+		}
+
+		// An `infolist` with one entry per user of the request's `ulist`, in order.
+		JsonObject InfoList(NameValueCollection form, Func<string, Account, JsonObject> entry)
 		{
 			List<string> users = UserList(form["ulist"], "ulist");
 			if (users == null)
@@ -216,8 +212,7 @@ namespace CommunityServer
 			JsonArray list = new JsonArray();
 			foreach (string user in users)
 			{
-				Account account = FindUser(user);
-				list.Add(account == null ? new JsonObject { ["user"] = user } : ProfileJson(account));
+				list.Add(entry(user, FindUser(user)));
 			}
 			JsonObject r = Ok();
 			r["infolist"] = list;
