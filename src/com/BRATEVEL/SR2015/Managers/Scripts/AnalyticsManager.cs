@@ -381,7 +381,7 @@ public class AnalyticsManager : MonoBehaviour
 
 	private void LogEvent(string eventName, params object[] values)
 	{
-		Debug.Log("Analytics event " + eventName + (values.Length > 0 ? ": " + string.Join(", ", values) : string.Empty));
+		SwrveComponent.Swrve_NamedEvent(eventName, values.Length > 0 ? ": " + string.Join(", ", values) : string.Empty);
 	}
 
 	private void UserUpdate(string property, object value)
