@@ -71,7 +71,7 @@ public static class Host
 		{
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
 			{
-				if (mb == null || !mb.enabled || !go.activeInHierarchy) continue;
+				if (mb == null || !mb.enabled || !go.active) continue;
 				MethodInfo m = FindMethod(mb.GetType(), method);
 				if (m == null) continue;
 				ParameterInfo[] ps = m.GetParameters();
@@ -165,7 +165,7 @@ public static class Host
 		lines.Add("scene: " + (sm != null ? sm.CurrentScene : Application.loadedLevelName));
 		foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
 		{
-			if (!go.activeInHierarchy) continue;
+			if (!go.active) continue;
 			string text = Label(go);
 			if (!string.IsNullOrEmpty(text)) lines.Add("  " + go.name + ": " + text.Replace("\n", " "));
 		}

@@ -27,10 +27,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag = "Untagged";
 		public int layer;
-		public bool activeSelf { get { return activeFlag; } }
-		public bool activeInHierarchy { get { return activeFlag && (transform.parent == null || transform.parent.go.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public void SetActive(bool value) { if (activeFlag == value) return; activeFlag = value; Engine.Refresh(this); }
+		// Unity 3's rule: an object's active flag is its own, whatever its parents' flags are
+		public bool active { get { return activeFlag; } set { if (activeFlag == value) return; activeFlag = value; Engine.Refresh(this); } }
 		public void SetActiveRecursively(bool state)
 		{
 			foreach (Transform t in transform.GetComponentsInChildren<Transform>(true)) t.go.activeFlag = state;
@@ -66,8 +64,7 @@ namespace UnityEngine
 		}
 		static void Collect(GameObject g, Type type, bool includeInactive, List<Component> found)
 		{
-			if (!includeInactive && !g.activeInHierarchy) return;
-			found.AddRange(g.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed));
+			if (includeInactive || g.activeFlag) found.AddRange(g.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed));
 			foreach (Transform child in g.transform.children.ToArray()) Collect(child.go, type, includeInactive, found);
 		}
 
@@ -84,16 +81,10 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = transform; t != null; t = t.parent) any |= Deliver(t.go, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
 
 		static bool Deliver(GameObject g, string methodName, object value)
 		{
-			if (!g.activeInHierarchy) return false;
+			if (!g.activeFlag) return false;
 			bool any = false;
 			foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
 			{
@@ -111,14 +102,14 @@ namespace UnityEngine
 			string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
 			foreach (GameObject g in Engine.LiveObjects())
 			{
-				if (g.name != parts[0] || !g.activeInHierarchy || (name.StartsWith("/") && g.transform.parent != null)) continue;
+				if (g.name != parts[0] || !g.activeFlag || (name.StartsWith("/") && g.transform.parent != null)) continue;
 				if (parts.Length == 1) return g;
 				Transform t = g.transform.Find(parts[1]);
-				if (t != null && t.go.activeInHierarchy) return t.go;
+				if (t != null && t.go.activeFlag) return t.go;
 			}
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).LastOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.LiveObjects().Where(g => g.tag == tag && g.activeFlag).ToArray(); }
 	}
 }

@@ -11,15 +11,13 @@ namespace UnityEngine
 	{
 		internal bool awoken, started, enabledState;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			MethodInfo m = Engine.FindMessage(GetType(), methodName, value);
 			IEnumerator routine = m == null ? null : Engine.Call(this, m, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0); }
@@ -27,9 +25,6 @@ namespace UnityEngine
 		{
 			Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Time.timeD + time, rate = repeatRate });
 		}
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -39,8 +34,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string method;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal int readyFrame;
@@ -73,12 +66,12 @@ namespace UnityEngine
 			{
 				foreach (MonoBehaviour mb in t.go.components.OfType<MonoBehaviour>().ToArray())
 				{
-					bool act = t.go.activeInHierarchy && !mb.destroyed;
+					bool act = t.go.activeFlag && !mb.destroyed;
 					if (act && !mb.awoken)
 					{
 						mb.awoken = true;
 						Call(mb, "Awake");
-						act = t.go.activeInHierarchy && !mb.destroyed;
+						act = t.go.activeFlag && !mb.destroyed;
 					}
 					bool on = act && mb.enabledFlag;
 					if (on != mb.enabledState)
@@ -128,15 +121,15 @@ namespace UnityEngine
 			return value == null ? none ?? one : one ?? none;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
-			if (owner.go == null || !owner.go.live || !owner.go.activeInHierarchy)
+			if (owner.go == null || !owner.go.live || !owner.go.activeFlag)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { owner = owner, routine = routine, method = method };
+			Coroutine c = new Coroutine { owner = owner };
 			c.stack.Push(routine);
 			coroutines.Add(c);
 			Step(c);

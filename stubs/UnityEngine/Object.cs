@@ -39,7 +39,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			GameObject[] active = Engine.LiveObjects().Where(g => g.activeInHierarchy).ToArray();
+			GameObject[] active = Engine.LiveObjects().Where(g => g.activeFlag).ToArray();
 			if (type == typeof(GameObject)) return active;
 			return active.SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed).Cast<Object>().ToArray();
 		}
@@ -71,8 +71,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { go.SendMessageUpwards(methodName, null, options); }
 	}
 
 	public class Behaviour : Component

@@ -88,7 +88,6 @@ namespace UnityEngine
 
 		// Levels load at the start of the next frame, as in Unity.
 		public static void LoadLevel(string name) { Engine.QueueScene(name, false); }
-		public static void LoadLevelAdditive(string name) { Engine.QueueScene(name, true); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.QueueScene(name, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.QueueScene(name, true); }
 	}

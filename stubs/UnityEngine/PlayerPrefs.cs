@@ -53,7 +53,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; Save(); }
 		public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { Remove(key); Save(); }
 		static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
 		public static void DeleteAll() { store = new Store(); Save(); }
 	}

@@ -219,8 +219,8 @@ public class BuyingTests
 	// The text of every active label, as the host's `show` prints it.
 	static string ScreenText()
 	{
-		return string.Join("\n", UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text)
-			.Concat(UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.Text)));
+		return string.Join("\n", UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().Where(t => t.gameObject.active).Select(t => t.text)
+			.Concat(UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => t.gameObject.active).Select(t => t.Text)));
 	}
 
 	// IAPManager posts a paid order to its receipt-verification server, a fixed URL this build cannot reach;

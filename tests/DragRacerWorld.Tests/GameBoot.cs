@@ -42,7 +42,7 @@ public static class GameBoot
 		if (seenStarterPacks != null) Profile.HasSeenStarterPacks = seenStarterPacks.Value;
 		if (starterPack == null) return;
 		// as the starter pack screen does it: the preloaded garage hears of the new car and makes it the active one
-		RunUntil(() => Scenes.GetSceneFromSceneDictionary("RootGarage_Scene") != null && !Scenes.GetSceneFromSceneDictionary("RootGarage_Scene").activeSelf, "the preloaded garage");
+		RunUntil(() => Scenes.GetSceneFromSceneDictionary("RootGarage_Scene") != null && !Scenes.GetSceneFromSceneDictionary("RootGarage_Scene").active, "the preloaded garage");
 		Profile.AddStarterPackIAP(ManagerFactory.Instance.IAPManager.GetStarterPackIAPByProductId(starterPack));
 	}
 

@@ -42,10 +42,10 @@ public class OnlineAccountTests : IDisposable
 
 		FacebookLoginPopup popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
-		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.active, "the racer name entry");
 
 		EnterName(popup, "J");
-		Assert.True(popup.nodeDragracerName.activeSelf);
+		Assert.True(popup.nodeDragracerName.active);
 		Assert.False(GameBoot.Profile.IsReal);
 
 		EnterName(popup, "Taken");
@@ -115,7 +115,7 @@ public class OnlineAccountTests : IDisposable
 		// signed in to Facebook as someone with no account yet, the player leaves the popup's name entry
 		FacebookLoginPopup popup = OpenLoginPopup();
 		popup.SendMessage("ConnectBtnPressed");
-		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.active, "the racer name entry");
 		popup.SendMessage("CancelConnectButtonPressed");
 		GameBoot.Scenes.LoadProfileEnterScene(SceneEnum.GARAGE_SCENE);
 		GameBoot.RunUntilScene("ProfileEntry_Scene");
@@ -161,7 +161,7 @@ public class OnlineAccountTests : IDisposable
 		FacebookLoginPopup popup = Object.FindObjectOfType<FacebookLoginPopup>();
 		Assert.NotNull(popup);
 		PlayerLoop.Frame();
-		GameBoot.RunUntil(() => popup.nodeFacebookConnect.activeSelf, "the Facebook connect screen");
+		GameBoot.RunUntil(() => popup.nodeFacebookConnect.active, "the Facebook connect screen");
 		return popup;
 	}
 

@@ -48,9 +48,9 @@ public class OnlineRacingTests : IDisposable
 		GameObject.Find("RootGarage_Scene").SendMessage("OnlineButtonPressed");
 		FacebookLoginPopup popup = UnityEngine.Object.FindObjectOfType<FacebookLoginPopup>();
 		PlayerLoop.Frame();
-		GameBoot.RunUntil(() => popup.nodeFacebookConnect.activeSelf, "the Facebook connect screen");
+		GameBoot.RunUntil(() => popup.nodeFacebookConnect.active, "the Facebook connect screen");
 		popup.SendMessage("ConnectBtnPressed");
-		GameBoot.RunUntil(() => popup.nodeDragracerName.activeSelf, "the racer name entry");
+		GameBoot.RunUntil(() => popup.nodeDragracerName.active, "the racer name entry");
 		popup.textFieldName.TypeText(racerName);
 		popup.SendMessage("CreateRacerBtnPressed");
 		GameBoot.RunUntil(() => popup == null && GameBoot.Profile.HasValidXMGID, racerName + " signed in");
@@ -94,11 +94,11 @@ public class OnlineRacingTests : IDisposable
 		wall.SendMessage("BRATEVELFriendButtonPressed");
 		wall.fieldFriendName.Text = "Nobody";
 		wall.SendMessage("PressButtonAddFriendByUserName");
-		GameBoot.RunUntil(() => wall.userNotExistsText.activeSelf, "the not-exists text");
+		GameBoot.RunUntil(() => wall.userNotExistsText.active, "the not-exists text");
 		wall.fieldFriendName.Text = "Bob";
 		wall.SendMessage("PressButtonAddFriendByUserName");
-		GameBoot.RunUntil(() => wall.userAddedText.activeSelf, "the user-added text");
-		Assert.False(wall.userNotExistsText.activeSelf);
+		GameBoot.RunUntil(() => wall.userAddedText.active, "the user-added text");
+		Assert.False(wall.userNotExistsText.active);
 
 		SignIn(bob, "2001", "Bob");
 		Assert.False(GameBoot.Profile.FriendExists("Alice"));
@@ -195,9 +195,9 @@ public class OnlineRacingTests : IDisposable
 		RaceWall();
 		OpponentSelectEnemyItem toBob = Item("Bob");
 		Assert.Equal(eUIChallengeStatus.SENT, toBob.opponent.status);
-		Assert.True(toBob.nudgeButton.activeSelf);
+		Assert.True(toBob.nudgeButton.active);
 		toBob.SendMessage("NudgeButtonPressed");
-		Assert.True(toBob.nudgeButtonSent.activeSelf);
+		Assert.True(toBob.nudgeButtonSent.active);
 		Item("Carol").SendMessage("DeleteRacerButtonPressed");
 		GameBoot.RunUntil(() => Item("Carol").opponent.status == eUIChallengeStatus.READY, "the challenge to Carol deleted");
 		SendChallenge("Carol");

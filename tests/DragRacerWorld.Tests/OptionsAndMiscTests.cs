@@ -47,8 +47,8 @@ public class OptionsAndMiscTests
 		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the start");
 		PlayerLoop.Frame();
 		GuiLayer gui = Object.FindObjectOfType<GuiLayer>();
-		Assert.True(gui.shifterMediumBg.activeSelf);
-		Assert.False(gui.shifterEasyBg.activeSelf);
+		Assert.True(gui.shifterMediumBg.active);
+		Assert.False(gui.shifterEasyBg.active);
 	}
 
 	[Fact]

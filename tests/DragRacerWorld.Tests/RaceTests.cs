@@ -138,10 +138,10 @@ public class RaceTests
 		Assert.Equal(10, Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>().Length);
 
 		CareerIcon(2).OnClick();
-		Assert.False(infoPopup.activeSelf);
+		Assert.False(infoPopup.active);
 
 		CareerIcon(1).OnClick();
-		Assert.True(infoPopup.activeSelf);
+		Assert.True(infoPopup.active);
 		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentInfoPopup/opponentNameText").GetComponent<tk2dTextMesh>().text);
 		Root("CareerMode_Scene").SendMessage("RaceButtonOpponentInfoPressed");
 		Root("CareerMode_Scene").SendMessage("RaceButtonRacerVsOpponentPressed");

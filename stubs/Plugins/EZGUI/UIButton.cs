@@ -1,5 +1,5 @@
 // Stand-in for EZ GUI's UIButton. The host presses it: Hold() (controlState ACTIVE, input PRESS),
-// Release() (input TAP, then methodToInvoke is invoked on scriptWithMethodToInvoke), or
+// Release() (input TAP), or
 // OnClick() (the OnClick message: both). A control that is not enabled takes no press.
 using UnityEngine;
 
@@ -10,9 +10,6 @@ public class UIButton : AutoSpriteControlBase
 		NORMAL,
 		ACTIVE
 	}
-
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
 
 	public CONTROL_STATE controlState { get; private set; }
 
@@ -34,10 +31,6 @@ public class UIButton : AutoSpriteControlBase
 		}
 		controlState = CONTROL_STATE.NORMAL;
 		OnInput(POINTER_INFO.INPUT_EVENT.TAP);
-		if (scriptWithMethodToInvoke != null && methodToInvoke.Length > 0)
-		{
-			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
-		}
 	}
 
 	public void OnClick()

@@ -1,7 +1,6 @@
-// Stand-in for 2D Toolkit's tk2dButton, as the project's customised copy is used (its delegate
-// type tk2dButtonPressedDelegate is in src/Thirdparty/Toolkit2D/SDK/tk2dButton.cs).
+// Stand-in for 2D Toolkit's tk2dButton, as the project's customised copy is used.
 // A press is the OnClick message (the host sends it, or calls OnClick): unless the button is
-// disabled or deactivated, it sends messageName to targetObject and raises ButtonPressedEvent.
+// disabled or deactivated, it sends messageName to targetObject.
 using UnityEngine;
 
 public class tk2dButton : MonoBehaviour
@@ -12,8 +11,6 @@ public class tk2dButton : MonoBehaviour
 	public bool buttonDeactivated;
 	public int buttonUpSpriteId;
 	public int buttonDownSpriteId;
-
-	public event tk2dButtonPressedDelegate ButtonPressedEvent;
 
 	public Camera viewCamera { get; set; }
 
@@ -35,10 +32,6 @@ public class tk2dButton : MonoBehaviour
 			return;
 		}
 		Pressed();
-		if (ButtonPressedEvent != null)
-		{
-			ButtonPressedEvent(this);
-		}
 	}
 
 	protected virtual void Pressed()

@@ -315,7 +315,6 @@ public class UIBSBonusInfoPanel : MonoBehaviour
 	private void HideAll()
 	{
 		gameObject.SetActiveRecursively(false);	
-		gameObject.active = true;
 	}
 	
 	private void HideAllTitles()

@@ -223,7 +223,6 @@ public class TutorialChallengeListItem : MonoBehaviour, INextButtonActivationHan
     private void UpdateStatus(eUIChallengeStatus status)
     {
         parent.SetActiveRecursively(false);
-        parent.active = true;
         switch(status)
         {
             case eUIChallengeStatus.READY:

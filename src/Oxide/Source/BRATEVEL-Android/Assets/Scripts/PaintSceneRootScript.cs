@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Com.BRATEVEL.BRATEVELLib.Data;
 using Com.BRATEVEL.UIFlow;
-using partsEnum = CarPartsEnum;
 
 public class PaintSceneRootScript : BRATEVELRootBase
 {
@@ -567,6 +566,18 @@ public class PaintSceneRootScript : BRATEVELRootBase
         {
 			ManagerFactory.Instance.PopupManager.CreateMenuPopup("UI/FacebookLoginPopup", ManagerFactory.Instance.PopupManager.gameObject);
         }
+    }
+
+    enum partsEnum
+    {
+        bkit,
+        fkit,
+        frame,
+        hood,
+        skit,
+        wing,
+        window,
+        wholeCar
     }
 
 }

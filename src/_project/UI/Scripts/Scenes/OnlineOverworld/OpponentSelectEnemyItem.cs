@@ -290,7 +290,6 @@ public class OpponentSelectEnemyItem : MonoBehaviour, IOpponentDisplay, INextBut
     {
 
         this.parent.SetActiveRecursively(false);
-        this.parent.active = true;
 
         switch (status)
         {

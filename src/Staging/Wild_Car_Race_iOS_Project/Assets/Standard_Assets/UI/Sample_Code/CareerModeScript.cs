@@ -449,7 +449,7 @@ public class CareerModeScript : BRATEVELRootBase
 		opponentCar.transform.localScale = carScale;
 		Color curColor = new Color(float.Parse(opponentInfo[labelDict["R"]]) / 255.0f, float.Parse(opponentInfo[labelDict["G"]]) / 255.0f, float.Parse(opponentInfo[labelDict["B"]]) / 255.0f);
 		ManagerFactory.Instance.CarManager.PaintCar(opponentCar, curColor);
-		CarData carData = opponentCar.GetComponent<CarData>();
+		CarData carData = opponentCar.GetComponentInChildren<CarData>();
 		
 		//This fixes the potential problem when carData.FakeName doesn't equal carName, that would break unlocking determination. This should always be right.
 		carData.FakeName = carName;
@@ -527,7 +527,7 @@ public class CareerModeScript : BRATEVELRootBase
 		opponentCar.transform.parent = raceVsOpponentPopupOpponentTransform.transform;
 		opponentCar.transform.localPosition = Vector3.zero;
 		opponentCar.transform.localScale = carScale;
-		opponentStatsBar.UpdateStatsBarSerialized(opponentCar.GetComponent<CarData>(), opponentCar.GetComponent<CarData>().FakeName);
+		opponentStatsBar.UpdateStatsBarSerialized(opponentCar.GetComponentInChildren<CarData>(), opponentCar.GetComponentInChildren<CarData>().FakeName);
 		
 		opponentInfoPopup.SetActiveRecursively(false);
 		raceVsOpponentPopup.SetActiveRecursively(true);
