@@ -19,7 +19,7 @@ public static class Host
 		// `dotnet run --project host -- SCENE` loads that scene instead of the first one (the balancing simulator: RaceSimulation)
 		Application.LoadLevel(args.Length > 0 ? args[0] : FIRST_SCENE);
 		PlayerLoop.Run(2);
-		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, slide OBJECT VALUE, hold OBJECT, release OBJECT, wait SECONDS, frames N, show, quit");
+		Console.WriteLine("Drag Racer World started. Commands: send METHOD [OBJECT], type OBJECT TEXT, finger down|move|up|tap X Y, slide OBJECT VALUE, hold OBJECT, release OBJECT, wait SECONDS, frames N, pause, resume, show, quit (OBJECT: NAME, or NAME#N for the Nth active one)");
 		string line;
 		while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -53,6 +53,8 @@ public static class Host
 		case "release": answer = Button(words[1]).Release(); break;
 		case "wait": PlayerLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture)); return "ok";
 		case "frames": PlayerLoop.Run(int.Parse(words[1])); return "ok";
+		case "pause": PlayerLoop.Pause(true); return "paused";
+		case "resume": PlayerLoop.Pause(false); return "resumed";
 		case "show": return Show();
 		case "quit": PlayerLoop.Quit(); return "ok";
 		default: return "unknown command: " + words[0];
@@ -61,11 +63,19 @@ public static class Host
 		return answer;
 	}
 
+	// OBJECT: NAME is the first active object of that name (GameObject.Find), NAME#N the Nth, in the order `show` lists them.
+	static GameObject Find(string name)
+	{
+		int hash = name.LastIndexOf('#'), n;
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) return GameObject.Find(name);
+		return Object.FindObjectsOfType<GameObject>().Where(go => go.name == name.Substring(0, hash)).ElementAtOrDefault(n - 1);
+	}
+
 	// A button press as the UI packages deliver it: METHOD on every active script that has it.
 	static string Send(string method, string objectName)
 	{
 		GameObject argObject = null;
-		if (objectName != null && (argObject = GameObject.Find(objectName)) == null) return "no active object " + objectName;
+		if (objectName != null && (argObject = Find(objectName)) == null) return "no active object " + objectName;
 		List<string> receivers = new List<string>();
 		foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
 		{
@@ -109,7 +119,7 @@ public static class Host
 
 	static string Type(string objectName, string text)
 	{
-		GameObject go = GameObject.Find(objectName);
+		GameObject go = Find(objectName);
 		if (go == null) return "no active object " + objectName;
 		UITextField field = go.GetComponent<UITextField>();
 		if (field != null) field.TypeText(text);
@@ -135,7 +145,7 @@ public static class Host
 	// A slider dragged to VALUE and let go (EZ GUI's slider input RELEASE).
 	static string Slide(string objectName, string value)
 	{
-		GameObject go = GameObject.Find(objectName);
+		GameObject go = Find(objectName);
 		UISlider slider = go != null ? go.GetComponent<UISlider>() : null;
 		if (slider == null) return "no slider " + objectName;
 		slider.Value = float.Parse(value, CultureInfo.InvariantCulture);
@@ -145,7 +155,7 @@ public static class Host
 
 	static HeldButton Button(string objectName)
 	{
-		GameObject go = GameObject.Find(objectName);
+		GameObject go = Find(objectName);
 		return new HeldButton(go != null ? go.GetComponent<UIButton>() : null, objectName);
 	}
 
