@@ -68,6 +68,29 @@ public class BuyingTests
 		});
 	}
 
+	// The store's free-DRP rows: Twitter and YouTube pay at once, Tapjoy opens its offer wall and pays nothing itself,
+	// SponsorPay asks a guest to sign in first.
+	[Fact]
+	public void FreeDRPRowsPayForTwitterAndYouTube_TapjoyOpensTheOfferWall_SponsorPayAsksAGuestToSignIn()
+	{
+		StartToStore();
+		int drp = GameBoot.Profile.PremiumCredits;
+		Press("EarnDRP tab");
+		foreach (string row in new[] { "Twitter", "Youtube" })
+		{
+			Press(row + "/UI_Short_Price_button");
+			PlayerLoop.RunSeconds(1);
+			Assert.Contains("You have earned 50 DRP.", ScreenText());
+			Press("OK button");
+		}
+		Assert.Equal(drp + 100, GameBoot.Profile.PremiumCredits);
+
+		Assert.Contains(".showOffers", GameBoot.Logged(() => Press("Tapjoy button")));
+		Assert.Equal(drp + 100, GameBoot.Profile.PremiumCredits);
+		Press("SponsorPay button");
+		Assert.Contains("You need to sign in to the BRATEVEL Community before doing the offer.", ScreenText());
+	}
+
 	[Fact]
 	public void FreeStarterPackConfirmedAddsItsCarBoostsAndDRP()
 	{

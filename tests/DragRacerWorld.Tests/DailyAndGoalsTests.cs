@@ -17,35 +17,6 @@ public class DailyAndGoalsTests
 		return popup.transform.Find("MessageBoxTitle").GetComponent<SpriteText>().Text;
 	}
 
-	// Drives the race to the post-race screen: gas held to the perfect band at the lights, an up-shift (a swipe
-	// on the shifter) at each blue RPM, NOS from second gear.
-	static void WinRace()
-	{
-		GameBoot.RunUntil(() => GameBoot.Scenes.IsRaceSceneActive() && !TransitionSceneScript.transitionInProgress, "the race screen");
-		RaceScript race = GameObject.FindWithTag("MainCamera").GetComponent<RaceScript>();
-		RacerScript player = race.PlayerScript;
-		UIButton gas = GameObject.Find("gasButton").GetComponent<UIButton>();
-		UIButton nos = GameObject.Find("nosButton").GetComponent<UIButton>();
-		for (; race.State == eRaceState.STARTING; PlayerLoop.Frame())
-		{
-			if (player.RPM < GameParameters.WHEELIE_PERFECT_RPM) gas.Hold(); else gas.Release();
-		}
-		GameBoot.RunUntil(() =>
-		{
-			if (player.RPM >= GameParameters.WHEELIE_PERFECT_RPM && player.Gear < GameParameters.NUM_GEARS)
-			{
-				FingerGestures.RaiseFingerMove(0, new Vector2(900, 200));
-				FingerGestures.RaiseFingerUp(0, new Vector2(900, 200));
-			}
-			if (player.Gear == 2 && !player.IsNosUsed && !player.IsNosPressed)
-			{
-				nos.Hold();
-				nos.Release();
-			}
-			return GameBoot.Scenes.CurrentScene == "PostRace_Scene" && !TransitionSceneScript.transitionInProgress;
-		}, "the post-race screen");
-	}
-
 	static CommunityServer.Server StartServer()
 	{
 		CommunityServer.Server server = new CommunityServer.Server();
@@ -75,7 +46,7 @@ public class DailyAndGoalsTests
 			start.SendMessage("OKPressed");
 			Assert.Equal(eRaceType.DAILY_CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 			int credits = GameBoot.Profile.GameCredits;
-			WinRace();
+			RaceTests.DriveRace();
 			Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 			Assert.Equal(fuel, GameBoot.Profile.FuelPercentage);
 			Assert.Equal(10, Daily.DailyChallengeDiscount);
@@ -121,7 +92,7 @@ public class DailyAndGoalsTests
 	[Fact]
 	public void GoalCompletedPaysAndIsSaved()
 	{
-		GameBoot.Start(null, true, true, GameBoot.FREE_STARTER_PACK);
+		GameBoot.Start(null, true, false, GameBoot.FREE_STARTER_PACK);
 		GameBoot.RunUntilScene("Garage_Scene");
 		PlayerLoop.Frame();
 		GameObject popup = ManagerFactory.Instance.PopupManager.ActivePopup;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -18,8 +19,9 @@ public static class GameBoot
 
 	/// <summary>
 	/// A fresh PlayerPrefs folder (or the given one, for a restart), then the Loading scene. With tutorialDone /
-	/// seenStarterPacks / starterPack (an IAPManager starter pack id, given as the free pack is) set, the profile
-	/// gets them as soon as it exists, before the splash decides where to go.
+	/// seenStarterPacks set, the profile gets them as soon as it exists, before the splash decides where to go; with
+	/// starterPack (an IAPManager starter pack id) the player takes that pack on the starter pack screen, which the
+	/// splash shows after the tutorial until the packs are seen.
 	/// </summary>
 	public static void Start(string prefsDir = null, bool? tutorialDone = null, bool? seenStarterPacks = null, string starterPack = null)
 	{
@@ -41,9 +43,11 @@ public static class GameBoot
 		if (tutorialDone != null) Profile.IsTutorialDone = tutorialDone.Value;
 		if (seenStarterPacks != null) Profile.HasSeenStarterPacks = seenStarterPacks.Value;
 		if (starterPack == null) return;
-		// as the starter pack screen does it: the preloaded garage hears of the new car and makes it the active one
-		RunUntil(() => Scenes.GetSceneFromSceneDictionary("RootGarage_Scene") != null && !Scenes.GetSceneFromSceneDictionary("RootGarage_Scene").active, "the preloaded garage");
-		Profile.AddStarterPackIAP(ManagerFactory.Instance.IAPManager.GetStarterPackIAPByProductId(starterPack));
+		// the pack's button on the starter pack screen, then OK on the confirmation the free pack asks for
+		RunUntilScene("StarterPack_Scene");
+		GameObject screen = Scenes.ActiveRootObject;
+		screen.SendMessage("BuyStarterPackButtonPressed", screen.GetComponentsInChildren<tk2dButtonWithSender>().Single(b => b.senderTag == starterPack));
+		GameObject.Find("OK button").GetComponent<tk2dButton>().OnClick();
 	}
 
 	/// <summary>
@@ -53,7 +57,7 @@ public static class GameBoot
 	/// </summary>
 	public static void StartTo(string scene = "Garage_Scene", bool tutorialDone = true, string starterPack = FREE_STARTER_PACK)
 	{
-		Start(null, tutorialDone, true, starterPack);
+		Start(null, tutorialDone, starterPack == null, starterPack);
 		RunUntilScene(scene);
 		GenericConfirmationPopup popup;
 		while ((popup = InfoPopup()) != null)
@@ -68,6 +72,26 @@ public static class GameBoot
 		GameObject active = ManagerFactory.Instance.PopupManager.ActivePopup;
 		GenericConfirmationPopup popup = active != null ? active.GetComponent<GenericConfirmationPopup>() : null;
 		return popup != null && string.IsNullOrEmpty(popup.okMessage) ? popup : null;
+	}
+
+	// What the game logs while the action runs (the stand-ins log the SDK and JNI calls they get).
+	public static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		string quiet = Environment.GetEnvironmentVariable("UNITY_LOG_QUIET");
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		Environment.SetEnvironmentVariable("UNITY_LOG_QUIET", null);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Environment.SetEnvironmentVariable("UNITY_LOG_QUIET", quiet);
+		}
+		return log.ToString();
 	}
 
 	// a new process's event hub (the game keeps it in a static field)

@@ -121,7 +121,7 @@ public class OnlineRacingTests : IDisposable
 		GameBoot.Scenes.LoadRaceOptionsScene();
 		GameBoot.RunUntilScene("RaceOptions_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("RaceButtonPressed");
-		DriveRace();
+		RaceTests.DriveRace();
 		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 		float time = ManagerFactory.Instance.RaceStatsManager.RacerTime;
 		// the profile goes to the server every PROFILE_SAVE_INTERVAL seconds, its new bests with it
@@ -141,12 +141,6 @@ public class OnlineRacingTests : IDisposable
 		Assert.Equal("1", entry.rankMesh.text);
 		Assert.Equal("Alice", entry.userNameMesh.text);
 		Assert.Equal(((long)(time * 1000) / 1000f).ToString(), entry.scoreMesh.text);
-	}
-
-	// A race driven from its screen to the post-race screen, as the race tests drive one.
-	static RaceScript DriveRace()
-	{
-		return (RaceScript)typeof(RaceTests).GetMethod("DriveRace", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 	}
 
 	// The race wall, once the player's challenges and friends are on it; its list item for a racer.
@@ -174,7 +168,7 @@ public class OnlineRacingTests : IDisposable
 		Item(user).SendMessage("ChallengeButtonPressed");
 		GameBoot.RunUntilScene("ChallengePreview_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
-		DriveRace();
+		RaceTests.DriveRace();
 		Assert.Equal(eRaceType.TIME_TRIAL, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		PlayerLoop.RunSeconds(1);
 	}
@@ -225,7 +219,7 @@ public class OnlineRacingTests : IDisposable
 		fromAlice.SendMessage("AcceptChallengeButtonPressed");
 		GameBoot.RunUntilScene("ChallengePreview_Scene");
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
-		RaceScript race = DriveRace();
+		RaceScript race = RaceTests.DriveRace();
 		Assert.Equal(eRaceType.CHALLENGE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		// the ghost drove Alice's recorded race (the result is decided by her recorded end time)
 		Assert.IsType<GhostRaceAI>(race.RaceAIScript);
@@ -280,7 +274,7 @@ public class OnlineRacingTests : IDisposable
 		int wins = GameBoot.Profile.OnlineWins, losses = GameBoot.Profile.OnlineLosses, offline = GameBoot.Profile.OfflineWins + GameBoot.Profile.OfflineLosses;
 		GameBoot.Scenes.ActiveRootObject.SendMessage("NextButtonPressed");
 		Assert.Equal(bobsCar.NameFake, ManagerFactory.Instance.CarManager.CurOpponentCar.GetComponent<CarData>().FakeName);
-		DriveRace();
+		RaceTests.DriveRace();
 		Assert.Equal(eRaceType.ONLINE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		bool won = ManagerFactory.Instance.RaceStatsManager.IsRaceWon;
 		Assert.Equal(wins + (won ? 1 : 0), GameBoot.Profile.OnlineWins);

@@ -74,6 +74,56 @@ public class OptionsAndMiscTests
 		}
 	}
 
+	// A race's fuel sets the local notification of a full tank while alerts are on (as they start); none once the
+	// options switched them off.
+	[Fact]
+	public void UsingFuelRegistersTheFuelNotificationOnlyWithAlertsOn()
+	{
+		foreach (bool alerts in new[] { true, false })
+		{
+			GameBoot.StartTo("Garage_Scene");
+			if (!alerts)
+			{
+				GameBoot.Scenes.LoadOptionsScene();
+				GameBoot.RunUntilScene("Options_Scene");
+				Press("AlertsOnButton");
+			}
+			string log = GameBoot.Logged(() => RaceTests.QuickRace());
+			Assert.Equal(100 - GameParameters.FUEL_PER_RACE, GameBoot.Profile.FuelPercentage);
+			Assert.Equal(alerts, log.Contains("BRATEVELLocalNotification.Instance.RegisterNotification"));
+		}
+	}
+
+	// The back key in the garage asks to quit: Cancel keeps the garage, OK ends the game.
+	[Fact]
+	public void QuitPopupCancelKeepsTheGarageAndOKEndsTheGame()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		Host.Execute("send BackButtonPressed");
+		Assert.Contains("Are you sure you want to quit?", Host.Execute("show"));
+		Host.Execute("send OnClick Cancel button");
+		Assert.DoesNotContain("quit", Host.Execute("show"));
+		Assert.Equal("Garage_Scene", GameBoot.Scenes.CurrentScene);
+
+		Host.Execute("send BackButtonPressed");
+		Host.Execute("send OnClick OK button");
+		Assert.True(PlayerLoop.QuitRequested);
+	}
+
+	// A level-up asks for a rating from level 5 on.
+	[Fact]
+	public void ALevelUpAsksForARatingFromLevelFiveOn()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		DRWProfile profile = GameBoot.Profile;
+		int[] levels = ManagerFactory.Instance.LevelsData.levelsList;
+		profile.ExperiencePoints = levels[4] - 1;
+		profile.RecalculateLevel();
+		Assert.DoesNotContain("askForReviewNow", GameBoot.Logged(() => profile.AddBonusExperience(1)));
+		Assert.Contains("askForReviewNow", GameBoot.Logged(() => profile.AddBonusExperience(levels[5] - profile.ExperiencePoints)));
+		Assert.Equal(5, profile.PlayerLevel);
+	}
+
 	static void Press(string button)
 	{
 		GameObject.Find(button).GetComponent<tk2dButton>().OnClick();

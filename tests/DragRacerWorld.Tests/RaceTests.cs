@@ -36,7 +36,7 @@ public class RaceTests
 		Root("RaceOptions_Scene").SendMessage("RaceButtonPressed");
 	}
 
-	static RaceScript QuickRace()
+	internal static RaceScript QuickRace()
 	{
 		PressRace();
 		return RaceScreen();
@@ -56,7 +56,7 @@ public class RaceTests
 
 	// Drives a race from its screen to the post-race screen: gas held to the perfect band at the lights, an up-shift
 	// (a swipe up on the Easy shifter) at each blue RPM, NOS from second gear.
-	static RaceScript DriveRace()
+	internal static RaceScript DriveRace()
 	{
 		RaceScript race = RaceScreen();
 		RacerScript player = race.PlayerScript;
@@ -137,9 +137,6 @@ public class RaceTests
 		GameObject infoPopup = Root("CareerMode_Scene").GetComponent<CareerModeScript>().opponentInfoPopup;
 		Assert.Equal(10, Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>().Length);
 
-		CareerIcon(2).OnClick();
-		Assert.False(infoPopup.active);
-
 		CareerIcon(1).OnClick();
 		Assert.True(infoPopup.active);
 		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentInfoPopup/opponentNameText").GetComponent<tk2dTextMesh>().text);
@@ -153,6 +150,20 @@ public class RaceTests
 		GameBoot.RunUntilScene("CareerMode_Scene");
 		Assert.False(CareerIcon(2).ButtonDisabled);
 		Assert.True(CareerIcon(3).ButtonDisabled);
+	}
+
+	// The ladder's icons pressed through the host: the third (locked) opens nothing to race, the first its opponent.
+	[Fact]
+	public void LockedCareerOpponentPressedOpensNoRace()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		GameBoot.Scenes.LoadCareerModeScene(SceneEnum.GARAGE_SCENE);
+		GameBoot.RunUntilScene("CareerMode_Scene");
+
+		Assert.Equal("sent OnClick to racer 1(Clone).tk2dButtonWithIndex", Host.Execute("send OnClick racer 1(Clone)#3"));
+		Assert.DoesNotContain("opponentNameText", Host.Execute("show"));
+		Host.Execute("send OnClick racer 1(Clone)#1");
+		Assert.Contains("opponentNameText: Rookie Rick", Host.Execute("show"));
 	}
 
 	[Fact]
@@ -200,19 +211,10 @@ public class RaceTests
 		Assert.Equal("2", GameObject.Find("LevelUp(Clone)/levelNumberLabel").GetComponent<tk2dTextMesh>().text);
 	}
 
-	// A player racer with the starter car, outside a race screen.
+	// The player's racer of a quick race screen (the race scene's racer with the starter car under it), before the lights.
 	static RacerScript Racer()
 	{
-		GameObject racer = new GameObject("Player");
-		racer.tag = "playerSprite";
-		RacePhysicsScript physics = racer.AddComponent<RacePhysicsScript>();
-		RacerScript script = racer.AddComponent<RacerScript>();
-		GameObject car = ManagerFactory.Instance.CarManager.LoadCarByName("Honda Civic");
-		car.GetComponent<CarData>().CopyData(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName("Honda Civic"));
-		car.transform.parent = racer.transform;
-		physics.Init();
-		script.Init();
-		return script;
+		return QuickRace().PlayerScript;
 	}
 
 	[Fact]
@@ -248,9 +250,9 @@ public class RaceTests
 			RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Okay, RacerScript.RaceStartType.Good, RacerScript.RaceStartType.Good,
 			RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.Perfect, RacerScript.RaceStartType.BurnOut, RacerScript.RaceStartType.BurnOut
 		};
+		RacerScript racer = Racer();
 		for (int i = 0; i < rpms.Length; i++)
 		{
-			RacerScript racer = Racer();
 			racer.RPM = rpms[i];
 			racer.checkStartBonus();
 			Assert.Equal(bonuses[i] + " at " + rpms[i], racer.RaceStartBonus + " at " + rpms[i]);
