@@ -189,4 +189,17 @@ public class CustomizeTests
 		GameBoot.RunUntilScene("Garage_Scene");
 		Assert.Equal("00", SavedCar().CarStats.CarCustomParts.RimId);
 	}
+
+	[Fact]
+	public void CustomizePopupButtonPressedAsTheButtonReachesItsScreen()
+	{
+		GameBoot.StartTo();
+		PlayerLoop.Frame(); // the transition screen goes off, closing menu popups
+		GameObject.Find("RootGarage_Scene/customizeButton").GetComponent<tk2dButton>().OnClick();
+		PlayerLoop.Frame();
+
+		GameObject.Find("popup menu custom buttons(Clone)/Tune button").GetComponent<tk2dButton>().OnClick();
+
+		GameBoot.RunUntilScene("Tune_Scene");
+	}
 }
