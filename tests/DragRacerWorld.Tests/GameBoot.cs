@@ -45,8 +45,7 @@ public static class GameBoot
 		if (starterPack == null) return;
 		// the pack's button on the starter pack screen, then OK on the confirmation the free pack asks for
 		RunUntilScene("StarterPack_Scene");
-		GameObject screen = Scenes.ActiveRootObject;
-		screen.SendMessage("BuyStarterPackButtonPressed", screen.GetComponentsInChildren<tk2dButtonWithSender>().Single(b => b.senderTag == starterPack));
+		Scenes.ActiveRootObject.GetComponentsInChildren<tk2dButtonWithSender>().Single(b => b.senderTag == starterPack).OnClick();
 		GameObject.Find("OK button").GetComponent<tk2dButton>().OnClick();
 	}
 
