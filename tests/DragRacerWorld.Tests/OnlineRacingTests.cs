@@ -372,4 +372,21 @@ public class OnlineRacingTests : IDisposable
 			return client.PostAsync(server.Url + function, content).Result.Content.ReadAsStringAsync().Result;
 		}
 	}
+
+	[Fact]
+	public void TutorialChallengeAcceptedFromTheRaceWallIsWonWithGoodInput()
+	{
+		GameBoot.StartTo("Garage_Scene");
+		ManagerFactory.Instance.NextButtonUIFlowManager.JumpToNode(Com.BRATEVEL.UIFlow.NextButtonUIFlowEnum.RaceWall_Intro);
+		GameBoot.Scenes.LoadRaceWall();
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		GameBoot.Scenes.ActiveRootObject.GetComponentInChildren<TutorialChallengeListItem>().nextButton.GetComponent<tk2dButton>().OnClick();
+		GameBoot.RunUntilScene("ChallengePreview_Scene");
+		// RACE shows the "Connecting..." popup; the race screen must not be left under it
+		GameBoot.Scenes.ActiveRootObject.transform.Find("Race button").GetComponent<tk2dButton>().OnClick();
+		DriveRace();
+		Assert.Equal(eRaceType.TUTORIAL_CHALLENGE_RECEIVE, ManagerFactory.Instance.RaceStatsManager.RaceType);
+		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Null(GameObject.Find("Loading online Popup(Clone)"));
+	}
 }

@@ -273,7 +273,7 @@ public class RaceTests
 		Assert.Equal(eRaceResult.LOST_RACE, race.Result);
 		Assert.False(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 		Assert.Equal(credits + profile.CurrentRaceData.credits, profile.GameCredits);
-		Assert.Equal("--.---", GameObject.Find("RootPostRace_Scene/raceTimeLabel").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal("--.---", GameObject.Find("RootPostRace_Scene/timeandSpeed/timeAndSpeedObj/raceTimeLabel").GetComponent<tk2dTextMesh>().text);
 	}
 
 	[Fact]
