@@ -378,7 +378,7 @@ public class OnlineRacingTests : IDisposable
 		GameBoot.RunUntilScene("ChallengePreview_Scene");
 		// RACE shows the "Connecting..." popup; the race screen must not be left under it
 		GameBoot.Scenes.ActiveRootObject.transform.Find("Race button").GetComponent<tk2dButton>().OnClick();
-		DriveRace();
+		RaceTests.DriveRace();
 		Assert.Equal(eRaceType.TUTORIAL_CHALLENGE_RECEIVE, ManagerFactory.Instance.RaceStatsManager.RaceType);
 		Assert.True(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
 		Assert.Null(GameObject.Find("Loading online Popup(Clone)"));
