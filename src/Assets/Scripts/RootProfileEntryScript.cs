@@ -59,6 +59,13 @@ public class RootProfileEntryScript : BRATEVELRootBase
 		RemoveCheckCollider(fieldRacerName);
 		RemoveCheckCollider(fieldEmail);
 		RemoveCheckCollider(fieldPassword);
+		
+		BRATEVELEventManager.Instance.AddListener(NewRealAccountCreated, "NewRealAccountCreated");
+		BRATEVELEventManager.Instance.AddListener(FirstRealAccountCreated, "FirstRealAccountCreated");
+		BRATEVELEventManager.Instance.AddListener(FatalErrorCreateProfile, "FatalErrorCreateProfile");
+		BRATEVELEventManager.Instance.AddListener(FatalErrorAuthenticatingNewPlayer, "FatalErrorAuthenticatingNewPlayer");
+		BRATEVELEventManager.Instance.AddListener(AuthenticationErrorWrongLogin, "AuthenticationErrorWrongLogin");
+		BRATEVELEventManager.Instance.AddListener(AccountRecoveryAccepted, "AccountRecoveryAccepted");
 	}
 	
 	void RemoveCheckCollider(UITextField field)
@@ -73,6 +80,12 @@ public class RootProfileEntryScript : BRATEVELRootBase
 	{
 		RootOnDestroy();
 		DestroyLoadingPopup();
+		BRATEVELEventManager.Instance.DetachListener(NewRealAccountCreated, "NewRealAccountCreated");
+		BRATEVELEventManager.Instance.DetachListener(FirstRealAccountCreated, "FirstRealAccountCreated");
+		BRATEVELEventManager.Instance.DetachListener(FatalErrorCreateProfile, "FatalErrorCreateProfile");
+		BRATEVELEventManager.Instance.DetachListener(FatalErrorAuthenticatingNewPlayer, "FatalErrorAuthenticatingNewPlayer");
+		BRATEVELEventManager.Instance.DetachListener(AuthenticationErrorWrongLogin, "AuthenticationErrorWrongLogin");
+		BRATEVELEventManager.Instance.DetachListener(AccountRecoveryAccepted, "AccountRecoveryAccepted");
 	}
 	
 	void CreateOnlineProfile()

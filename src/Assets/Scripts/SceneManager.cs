@@ -35,6 +35,7 @@ public class SceneManager : MonoBehaviour
 	private bool isLoading = false;
 	private SceneEnum lastRaceScene = SceneEnum.NONE;
 	private GameObject rootBeforeStore;
+	private Transform[] shownBeforeStore;
 	private ArrayList sceneSequence = new ArrayList();
 	private SceneEnum sequenceReturnScene = SceneEnum.NONE;
 
@@ -202,6 +203,13 @@ public class SceneManager : MonoBehaviour
 		else
 		{
 			Destroy(root);
+		}
+		if (root.name == ROOT_PREFIX + STORE_SCENE && rootBeforeStore != null)
+		{
+			// the store is left for another screen: the one kept under it is left too
+			root = rootBeforeStore;
+			rootBeforeStore = null;
+			LeaveRoot(root);
 		}
 	}
 
@@ -382,37 +390,56 @@ public class SceneManager : MonoBehaviour
 	#region Store
 
 	/// <summary>
-	/// The previous screen is kept (deactivated, not destroyed) to come back to from the store.
+	/// The previous screen is kept to come back to from the store: what it shows is switched off, its root stays on, so
+	/// that coming back does not run its OnEnable (a post-race screen's end of the race) again. The store is switched on
+	/// before its tab is pressed, as its code starts a coroutine.
 	/// </summary>
-	private GameObject PrepareStore(GameObject previousRoot, StoreScrollListTag storeTag)
+	private void PrepareStore(GameObject previousRoot, StoreScrollListTag storeTag)
 	{
 		rootBeforeStore = previousRoot != null ? previousRoot : activeRootObject;
 		if (rootBeforeStore != null)
 		{
-			rootBeforeStore.SetActiveRecursively(false);
+			shownBeforeStore = rootBeforeStore.GetComponentsInChildren<Transform>();
+			foreach (Transform shown in shownBeforeStore)
+			{
+				if (shown != rootBeforeStore.transform)
+				{
+					shown.gameObject.active = false;
+				}
+			}
 		}
 		activeRootObject = null;
 		GameObject storeRoot = GetSceneFromSceneDictionary(ROOT_PREFIX + STORE_SCENE);
+		SwitchToScene(storeRoot);
 		storeRoot.GetComponent<StoreSceneScript>().PressStoreButton(storeTag);
-		return storeRoot;
 	}
 
 	public void LoadStoreScene(GameObject previousRoot, StoreScrollListTag storeTag)
 	{
 		PrepareStore(previousRoot, storeTag);
-		TransitionSceneScript.TransitionToScene(STORE_SCENE);
 	}
 
 	public void SwitchToStoreScene(GameObject previousRoot, StoreScrollListTag storeTag)
 	{
-		SwitchToScene(PrepareStore(previousRoot, storeTag));
+		PrepareStore(previousRoot, storeTag);
 	}
 
 	public void LoadPreviousSceneFromStore(GameObject storeRoot)
 	{
-		if (rootBeforeStore != null)
+		GameObject previousRoot = rootBeforeStore;
+		rootBeforeStore = null;
+		if (previousRoot != null)
 		{
-			SwitchToScene(rootBeforeStore);
+			LeaveRoot(storeRoot);
+			activeRootObject = previousRoot;
+			currentScene = previousRoot.name.Substring(ROOT_PREFIX.Length);
+			foreach (Transform shown in shownBeforeStore)
+			{
+				if (shown != null)
+				{
+					shown.gameObject.active = true;
+				}
+			}
 		}
 		else
 		{

@@ -132,6 +132,7 @@ public class DailyChallengeController : MonoBehaviour
         BRATEVELEventManager.Instance.AddListener(BuyMoreDRPDailyChallenge, "BuyMoreDRPDailyChallenge");
         BRATEVELEventManager.Instance.AddListener(BuyMoreCRDailyChallenge, "BuyMoreCRDailyChallenge");
         BRATEVELEventManager.Instance.AddListener(PurchaseCarAcceptedDailyChallenge, "PurchaseCarAcceptedDailyChallenge");
+        BRATEVELEventManager.Instance.AddListener(ReturnFromStore, "ExitStore");
     }
 
     void OnDestroy()
@@ -139,6 +140,7 @@ public class DailyChallengeController : MonoBehaviour
         BRATEVELEventManager.Instance.DetachListener(BuyMoreDRPDailyChallenge, "BuyMoreDRPDailyChallenge");
         BRATEVELEventManager.Instance.DetachListener(BuyMoreCRDailyChallenge, "BuyMoreCRDailyChallenge");
         BRATEVELEventManager.Instance.DetachListener(PurchaseCarAcceptedDailyChallenge, "PurchaseCarAcceptedDailyChallenge");
+        BRATEVELEventManager.Instance.DetachListener(ReturnFromStore, "ExitStore");
     }
 
     IEnumerator RequestDailyChallenge(bool inBackgroundOfGarage, bool showPopup)

@@ -1251,7 +1251,8 @@ public class DRWProfile : BRATEVELOnlineGameProfile
 
     public void AddLossExperience()
     {
-        ExperiencePoints += (int)((baseXP + (xpMultiplier * PlayerLevel))*.30f); //trompexperience
+        raceData.xp = (int)((baseXP + (xpMultiplier * PlayerLevel))*.30f);
+        ExperiencePoints += raceData.xp; //trompexperience
         CalculateLevel();
     }	
 	public void AddBonusExperience(int amount)
@@ -1421,6 +1422,11 @@ public class DRWProfile : BRATEVELOnlineGameProfile
 	public override bool IsPlayerReady()
 	{
 		return IsTutorialDone;
+	}
+
+	public override void SetPlayerReady(bool isPlayerReady)
+	{
+		IsTutorialDone = isPlayerReady;
 	}
 	public void RechargeFuel()
 	{
