@@ -187,4 +187,41 @@ public class DailyAndGoalsTests
 		Assert.Equal(new[] { "BeatBestTime", "PurchaseLevel1Upgrade", "WinFirstRace" }, ActiveGoals());
 		Assert.Equal("Buy1Car,ReachLevel2", string.Join(",", GameBoot.Profile.GoalController.GetCompletedIds().Split(',').OrderBy(id => id)));
 	}
+
+	[Fact]
+	public void BackFromTheStoreAfterTheDailyChallengePaysNothingAndItsPopupComesBack()
+	{
+		CommunityServer.Server server = StartServer();
+		try
+		{
+			GameBoot.StartTo("Garage_Scene");
+			GameBoot.RunUntil(() => Daily.CurrentChallenge != null, "today's challenge fetched by the garage");
+			Daily.ShowDailyChallengePopup();
+			PlayerLoop.Frame();
+			Popup("Daily Challenge time standard Popup Green surround").SendMessage("OKPressed");
+			WinRace();
+			int credits = GameBoot.Profile.GameCredits;
+			PlayerLoop.Frame();
+			// Buy Car, the goal's OK, then Get DRP: not enough DRP for the car
+			Popup("Daily Challenge Popup Green surround").SendMessage("OKPressed");
+			PlayerLoop.Frame();
+			Popup("PopupDialogNoCancel").SendMessage("OKPressed");
+			PlayerLoop.Frame();
+			Assert.Equal("Purchase Failed", Title(Popup("PopupDialog")));
+			Popup("PopupDialog").SendMessage("OKPressed");
+			GameBoot.RunUntilScene("Store_Scene");
+
+			GameObject.Find("RootStore_Scene").SendMessage("BackButtonPressed");
+			PlayerLoop.Frame();
+			Assert.Equal("PostRace_Scene", GameBoot.Scenes.CurrentScene);
+			Assert.Equal(credits, GameBoot.Profile.GameCredits);
+			Assert.Equal(10, Daily.DailyChallengeDiscount);
+			Assert.Equal("Daily Challenge Complete", Title(Popup("Daily Challenge Popup Green surround")));
+		}
+		finally
+		{
+			server.Stop();
+			Environment.SetEnvironmentVariable("DRW_SERVER_URL", null);
+		}
+	}
 }

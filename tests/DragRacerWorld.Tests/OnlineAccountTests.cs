@@ -69,6 +69,11 @@ public class OnlineAccountTests : IDisposable
 		Assert.Equal(racer.GameCredits, recovered.GameCredits);
 		Assert.Equal(racer.ExperiencePoints, recovered.ExperiencePoints);
 		Assert.Equal(car, ((CarListEntry)Assert.Single(recovered.GetPurchasedCars())).NameReal);
+		// a restart goes on with the recovered account, not into the tutorial
+		PlayerLoop.Quit();
+		GameBoot.Start(GameBoot.PrefsDir);
+		GameBoot.RunUntil(() => GameBoot.Scenes.CurrentScene != string.Empty && !TransitionSceneScript.transitionInProgress, "the first screen");
+		Assert.Equal("Garage_Scene", GameBoot.Scenes.CurrentScene);
 	}
 
 	[Fact]

@@ -316,4 +316,19 @@ public class RaceTests
 			Assert.Equal(gears[i], race.PlayerScript.Gear);
 		}
 	}
+
+	[Fact]
+	public void LostRaceShowsItsOwnThirtyPercentXp()
+	{
+		DRWProfile profile = BootWithCar();
+		profile.AddExperience(); // a won race's 125 XP, shown before
+		RaceScript race = QuickRace();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the green light");
+
+		race.OpponentScript.RacerDistance = race.Length + 1;
+		GameBoot.RunUntil(() => Root("PostRace_Scene") != null && !TransitionSceneScript.transitionInProgress, "the post-race screen");
+
+		Assert.False(ManagerFactory.Instance.RaceStatsManager.IsRaceWon);
+		Assert.Equal("37", GameObject.Find("RootPostRace_Scene/xpEarned").GetComponent<tk2dTextMesh>().text);
+	}
 }
