@@ -170,7 +170,7 @@ public class DailyAndGoalsTests
 			Daily.ShowDailyChallengePopup();
 			PlayerLoop.Frame();
 			Popup("Daily Challenge time standard Popup Green surround").SendMessage("OKPressed");
-			WinRace();
+			RaceTests.DriveRace();
 			int credits = GameBoot.Profile.GameCredits;
 			PlayerLoop.Frame();
 			// Buy Car, the goal's OK, then Get DRP: not enough DRP for the car
