@@ -132,14 +132,14 @@ public class RaceTests
 	public void CareerWinOverOpponentOneUnlocksTwoAndLockedOpponentsAreRefused()
 	{
 		DRWProfile profile = BootWithCar();
-		GameBoot.Scenes.LoadCareerModeScene(SceneEnum.GARAGE_SCENE);
+		// the race wall's career entry: its NEXT opens the career screen on the next opponent, and the wall goes off
+		GameBoot.Scenes.LoadRaceWall();
+		GameBoot.RunUntilScene("RaceWall_Scene");
+		Host.Execute("send OnClick Next button");
 		GameBoot.RunUntilScene("CareerMode_Scene");
-		GameObject infoPopup = Root("CareerMode_Scene").GetComponent<CareerModeScript>().opponentInfoPopup;
-		Assert.Equal(10, Root("CareerMode_Scene").GetComponentsInChildren<tk2dButtonWithIndex>().Length);
-
-		CareerIcon(1).OnClick();
-		Assert.True(infoPopup.active);
-		Assert.Equal("Rookie Rick", GameObject.Find("RootCareerMode_Scene/opponentInfoPopup/opponentNameText").GetComponent<tk2dTextMesh>().text);
+		string screen = Host.Execute("show");
+		Assert.Contains("opponentNameText: Rookie Rick", screen);
+		Assert.DoesNotContain("Next opponent", screen);
 		Root("CareerMode_Scene").SendMessage("RaceButtonOpponentInfoPressed");
 		Root("CareerMode_Scene").SendMessage("RaceButtonRacerVsOpponentPressed");
 		DriveRace();

@@ -35,6 +35,7 @@ public class SceneManager : MonoBehaviour
 	private bool isLoading = false;
 	private SceneEnum lastRaceScene = SceneEnum.NONE;
 	private GameObject rootBeforeStore;
+	private GameObject rootToLeave;
 	private Transform[] shownBeforeStore;
 	private ArrayList sceneSequence = new ArrayList();
 	private SceneEnum sequenceReturnScene = SceneEnum.NONE;
@@ -175,11 +176,16 @@ public class SceneManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the previous root (the active one when null) and shows the transition screen, which brings up the scene.
+	/// Shows the transition screen, which brings up the scene; the previous root (the active one when null) is left
+	/// when the new one is up (UpdateActiveRootObject), so what the caller does after this still happens on it.
 	/// </summary>
 	private void Transition(GameObject previousRoot, string sceneName)
 	{
-		LeaveRoot(previousRoot);
+		if (rootToLeave != null)
+		{
+			LeaveRoot(rootToLeave);
+		}
+		rootToLeave = previousRoot != null ? previousRoot : activeRootObject;
 		TransitionSceneScript.TransitionToScene(sceneName);
 	}
 
@@ -206,10 +212,13 @@ public class SceneManager : MonoBehaviour
 		}
 		if (root.name == ROOT_PREFIX + STORE_SCENE && rootBeforeStore != null)
 		{
-			// the store is left for another screen: the one kept under it is left too
+			// the store is left for another screen: the one kept under it is left too, unless it is that screen
 			root = rootBeforeStore;
 			rootBeforeStore = null;
-			LeaveRoot(root);
+			if (root != activeRootObject)
+			{
+				LeaveRoot(root);
+			}
 		}
 	}
 
@@ -233,6 +242,11 @@ public class SceneManager : MonoBehaviour
 		{
 			activeRootObject = root;
 		}
+		if (rootToLeave != null && rootToLeave != activeRootObject)
+		{
+			LeaveRoot(rootToLeave);
+		}
+		rootToLeave = null;
 	}
 
 	/// <summary>
