@@ -18,7 +18,7 @@ namespace UnityEngine
 			IEnumerator routine = m == null ? null : Engine.Call(this, m, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
 			return Engine.StartCoroutine(this, routine);
 		}
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -79,7 +79,7 @@ namespace UnityEngine
 						mb.enabledState = on;
 						Call(mb, on ? "OnEnable" : "OnDisable");
 					}
-					if (!act) StopCoroutines(mb, c => true);
+					if (!act) StopCoroutines(mb);
 				}
 			}
 		}
@@ -136,9 +136,9 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (Coroutine c in coroutines) if (c.owner == owner && match(c)) c.done = true;
+			foreach (Coroutine c in coroutines) if (c.owner == owner) c.done = true;
 		}
 
 		static void Step(Coroutine c)
