@@ -58,7 +58,7 @@ public class BuyingTests
 			Press("DRP1 button");
 			GameBoot.RunUntil(() => !ManagerFactory.Instance.IAPManager.IsPurchasing, "the purchase's end");
 			Assert.Equal(drp, GameBoot.Profile.PremiumCredits);
-			Assert.Contains("There was a problem completing this purchase", ScreenText());
+			Assert.Contains("There was a problem completing this purchase", Host.Execute("show"));
 			Press("OK button");
 
 			IABAndroid.TestMakeNextPurchaseSucceed();
@@ -80,7 +80,7 @@ public class BuyingTests
 		{
 			Press(row + "/UI_Short_Price_button");
 			PlayerLoop.RunSeconds(1);
-			Assert.Contains("You have earned 50 DRP.", ScreenText());
+			Assert.Contains("You have earned 50 DRP.", Host.Execute("show"));
 			Press("OK button");
 		}
 		Assert.Equal(drp + 100, GameBoot.Profile.PremiumCredits);
@@ -88,7 +88,7 @@ public class BuyingTests
 		Assert.Contains(".showOffers", GameBoot.Logged(() => Press("Tapjoy button")));
 		Assert.Equal(drp + 100, GameBoot.Profile.PremiumCredits);
 		Press("SponsorPay button");
-		Assert.Contains("You need to sign in to the BRATEVEL Community before doing the offer.", ScreenText());
+		Assert.Contains("You need to sign in to the BRATEVEL Community before doing the offer.", Host.Execute("show"));
 	}
 
 	[Fact]
@@ -101,7 +101,7 @@ public class BuyingTests
 			.Single(b => b.senderTag == "drw.starterpack.free");
 		GameObject.Find("RootStarterPack_Scene").SendMessage("BuyStarterPackButtonPressed", free);
 		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
-		Assert.Contains("Are you sure you want this starter pack?", ScreenText());
+		Assert.Contains("Are you sure you want this starter pack?", Host.Execute("show"));
 
 		Press("OK button");
 		Assert.Equal("Civik Type S", GameBoot.Profile.GetPurchasedCars().Cast<CarListEntry>().Single().NameFake);
@@ -122,11 +122,11 @@ public class BuyingTests
 		GameBoot.RunUntil(() => !ManagerFactory.Instance.IAPManager.IsPurchasing, "the purchase's end");
 		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
 		Assert.False(GameBoot.Profile.HasPurchasedStarterPack);
-		Assert.Contains("There was a problem completing this purchase", ScreenText());
+		Assert.Contains("There was a problem completing this purchase", Host.Execute("show"));
 		Press("OK button");
 
 		root.SendMessage("RestorePurchasesButtonPressed");
-		Assert.Contains("All of your purchases have been successfully restored.", ScreenText());
+		Assert.Contains("All of your purchases have been successfully restored.", Host.Execute("show"));
 		Assert.Empty(GameBoot.Profile.GetPurchasedCars());
 	}
 
@@ -182,7 +182,7 @@ public class BuyingTests
 		Press("Rotary 8");
 		Assert.Single(GameBoot.Profile.GetPurchasedCars());
 		Assert.Equal(100000, GameBoot.Profile.GameCredits);
-		Assert.Contains("You need more DRP", ScreenText());
+		Assert.Contains("You need more DRP", Host.Execute("show"));
 		Press("Cancel button");
 
 		GameBoot.Profile.PremiumCredits = 270;
@@ -202,7 +202,7 @@ public class BuyingTests
 		Press("Golfo GTi");
 		Assert.Single(GameBoot.Profile.GetPurchasedCars());
 		Assert.Equal(7999, GameBoot.Profile.GameCredits);
-		Assert.Contains("You need more CR", ScreenText());
+		Assert.Contains("You need more CR", Host.Execute("show"));
 
 		Press("OK button");
 		GameBoot.RunUntilScene("Store_Scene");
@@ -237,13 +237,6 @@ public class BuyingTests
 	static string Label(string path)
 	{
 		return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
-	}
-
-	// The text of every active label, as the host's `show` prints it.
-	static string ScreenText()
-	{
-		return string.Join("\n", UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().Where(t => t.gameObject.active).Select(t => t.text)
-			.Concat(UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => t.gameObject.active).Select(t => t.Text)));
 	}
 
 	// IAPManager posts a paid order to its receipt-verification server, a fixed URL this build cannot reach;

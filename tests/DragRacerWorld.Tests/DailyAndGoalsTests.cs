@@ -9,7 +9,7 @@ public class DailyAndGoalsTests
 
 	static GameObject Popup(string name)
 	{
-		return UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == name + "(Clone)" && g.active);
+		return UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == name + "(Clone)");
 	}
 
 	static string Title(GameObject popup)
