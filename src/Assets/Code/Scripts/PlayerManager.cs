@@ -71,7 +71,10 @@ public sealed class PlayerManager
 				}
 				
 				activeUser = value;
-				activeUser.BecameActiveProfile();
+				if(activeUser != null)
+				{
+					activeUser.BecameActiveProfile();
+				}
 			}
 		}
 		
@@ -266,11 +269,14 @@ public sealed class PlayerManager
 					}else{
 						onlineGameProfilesList.Add(newProfile);
 						BRATEVELSaveLoadUtils.Instance.Save(newProfile, onlineGameProfilesList);
-						BRATEVELSaveLoadUtils.Instance.Save(ActiveUser, onlineGameProfilesList);
+						if(activeUser != null)
+						{
+							BRATEVELSaveLoadUtils.Instance.Save(ActiveUser, onlineGameProfilesList);
+						}
 					}
 				}
 				
-				if(!instance.HasUserInList(activeUser.UserName))
+				if(activeUser != null && !instance.HasUserInList(activeUser.UserName))
 				{
 					onlineGameProfilesList.Add(activeUser);
 				}
