@@ -135,7 +135,7 @@ public class RPCGameItems {
 				else
 				if (error == BRATEVELCommunityServerConstants.ERROR_PARAMETERS_MISSING)
 				{
-					// Nothing to do on error.
+					failDelegate(GameItemError.ParametersMissing, error);
 				}
 				else
 				if (error == BRATEVELCommunityServerConstants.NO_ERROR)
