@@ -17,8 +17,9 @@ public class CarListEntry{
         this.nameFake = nameFake;
         this.carInfo = serializedData;
         JSONObject carDataJSONObject = new JSONObject(serializedData);
+        bool isOldFormat = carDataJSONObject.type == JSONObject.Type.STRING;
         carDataJSONObject = CarListEntry.cleanUpOldJSONData(carDataJSONObject);
-        JSONObject data = carDataJSONObject.GetField(DRWProtocol.CAR_DATA);
+        JSONObject data = isOldFormat ? carDataJSONObject : carDataJSONObject.GetField(DRWProtocol.CAR_DATA);
         this.carStats = new CarStats();
         this.carStats.CopyStats(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName(nameReal).carStats);
         this.carStats.Deserialize(data);
@@ -55,6 +56,15 @@ public class CarListEntry{
         }
         set{
             this.carInfo = value;
+            JSONObject carInfoObj = new JSONObject(value);
+            JSONObject data = carInfoObj.type == JSONObject.Type.STRING ? cleanUpOldJSONData(carInfoObj) : carInfoObj.GetField(DRWProtocol.CAR_DATA);
+            if(carStats==null){
+                carStats = new CarStats();
+                carStats.CopyStats(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName(this.nameReal).carStats);
+            }
+            if(data!=null){
+                this.carStats.Deserialize(data);
+            }
             this.carStats.DeserializeUpgrades();
         }
     }
