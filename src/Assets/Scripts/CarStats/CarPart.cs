@@ -41,7 +41,8 @@ public class CarPart : MonoBehaviour {
         return jBasic;
     }
     public void Deserialize(JSONObject j){
-        this.gameObject.active = JSONObject.GetBoolean(j.GetField(DRWProtocol.CAR_PART_ENABLED));
+        this.isEnabled = JSONObject.GetBoolean(j.GetField(DRWProtocol.CAR_PART_ENABLED));
+        this.gameObject.active = this.isEnabled;
         this.isPurchased = JSONObject.GetBoolean(j.GetField(DRWProtocol.CAR_PART_PURCHASED));
         tk2dSprite sprite = gameObject.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
         if(sprite){
