@@ -87,6 +87,20 @@ public class CustomizeTests
 	}
 
 	[Fact]
+	public void GearRatiosOnlyLookedAtAreNotCountedAsChanged()
+	{
+		GameObject root = OpenFromGarage("TuneButtonPressed", "Tune_Scene");
+		bool? changedGearRatios = null;
+		BRATEVELEventManager.Instance.AddListener(o => { changedGearRatios = (bool)o; return false; }, "changedGearRatios");
+
+		root.SendMessage("gearRatiosPressed");
+		PlayerLoop.RunSeconds(1);
+		root.GetComponent<TuneSceneScript>().BackButtonPressed();
+
+		Assert.False(changedGearRatios);
+	}
+
+	[Fact]
 	public void PaintAndRimBoughtAreSavedIntoTheCarWithTheirBonuses()
 	{
 		OpenFromGarage("PaintButtonPressed", "BodyShop_Scene");

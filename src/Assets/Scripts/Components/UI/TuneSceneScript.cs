@@ -128,6 +128,9 @@ public class TuneSceneScript : BRATEVELRootBase
 
         for(int i = 0; i < 6; ++i)
         {
+            if(refGearRatios[i] != entry.CarStats.carTuning.gearRatios[i]) {
+                hasChangedGearRatios = true;
+            }
             entry.CarStats.carTuning.gearRatios[i] = refGearRatios[i];
         }
         isSettingGearRatios = false;
@@ -166,10 +169,11 @@ public class TuneSceneScript : BRATEVELRootBase
             {
                 if(isSettingGearRatios) {
                     float curGearVal = Mathf.Clamp(gearSliders[i].Value, 0.01f, 1f);
+                    if(curGearVal != entry.CarStats.carTuning.gearRatios[i]) {
+                        hasChangedGearRatios = true;
+                    }
                     entry.CarStats.carTuning.gearRatios[i] = curGearVal;
                     UpdateGearSlider(gearSliderStructs[i]);
-                    
-                    hasChangedGearRatios = true;
                 } else {
                     gearSliders[i].Value = entry.CarStats.carTuning.gearRatios[i];
                 }
