@@ -30,7 +30,7 @@ public class CarPaintManager {
 	}
     
     public void SaveInitialPartColour(CarPartsEnum part) {
-        GameObject partObject = GameObject.Find(part.ToString());
+        GameObject partObject = GameObject.Find(GetPartId(part));
         int partId = (int) part;
         if (partObject != null) {
             tk2dSprite partSprite = partObject.GetComponentInChildren<tk2dSprite>();
