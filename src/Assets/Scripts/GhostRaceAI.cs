@@ -55,11 +55,13 @@ public class GhostRaceAI : RaceAIScript
 		Queue<ChallengeEventData> q = challenge.GhostRaceQueue;
 		
 		//Deque and set current if we need to
+		bool dequeued = false;
 		if(q.Count > 0)
 		{
 			if(time >= q.Peek().time)
 			{
 				current = q.Dequeue();
+				dequeued = true;
 			}
 		}
 		
@@ -85,7 +87,7 @@ public class GhostRaceAI : RaceAIScript
 		}
 		
 		//Check for shift  event,NOS pres
-		if(current.eventType == DRWChallenge.EVENT_TYPE_GEAR_SHIFT_STRING)
+		if(dequeued && current.eventType == DRWChallenge.EVENT_TYPE_GEAR_SHIFT_STRING)
 		{
 			if(aiRacer.Gear < 6){
 				aiRacer.setGear(current.gear);
@@ -122,7 +124,7 @@ public class GhostRaceAI : RaceAIScript
 				}
 				BRATEVELEventManager.Instance.TriggerEvent(eventName);
 			}
-		}else if (current.eventType.Equals(DRWChallenge.EVENT_TYPE_NOS_PRESS_STRING))
+		}else if (dequeued && current.eventType.Equals(DRWChallenge.EVENT_TYPE_NOS_PRESS_STRING))
 			{
 			
 			//Show Nitrous Animation
