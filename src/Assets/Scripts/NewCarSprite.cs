@@ -78,7 +78,7 @@ public class NewCarSprite : MonoBehaviour {
 	{
 		Vector3 euler = obj.transform.eulerAngles;
 		euler.z +=deg;
-		euler.z = (int)euler.z%360;
+		euler.z = euler.z%360;
 		obj.transform.eulerAngles = euler;
 	}
 	
