@@ -675,6 +675,7 @@ public class RaceWallScript : BRATEVELRootBase, INextButtonHandler
 	{
 		opponentsAdded = true;
 		opponentList = new List<OpponentInfo>();
+		opponentsWithoutActiveChallenges = new List<OpponentInfo>();
 		loadingWheel.SetActiveRecursively(false);
 		return false;
 	}
