@@ -418,7 +418,7 @@ public class CarDatabase : MonoBehaviour
 					}
 				}
 				//if no cars are in carRank range, subtract carRank by 1 and try again (this case should be EXTREMELY rare)
-				if (carList.Count == 0)
+				if (carList.Count == 0 && carRank > 1)
 				{
 					carRank = carRank - 1;
 					carList = getCarListByRank(classFilter, carRank);
