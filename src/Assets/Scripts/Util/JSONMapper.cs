@@ -80,7 +80,13 @@ public class JSONMapper
                     return true;
                 }
             case JSONObject.Type.OBJECT:
-                SetObjectFields(_getField(obj, field), data);
+                object child = _getField(obj, field);
+                if (child == null)
+                {
+                    child = Activator.CreateInstance(_getType(field));
+                    _setField(obj, field, child);
+                }
+                SetObjectFields(child, data);
                 return true;
             case JSONObject.Type.ARRAY:
                 return _setArrayListFieldOnObjectWithJSON(obj, field, data);
