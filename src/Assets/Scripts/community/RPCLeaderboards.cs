@@ -46,6 +46,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			{
 				callbacks.FailDelegate(LeaderboardsError.ServerError, errorReponseString);
 			}
+			else
+			{
+				callbacks.FailDelegate(LeaderboardsError.ServerError, errorReponseString);
+			}
 		}
 
 		/// <summary>
