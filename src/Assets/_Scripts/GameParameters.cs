@@ -15,7 +15,7 @@ public class GameParameters {
 			} 
 		set
 		{ 
-			rubberBandingDown = Mathf.Clamp(value, 0.01f, 10.0f); 
+			rubberBandingDown = Mathf.Clamp(value, -10.0f, -0.01f); 
 		}
 	}
 	
