@@ -67,7 +67,7 @@ public class CarData : MonoBehaviour
         }
         set
         {
-            if( string.IsNullOrEmpty( value ) )
+            if( value == null )
             {
                 return;
             }
@@ -85,10 +85,11 @@ public class CarData : MonoBehaviour
                 MeshRenderer currentMeshRenderer = currentWingTransform.gameObject.GetComponent<MeshRenderer>();
                 currentMeshRenderer.enabled = false;
             }
-            else if( value.Equals( string.Empty ) )
+            if( value.Equals( string.Empty ) )
             {
                 // Special value that is used to mark this car as wingless car.
                 wingId = value;
+                carStats.CarCustomParts.WingId = value;
                 return;
             }
 
