@@ -63,7 +63,7 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
 		{
 			PlayerManager.ActiveProfile.OfflineDifficulty = diffSlider.Value;
-			ManagerFactory.Instance.SettingsManager.CalculateComputerDelay(Mathf.Pow(diffSlider.Value, GameParameters.OFFLINE_RACE_DELAY_CURVE));
+			ManagerFactory.Instance.SettingsManager.CalculateComputerDelay(Mathf.Pow(diffSlider.Value + GameParameters.OFFLINE_RACE_DELAY_MIN * (1f - diffSlider.Value), GameParameters.OFFLINE_RACE_DELAY_CURVE));
 			GenerateOpponentCar();
 		}
 	}
