@@ -205,7 +205,7 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 		{
 			CarouselItem carouselItem = (CarouselItem)(object)carouselContainer.GetItem(RetrieveCarIndex());
 			itemSnappedDelegate(carouselItem);
-			float scrollValue = (float)carouselItem.Index / (float)(carouselContainer.Count - 1);
+			float scrollValue = (carouselContainer.Count > 1) ? (float)carouselItem.Index / (float)(carouselContainer.Count - 1) : 0f;
 			carouselContainer.ScrollListTo(scrollValue);
 			carouselContainer.ForceClipItems();
 		}
