@@ -234,10 +234,18 @@ public class PopupManager : MonoBehaviour
 				g.SetActiveRecursively(true);
 				g.transform.parent = this.transform;
 				popupList.Remove(g);
+				if(activePopup == g)
+				{
+					activePopup = null;
+				}
 				
 				Debug.Log("DESTROYED POPUP: " + g);
 				Destroy(g);
 			}
+		}
+		if(activePopup == null && popupList.Count > 0 && !DoNotDisplayPopups)
+		{
+			AnimateAndActivatePopup(popupList[0] as GameObject);
 		}
 		
 		if(!HasPopups) BRATEVELEventManager.Instance.QueueEvent ("PopupsOffScreen");
