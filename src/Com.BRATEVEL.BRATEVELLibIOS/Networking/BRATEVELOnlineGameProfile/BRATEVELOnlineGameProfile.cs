@@ -736,7 +736,7 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking
         public static BRATEVELAccountInfo CreateNewGuestBasicInfo()
         {
             string userName = "Guest" + GenerateNewItemId();
-            string password = userName;
+            string password = GenerateNewItemId();
             string email = userName + "@guest-players.example";
             BRATEVELAccountInfo XMA = new BRATEVELAccountInfo(userName, password, email);
 
@@ -835,7 +835,7 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking
             j.AddField(BRATEVELOnlineProtocol.SHOW_NEWSLETTER_POPUP, shouldShowNewsLetterSignup);
             j.AddField(BRATEVELOnlineProtocol.HAS_SIGNED_FOR_NEWSLETTER, hasSignedForNewsLetter);
             // FB info
-            j.AddField(BRATEVELOnlineProtocol.EMAIL_PARAM, BRATEVELFacebookManager.Instance.email);
+            j.AddField(BRATEVELOnlineProtocol.EMAIL_PARAM, Email);
             j.AddField(BRATEVELOnlineProtocol.LOCATION_PARAM, BRATEVELFacebookManager.Instance.location);
             j.AddField(BRATEVELOnlineProtocol.GENDER_PARAM, BRATEVELFacebookManager.Instance.gender);
             j.AddField(BRATEVELOnlineProtocol.AGE_PARAM, BRATEVELFacebookManager.Instance.birthday);
@@ -1129,13 +1129,15 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking
         // ===========================================
         public void SetLeaderboardListEntry(string leaderID, long score, string itemName, SortingOrderEnum order)
         {
-            foreach (BRATEVELLeaderboardProfileEntry entry in leaderboardEntryList)
+            for (int i = 0; i < leaderboardEntryList.Count; ++i)
             {
+                BRATEVELLeaderboardProfileEntry entry = leaderboardEntryList[i];
                 if (entry.Id == leaderID)
                 {
                     if (((order == SortingOrderEnum.eAscending) && (score < entry.Score)) || (order == SortingOrderEnum.eDescending && score > entry.Score))
                     {
-                        AddBrandNewHighScoreEntry(new BRATEVELLeaderboardProfileEntry(leaderID, score, itemName));
+                        leaderboardEntryList[i] = new BRATEVELLeaderboardProfileEntry(leaderID, score, itemName);
+                        AddBrandNewHighScoreEntry(leaderboardEntryList[i]);
                     }
 
                     return;
