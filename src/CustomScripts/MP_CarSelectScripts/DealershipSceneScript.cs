@@ -28,6 +28,8 @@ public class DealershipSceneScript : BRATEVELRootBase
 			bool isDRP = data.CarStats.PurchaseCurrencyType == BRATEVELOnlineGameProfile.eCurrencyType.Premium;
 			item.transform.FindChild("nameLabel").GetComponent<tk2dTextMesh>().text = car.fakeName;
 			item.transform.FindChild("priceLabel").GetComponent<tk2dTextMesh>().text = data.CarStats.CalculateCostIfCarHigherLevelThanPlayer() + (isDRP ? " DRP" : " CR");
+			item.transform.FindChild("nameLabel").GetComponent<tk2dTextMesh>().Commit();
+			item.transform.FindChild("priceLabel").GetComponent<tk2dTextMesh>().Commit();
 		}
 	}
 
