@@ -56,7 +56,11 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			{
 				// This should never be called, but we may as well.
 				callbacks.FailDelegate(BRATEVELCommunity.ChallengesError.ServerError, errorMessage);
-			} // End if-elseif
+			}
+			else
+			{
+				callbacks.FailDelegate(BRATEVELCommunity.ChallengesError.ServerError, errorMessage);
+			} // End if-elseif-else
 		} // End OnWebServiceSuccess
 		
 		
@@ -142,6 +146,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					} // End foreach
 					
 					successDelegate(challengeeList, challengerList, serverTime);
+				}
+				else
+				{
+					failDelegate(BRATEVELCommunity.ChallengesError.ServerError, errorMessage);
 				} // End if-else
 			}; // End delegate
 
@@ -195,7 +203,11 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 
 					string challengeId = JSONObject.GetString( serverResponse.GetField( BRATEVELCommunityServerConstants.CHALLENGE_ID ) );
 					successDelegate(challengeId);
-				} // End if-elseif
+				}
+				else
+				{
+					failDelegate( BRATEVELCommunity.ChallengesError.ServerError, errorMessage );
+				} // End if-elseif-else
 			}; // End delegate
 			
 			object[] args = new object[] 
@@ -514,6 +526,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					
 					int score = (int)JSONObject.GetNumber(serverResponse.GetField(BRATEVELCommunityServerConstants.CHALLENGES_COUNT));
 					successDelegate(score);
+				}
+				else
+				{
+					failDelegate(BRATEVELCommunity.ChallengesError.ServerError, errorMessage);
 				} // End if-else
 			}; // End delegate
 			
