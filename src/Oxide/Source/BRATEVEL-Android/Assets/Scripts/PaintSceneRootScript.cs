@@ -64,7 +64,10 @@ public class PaintSceneRootScript : BRATEVELRootBase
 		curCar = ManagerFactory.Instance.CarManager.LoadCar(ce);
 		SetCarTransform();
 
-        carPositionTransform = this.curCar.transform;
+        if (carPositionTransform == null)
+        {
+            carPositionTransform = this.curCar.transform;
+        }
 
         //create colour-adjuster sprites for default car parts
 
@@ -325,7 +328,7 @@ public class PaintSceneRootScript : BRATEVELRootBase
         if (this.curPart == partsEnum.wholeCar)
         {
 
-            for (int i = partCount - 1, j = 0; j < i; j++)
+            for (int i = partCount, j = 0; j < i; j++)
             {
 
                 bool paintedPart = PaintPart(pixelColor, (partsEnum)j);
