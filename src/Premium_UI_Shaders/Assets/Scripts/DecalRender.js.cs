@@ -62,6 +62,7 @@ public class DecalRender : MonoBehaviour {
 		}
 
         tex.Apply();
+		if (decalRenderer.material.mainTexture != decalTex) Destroy(decalRenderer.material.mainTexture);
 		decalRenderer.material.mainTexture = tex; 
     }
 
