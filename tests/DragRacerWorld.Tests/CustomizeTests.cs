@@ -116,6 +116,8 @@ public class CustomizeTests
 		Press("Body Shop");
 		Press("RimsAndBodyButton");
 		Press("RimsButton");
+		// the rims menu shows the car's rim bonus (none yet), not the paint bonus just bought
+		Assert.Contains("XPValue: +0.0", Host.Execute("show"));
 		Press("BodyShopRimButton(Clone)");
 		Press("PurchaseCR");
 

@@ -42,7 +42,7 @@ public class RimsMenu : BSSubMenu {
         base.Activate();
         AttachListeners();
         rimSelectorScript.Initialize(iapMapping.Keys, InitializeRimsCallback);
-        BonusInfoPanelScript.ConfigureViewForXPAndCRBonus(CarData.PaintXPBonus, CarData.PaintCRBonus);
+        BonusInfoPanelScript.ConfigureViewForXPAndCRBonus(CarData.RimXPBonus, CarData.RimCRBonus);
         oldRimId = CarData.RimId;
         newRimId = oldRimId;
     }
