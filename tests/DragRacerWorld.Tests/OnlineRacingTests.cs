@@ -112,6 +112,13 @@ public class OnlineRacingTests : IDisposable
 		BRATEVELUnityHelper.Instance.NetworkManager.GetAllFriends();
 		PlayerLoop.RunSeconds(1);
 		Assert.Empty(GameBoot.Profile.FriendsList);
+		// a request declined makes no friend
+		BRATEVELUnityHelper.Instance.NetworkManager.AddFriendByUser("Bob");
+		PlayerLoop.RunSeconds(1);
+		SignIn(bob, "2001", "Bob");
+		BRATEVELUnityHelper.Instance.NetworkManager.RejectFriendRequest("Carol");
+		PlayerLoop.RunSeconds(1);
+		Assert.False(GameBoot.Profile.FriendExists("Carol"));
 	}
 
 	[Fact]

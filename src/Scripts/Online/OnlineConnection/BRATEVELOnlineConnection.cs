@@ -453,7 +453,10 @@ public class BRATEVELOnlineConnection
         // turning this method to use delegates so it will be a little more organized
         ConfirmFriendRequestSuccessDelegate success = delegate(bool isConfirmed)
         {
-            PlayerManager.ActiveProfile.FriendsList.Add(friendName);
+            if (confirmation == FriendConfirmResponseEnum.eAccept)
+            {
+                PlayerManager.ActiveProfile.FriendsList.Add(friendName);
+            }
         };
 
         FriendsFailDelegate fail =
