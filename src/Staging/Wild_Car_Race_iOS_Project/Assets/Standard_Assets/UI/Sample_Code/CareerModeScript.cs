@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class CareerModeScript : BRATEVELRootBase
@@ -456,10 +457,10 @@ public class CareerModeScript : BRATEVELRootBase
 		
 		CarStats carStats = carData.CarStats;
 		
-		carStats.hp = float.Parse(opponentInfo[labelDict["HP"]]);
-		carStats.tq = float.Parse(opponentInfo[labelDict["TQ"]]);
-		carStats.wt = float.Parse(opponentInfo[labelDict["WT"]]);
-		carStats.accelCoefficient = float.Parse(opponentInfo[labelDict["AC"]]);
+		carStats.hp = float.Parse(opponentInfo[labelDict["HP"]], CultureInfo.InvariantCulture);
+		carStats.tq = float.Parse(opponentInfo[labelDict["TQ"]], CultureInfo.InvariantCulture);
+		carStats.wt = float.Parse(opponentInfo[labelDict["WT"]], CultureInfo.InvariantCulture);
+		carStats.accelCoefficient = float.Parse(opponentInfo[labelDict["AC"]], CultureInfo.InvariantCulture);
 		
 		opponentInfoPopup.SetActiveRecursively(true);
 		
@@ -499,7 +500,7 @@ public class CareerModeScript : BRATEVELRootBase
 		
 		opponentNameText.Commit(); 
 		
-		float rValue = float.Parse(opponentInfo[labelDict["RValue"]]);
+		float rValue = float.Parse(opponentInfo[labelDict["RValue"]], CultureInfo.InvariantCulture);
 		
 		crReward.text = profile.CalculateCreditsCareerMode(opponentCount, currentOpponentIndex, rValue).ToString();
 		crReward.Commit();
