@@ -80,7 +80,10 @@ namespace Com.BRATEVEL.UIFlow
         {
             JumpToNode(currentNodeName);
             callback();
-            JumpToNode(CurrentNode.NextNodeName);
+            if (CurrentNode != null && CurrentNode.NextNodeName != null)
+            {
+                JumpToNode(CurrentNode.NextNodeName);
+            }
         }
 
         public virtual void JumpToNode(string targetNodeName)
