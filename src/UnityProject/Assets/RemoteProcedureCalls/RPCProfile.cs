@@ -101,6 +101,9 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls {
           }
           successDelegate(profileList);
         }
+        else {
+          failDelegate(ProfileError.ServerError, serverError);
+        }
       };
       
       JSONObject jsonObject = new JSONObject(JSONObject.Type.OBJECT);
@@ -160,6 +163,9 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls {
             profileList.Add(profile);
           }
           successDelegate(profileList);
+        }
+        else {
+          failDelegate(ProfileError.ServerError, serverError);
         }
       };
       
