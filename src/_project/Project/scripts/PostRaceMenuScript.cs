@@ -180,7 +180,7 @@ public class PostRaceMenuScript : BRATEVELRootBase, INextButtonHandler
 			friendButton.SetActiveRecursively(false);
 		}
 
-		if( raceStats.RaceType == eRaceType.ONLINE && raceStats.RaceType != eRaceType.TUTORIAL )
+		if( raceStats.RaceType == eRaceType.ONLINE && raceStats.IsRaceWon )
 		{
 			BRATEVELEventManager.Instance.QueueEvent("OnlineRaceWon");
 		}
