@@ -4,6 +4,6 @@ public class PopupDealershipFactory : PopupAbstractFactory
 {
 	public override AbstractPopup CreatePopup()
 	{
-		return new DealershipPopup();
+		return new GameObject("DealershipPopup").AddComponent<DealershipPopup>();
 	}
 }
