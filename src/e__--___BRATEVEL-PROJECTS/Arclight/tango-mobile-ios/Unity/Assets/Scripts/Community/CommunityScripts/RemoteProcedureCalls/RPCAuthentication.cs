@@ -25,7 +25,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			{
 				callbacks.SuccessDelegate ();
 			}
-			else if (serverError == BRATEVELCommunityServerConstants.ERROR_PARAMETERS_MISSING)
+			else
 			{
 				callbacks.FailDelegate (AuthenticationError.ServerError, serverError);
 			}
@@ -273,6 +273,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 				else if (errorMessage == BRATEVELCommunityServerConstants.ERROR_PARAMETERS_MISSING)
 				{
 					failDelegate (AuthenticationError.ParametersMissing, errorMessage);
+				}
+				else
+				{
+					failDelegate (AuthenticationError.ServerError, errorMessage);
 				}
 			};
 			
