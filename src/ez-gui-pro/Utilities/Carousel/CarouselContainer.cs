@@ -340,9 +340,9 @@ public class CarouselContainer : UIScrollList {
 		}
 		
 		// Now that we know where we need to start looking, run our algorithm.
-        if( visibleItems.Count > 0 ) {
+        if( tempVisItems.Count > 0 ) {
             for (int i = 0; i < items.Count; i++) {
-				if( visibleItems.Contains( items[i] ) ) {
+				if( tempVisItems.Contains( items[i] ) ) {
 					if( !( items[i].gameObject.active ) ) {
 						if( !items[i].Managed )
 							items[i].gameObject.SetActiveRecursively( true );
