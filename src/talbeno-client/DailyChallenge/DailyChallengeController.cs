@@ -408,7 +408,7 @@ public class DailyChallengeController : MonoBehaviour
         dailyChallengeDay = dayNum;
         timeStamp = stamp;
 
-        GetComponentInChildren<TimerScript>().StartTimer(DateTime.Now.Subtract(stamp).Seconds);
+        GetComponentInChildren<TimerScript>().StartTimer((int)DateTime.Now.Subtract(stamp).TotalSeconds);
     }
 
     bool BuyMoreDRPDailyChallenge(object sender)
