@@ -140,7 +140,7 @@ public class CarSprite : MonoBehaviour {
 	private void RotateAroundZIncrementally(GameObject obj, float deg) {
 		Vector3 correctRotation = obj.transform.eulerAngles;
 		correctRotation.z += deg;
-		correctRotation.z = (int)correctRotation.z % 360;
+		correctRotation.z = correctRotation.z % 360;
 		obj.transform.eulerAngles = correctRotation;
 	}
 	
