@@ -142,6 +142,10 @@ public class RPCGameItems {
 				{
 					successDelegate(gameItem);
 				}
+				else
+				{
+					failDelegate(GameItemError.ServerError, error);
+				}
 			}
 		);
 
@@ -283,6 +287,10 @@ public class RPCGameItems {
 					var item = new GameItem(serverResponse);
 					item.UserId = userId;
 					successDelegate(item);
+				}
+				else
+				{
+					failDelegate(GameItemError.ServerError, error);
 				}
 			}
 		);
@@ -475,6 +483,10 @@ public class RPCGameItems {
 					}
 
 					successDelegate(itemList);
+				}
+				else
+				{
+					failDelegate(GameItemError.ServerError, error);
 				}
 			}
 		);
