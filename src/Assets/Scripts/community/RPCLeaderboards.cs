@@ -160,6 +160,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 						successDelegate(leaderboardsList, serverTimestamp);
 					}
 				}
+				else
+				{
+					failDelegate(LeaderboardsError.ServerError, error);
+				}
 
 				return;
 			};  
@@ -271,6 +275,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					
 					successDelegate(usernames);
 				}
+				else
+				{
+					failDelegate(LeaderboardsError.ServerError, error);
+				}
 
 				return;
 			};
@@ -345,6 +353,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					}
 
 					successDelegate(leaderboardsList);
+				}
+				else
+				{
+					failDelegate(LeaderboardsError.ServerError, error);
 				}
 
 				return;
@@ -629,6 +641,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					}
 
 					successDelegate(userLeaderboardHighScoreLists);
+				}
+				else
+				{
+					failDelegate(LeaderboardsError.ServerError, error);
 				}
 				
 				return;
