@@ -109,6 +109,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 					successDelegate (isVersionUpToDate, displayMessage, url);
 					
 				}
+				else
+				{
+					failDelegate (AuthenticationError.ServerError, errorMessage);
+				}
 			};
 			
 			BRATEVELWebService.FailDelegate fail = delegate (BRATEVELWebService.ErrorCode error, string errorMessage, object userData2)
@@ -173,6 +177,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 				else if (errorMessage == BRATEVELCommunityServerConstants.ERROR_ACCOUNT_NOT_FOUND)
 				{
 					failDelegate (AuthenticationError.FacebookIdDoesNotExist, errorMessage);
+				}
+				else
+				{
+					failDelegate (AuthenticationError.ServerError, errorMessage);
 				}
 			};
 			
@@ -414,6 +422,10 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 				else if (errorMessage == BRATEVELCommunityServerConstants.ERROR_NO_STATS_FOR_GAME)
 				{
 					failDelegate (AuthenticationError.NoStatsForGame, errorMessage);
+				}
+				else
+				{
+					failDelegate (AuthenticationError.ServerError, errorMessage);
 				}
 			};
 			
