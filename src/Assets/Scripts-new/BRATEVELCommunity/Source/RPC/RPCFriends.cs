@@ -104,6 +104,10 @@ public class RPCFriends
 
 					successDelegate(friendsAdded);
 				}
+				else
+				{
+					failDelegate(FriendsError.ServerError, error);
+				}
 			}
 		);
 
@@ -179,6 +183,10 @@ public class RPCFriends
 				if (error == BRATEVELCommunityServerConstants.NO_ERROR)
 				{
 					successDelegate(true);
+				}
+				else
+				{
+					failDelegate(FriendsError.ServerError, error);
 				}
 			}
 		);
@@ -258,6 +266,10 @@ public class RPCFriends
 				{
 					failDelegate(FriendsError.NoFriendRequests, error);
 				}
+				else
+				{
+					failDelegate(FriendsError.ServerError, error);
+				}
 			}
 		);
 
@@ -333,6 +345,10 @@ public class RPCFriends
 				if (error == BRATEVELCommunityServerConstants.ERROR_NO_FRIEND_REQUESTS)
 				{
 					failDelegate(FriendsError.NoFriendRequests, error);
+				}
+				else
+				{
+					failDelegate(FriendsError.ServerError, error);
 				}
 			}
 		);
