@@ -43,8 +43,7 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 			diffSlider.AddInputDelegate(diffSliderValueChanged);
 			diffSlider.Value = PlayerManager.ActiveProfile.OfflineDifficulty;
 			PlayerManager.ActiveProfile.OfflineDifficulty = diffSlider.Value;
-			float z = diffSlider.Value + GameParameters.OFFLINE_RACE_DELAY_MIN * (1f - diffSlider.Value);
-			ManagerFactory.Instance.SettingsManager.CalculateComputerDelay(Mathf.Pow(z, GameParameters.OFFLINE_RACE_DELAY_CURVE));
+			ManagerFactory.Instance.SettingsManager.CalculateComputerDelay(Mathf.Pow(diffSlider.Value + GameParameters.OFFLINE_RACE_DELAY_MIN * (1f - diffSlider.Value), GameParameters.OFFLINE_RACE_DELAY_CURVE));
 			GenerateOpponentCar();
 		}
 	}
@@ -70,14 +69,14 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 
 	private void setOpponentRank(float difficultyValue)
 	{
-		float num = 1f / GameParameters.OFFLINE_RACE_RANK_SPREAD;
-		if (difficultyValue <= num * 1f)
+		float rankStep = 1f / GameParameters.OFFLINE_RACE_RANK_SPREAD;
+		if (difficultyValue <= rankStep * 1f)
 		{
 			opponentCarRankIndex = playerCarRankIndex - 1;
 			diffText.Text = playerRank + " VS " + playerStats.LetterRank(opponentCarRankIndex);
 			curDifficulty = RaceDifficultyEnum.eEasy;
 		}
-		else if (difficultyValue <= num * 2f)
+		else if (difficultyValue <= rankStep * 2f)
 		{
 			opponentCarRankIndex = playerCarRankIndex;
 			diffText.Text = playerRank + " VS " + playerStats.LetterRank(opponentCarRankIndex);
@@ -85,11 +84,11 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 		}
 		else
 		{
-			for (float num2 = 3f; num2 <= GameParameters.OFFLINE_RACE_RANK_SPREAD; num2 += 1f)
+			for (float rank = 3f; rank <= GameParameters.OFFLINE_RACE_RANK_SPREAD; rank += 1f)
 			{
-				if (difficultyValue <= num * num2)
+				if (difficultyValue <= rankStep * rank)
 				{
-					curDifficulty = (RaceDifficultyEnum)(int)(playerCarRankIndex + num2 - 2f);
+					curDifficulty = (RaceDifficultyEnum)(int)(playerCarRankIndex + rank - 2f);
 					opponentCarRankIndex = (int)curDifficulty;
 					diffText.Text = playerRank + " VS " + playerStats.LetterRank(opponentCarRankIndex);
 					break;
@@ -100,27 +99,27 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 
 	private void GenerateOpponentCar()
 	{
-		float num = diffSlider.Value;
-		float num2 = playerStats.RValue;
-		if (num <= GameParameters.OFFLINE_RACE_EASY_PERCENT)
+		float difficulty = diffSlider.Value;
+		float opponentRValue = playerStats.RValue;
+		if (difficulty <= GameParameters.OFFLINE_RACE_EASY_PERCENT)
 		{
-			num2 = Mathf.Lerp(GameParameters.OFFLINE_RACE_MAX_R_MULTIPLIER, GameParameters.OFFLINE_RACE_EASY_R_MULTIPLIER, num / GameParameters.OFFLINE_RACE_EASY_PERCENT) * playerStats.RValue;
+			opponentRValue = Mathf.Lerp(GameParameters.OFFLINE_RACE_MAX_R_MULTIPLIER, GameParameters.OFFLINE_RACE_EASY_R_MULTIPLIER, difficulty / GameParameters.OFFLINE_RACE_EASY_PERCENT) * playerStats.RValue;
 			curDifficulty = RaceDifficultyEnum.eEasy;
 		}
-		else if (num <= GameParameters.OFFLINE_RACE_MEDIUM_PERCENT)
+		else if (difficulty <= GameParameters.OFFLINE_RACE_MEDIUM_PERCENT)
 		{
-			num2 = Mathf.Lerp(GameParameters.OFFLINE_RACE_EASY_R_MULTIPLIER, GameParameters.OFFLINE_RACE_MEDIUM_R_MULTIPLIER, (num - GameParameters.OFFLINE_RACE_EASY_PERCENT) / (GameParameters.OFFLINE_RACE_MEDIUM_PERCENT - GameParameters.OFFLINE_RACE_EASY_PERCENT)) * playerStats.RValue;
+			opponentRValue = Mathf.Lerp(GameParameters.OFFLINE_RACE_EASY_R_MULTIPLIER, GameParameters.OFFLINE_RACE_MEDIUM_R_MULTIPLIER, (difficulty - GameParameters.OFFLINE_RACE_EASY_PERCENT) / (GameParameters.OFFLINE_RACE_MEDIUM_PERCENT - GameParameters.OFFLINE_RACE_EASY_PERCENT)) * playerStats.RValue;
 			curDifficulty = RaceDifficultyEnum.eMedium;
 		}
 		else
 		{
-			num2 = Mathf.Lerp(GameParameters.OFFLINE_RACE_MEDIUM_R_MULTIPLIER, GameParameters.OFFLINE_RACE_MIN_R_MULTIPLIER, (num - GameParameters.OFFLINE_RACE_MEDIUM_PERCENT) / (1f - GameParameters.OFFLINE_RACE_MEDIUM_PERCENT)) * playerStats.RValue;
+			opponentRValue = Mathf.Lerp(GameParameters.OFFLINE_RACE_MEDIUM_R_MULTIPLIER, GameParameters.OFFLINE_RACE_MIN_R_MULTIPLIER, (difficulty - GameParameters.OFFLINE_RACE_MEDIUM_PERCENT) / (1f - GameParameters.OFFLINE_RACE_MEDIUM_PERCENT)) * playerStats.RValue;
 			curDifficulty = RaceDifficultyEnum.eHard;
 		}
-		curOpponentRValue = num2;
+		curOpponentRValue = opponentRValue;
 		CarDatabase carDatabase = ManagerFactory.Instance.CarDatabase;
 		string carClassByRealName = carDatabase.getCarClassByRealName(PlayerManager.ActiveProfile.GetActiveCar().NameReal);
-		opponentCarRankIndex = ManagerFactory.Instance.CarDatabase.CalculateCarRankIndex(num2, carClassByRealName);
+		opponentCarRankIndex = ManagerFactory.Instance.CarDatabase.CalculateCarRankIndex(opponentRValue, carClassByRealName);
 		diffText.Text = playerRank + " VS " + playerStats.LetterRank(opponentCarRankIndex);
 		List<string> carListByRank = carDatabase.getCarListByRank(carClassByRealName, opponentCarRankIndex);
 		int index = Random.Range(0, carListByRank.Count);
@@ -133,28 +132,28 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 		curOpponentCar.transform.position = opponentCarPosition.position;
 		curOpponentCar.transform.localScale = opponentCarPosition.localScale;
 		Color color = new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f));
-		CarPart[] componentsInChildren = curOpponentCar.GetComponentsInChildren<CarPart>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		CarPart[] carParts = curOpponentCar.GetComponentsInChildren<CarPart>();
+		for (int i = 0; i < carParts.Length; i++)
 		{
-			if (!(componentsInChildren[i].gameObject.GetComponent<tk2dSprite>() == null) && !componentsInChildren[i].transform.parent.name.Equals("window") && !componentsInChildren[i].transform.parent.name.Equals("windows"))
+			if (!(carParts[i].gameObject.GetComponent<tk2dSprite>() == null) && !carParts[i].transform.parent.name.Equals("window") && !carParts[i].transform.parent.name.Equals("windows"))
 			{
-				componentsInChildren[i].gameObject.GetComponent<tk2dSprite>().color = color;
+				carParts[i].gameObject.GetComponent<tk2dSprite>().color = color;
 			}
 		}
-		CarData component = curOpponentCar.GetComponent<CarData>();
+		CarData carData = curOpponentCar.GetComponent<CarData>();
 		CarDataModel carDataModelByRealName = carDatabase.GetCarDataModelByRealName(carListByRank[index]);
-		component.CopyData(carDataModelByRealName);
-		CarStats carStats = component.CarStats;
-		int num3 = opponentCarRankIndex - carStats.CarRankIndex(true, carClassByRealName);
-		carStats.wt = carStats.baseWt - Random.Range(0, num3 * 33);
-		float num4 = carStats.baseHp / (carStats.baseHp + carStats.baseTq) * Random.Range(0.95f, 1.05f);
-		float num5 = 1f - num4;
-		float tqRatio = num4 * num2;
-		float hpRatio = num5 * num2;
+		carData.CopyData(carDataModelByRealName);
+		CarStats carStats = carData.CarStats;
+		int rankDifference = opponentCarRankIndex - carStats.CarRankIndex(true, carClassByRealName);
+		carStats.wt = carStats.baseWt - Random.Range(0, rankDifference * 33);
+		float hpShare = carStats.baseHp / (carStats.baseHp + carStats.baseTq) * Random.Range(0.95f, 1.05f);
+		float tqShare = 1f - hpShare;
+		float tqRatio = hpShare * opponentRValue;
+		float hpRatio = tqShare * opponentRValue;
 		carStats.hp = Mathf.Min(GameParameters.MAX_HP, carStats.wt * (GameParameters.CAR_RATIO_A / tqRatio));
 		carStats.tq = Mathf.Min(GameParameters.MAX_TQ, carStats.wt * (GameParameters.CAR_RATIO_B / hpRatio));
 		carStats.accelCoefficient = carStats.baseAccelCoefficient;
-		opponentStatsBar.UpdateStatsBarSerialized(component, carListByRank[index]);
+		opponentStatsBar.UpdateStatsBarSerialized(carData, carListByRank[index]);
 		creditsAmount.text = PlayerManager.ActiveProfile.CalculateCredits(carStats.RValue, curDifficulty, diffSlider.Value).ToString();
 		creditsAmount.Commit();
 	}
@@ -166,8 +165,7 @@ public class RaceOptionsMenuScript : BRATEVELRootBase
 			ManagerFactory.Instance.RaceStatsManager.CreateNewRace(eRaceType.STANDARD, GameParameters.RACE_400M);
 			BRATEVELEventManager.Instance.TriggerEvent("OfflineRaceStarted", opponentCarRankIndex - playerCarRankIndex);
 			ManagerFactory.Instance.AnalyticsManager.CreateRaceData(eRaceType.STANDARD, curDifficulty, diffSlider.Value, playerStats.RValue, curOpponentRValue);
-			int num = Random.Range(0, GameParameters.NUM_RACE_SCENES);
-			switch (num)
+			switch (Random.Range(0, GameParameters.NUM_RACE_SCENES))
 			{
 				case 0:
 					LoadDesertScene();
