@@ -137,18 +137,18 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 			if (activeProfile.HasActiveCar)
 			{
 				carouselContainer.ScrollToItem(RetrieveCarIndex(), 0f);
-				CarouselItem carouselItem = (CarouselItem)(object)carouselContainer.SelectedItem;
+				CarouselItem carouselItem = (CarouselItem)carouselContainer.SelectedItem;
 				carouselContainer.ForceAutoScroll();
 				if (carouselItem != null)
 				{
 					CarSprite carSprite = carouselContainer.SelectedItem.gameObject.GetComponentInChildren<CarSprite>();
 					if (carSprite != null)
 					{
-						string text = ((UnityEngine.Object)carSprite).name.Replace("(Clone)", string.Empty);
-						carSprite.Deserialize(activeProfile.GetActiveCar().CarInfo, text);
-						StatsBarScript componentInChildren = carouselContainer.SelectedItem.gameObject.GetComponentInChildren<StatsBarScript>();
-						string fakeName = ManagerFactory.Instance.CarDatabase.GetFakeName(text);
-						componentInChildren.UpdateStatsBarSerialized(carSprite.gameObject.GetComponentInChildren<CarData>(), fakeName);
+						string realCarName = carSprite.name.Replace("(Clone)", string.Empty);
+						carSprite.Deserialize(activeProfile.GetActiveCar().CarInfo, realCarName);
+						StatsBarScript statsBar = carouselContainer.SelectedItem.gameObject.GetComponentInChildren<StatsBarScript>();
+						string fakeName = ManagerFactory.Instance.CarDatabase.GetFakeName(realCarName);
+						statsBar.UpdateStatsBarSerialized(carSprite.gameObject.GetComponentInChildren<CarData>(), fakeName);
 					}
 				}
 				carouselContainer.controlIsEnabled = true;
@@ -203,7 +203,7 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 		}
 		if (PlayerManager.ActiveProfile.GetPurchasedCars().Count > 0)
 		{
-			CarouselItem carouselItem = (CarouselItem)(object)carouselContainer.GetItem(RetrieveCarIndex());
+			CarouselItem carouselItem = (CarouselItem)carouselContainer.GetItem(RetrieveCarIndex());
 			itemSnappedDelegate(carouselItem);
 			float scrollValue = (carouselContainer.Count > 1) ? (float)carouselItem.Index / (float)(carouselContainer.Count - 1) : 0f;
 			carouselContainer.ScrollListTo(scrollValue);
@@ -232,25 +232,25 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 
 	private GameObject CreateCarouselElement(CarListEntry entry)
 	{
-		GameObject val = new GameObject("CarouselItem");
-		val.AddComponent<CarouselItem>();
-		GameObject val2 = (GameObject)Instantiate(Resources.Load(carStatsObjectName));
-		val2.transform.parent = val.transform;
-		GameObject val3 = ManagerFactory.Instance.CarManager.LoadCar(entry);
-		val3.transform.parent = val.transform;
-		StatsBarScript statsBarScript = val2.AddComponent<StatsBarScript>();
-		GameObject obj = ((Component)val2.transform.FindChild("stats button")).gameObject;
-		statsBarScript.hpLabel = ((Component)obj.transform.FindChild("Stats_HP_Amount")).GetComponent<tk2dTextMesh>();
-		statsBarScript.tqLabel = ((Component)obj.transform.FindChild("Stats_TQ_Amount")).GetComponent<tk2dTextMesh>();
-		statsBarScript.wtLabel = ((Component)obj.transform.FindChild("Stats_WT_Amount")).GetComponent<tk2dTextMesh>();
-		statsBarScript.hpBar = ((Component)obj.transform.FindChild("progress bar1")).GetComponent<SegmentedProgressBar>();
-		statsBarScript.tqBar = ((Component)obj.transform.FindChild("progress bar2")).GetComponent<SegmentedProgressBar>();
-		statsBarScript.wtBar = ((Component)obj.transform.FindChild("progress bar4")).GetComponent<SegmentedProgressBar>();
-		statsBarScript.carNameLabel = ((Component)val2.transform.FindChild("Car Type")).GetComponent<tk2dTextMesh>();
-		statsBarScript.carClass = ((Component)val2.transform.FindChild("Car class")).GetComponent<tk2dTextMesh>();
-		statsBarScript.carLetterRank = val2.transform.FindChild("UI_Letter_Rank").FindChild("Text Rank").GetComponent<tk2dTextMesh>();
-		statsBarScript.UpdateStatsBarSerialized(val3.GetComponentInChildren<CarData>(), entry.NameFake);
-		return val;
+		GameObject carouselElement = new GameObject("CarouselItem");
+		carouselElement.AddComponent<CarouselItem>();
+		GameObject carStatsObject = (GameObject)Instantiate(Resources.Load(carStatsObjectName));
+		carStatsObject.transform.parent = carouselElement.transform;
+		GameObject car = ManagerFactory.Instance.CarManager.LoadCar(entry);
+		car.transform.parent = carouselElement.transform;
+		StatsBarScript statsBarScript = carStatsObject.AddComponent<StatsBarScript>();
+		GameObject statsButton = carStatsObject.transform.FindChild("stats button").gameObject;
+		statsBarScript.hpLabel = statsButton.transform.FindChild("Stats_HP_Amount").GetComponent<tk2dTextMesh>();
+		statsBarScript.tqLabel = statsButton.transform.FindChild("Stats_TQ_Amount").GetComponent<tk2dTextMesh>();
+		statsBarScript.wtLabel = statsButton.transform.FindChild("Stats_WT_Amount").GetComponent<tk2dTextMesh>();
+		statsBarScript.hpBar = statsButton.transform.FindChild("progress bar1").GetComponent<SegmentedProgressBar>();
+		statsBarScript.tqBar = statsButton.transform.FindChild("progress bar2").GetComponent<SegmentedProgressBar>();
+		statsBarScript.wtBar = statsButton.transform.FindChild("progress bar4").GetComponent<SegmentedProgressBar>();
+		statsBarScript.carNameLabel = carStatsObject.transform.FindChild("Car Type").GetComponent<tk2dTextMesh>();
+		statsBarScript.carClass = carStatsObject.transform.FindChild("Car class").GetComponent<tk2dTextMesh>();
+		statsBarScript.carLetterRank = carStatsObject.transform.FindChild("UI_Letter_Rank").FindChild("Text Rank").GetComponent<tk2dTextMesh>();
+		statsBarScript.UpdateStatsBarSerialized(car.GetComponentInChildren<CarData>(), entry.NameFake);
+		return carouselElement;
 	}
 
 	private void itemSnappedDelegate(IUIListObject listObject)
@@ -290,14 +290,13 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 	private bool NewCarPurchased(object carID)
 	{
 		bool active = gameObject.active;
-		string text = (string)carID;
-		GameObject val = CreateCarouselElement(PlayerManager.ActiveProfile.GetCarListEntry(text));
+		GameObject carouselElement = CreateCarouselElement(PlayerManager.ActiveProfile.GetCarListEntry((string)carID));
 		carouselContainer.controlIsEnabled = true;
-		carouselContainer.AddItem(val);
-		CarouselItem component = val.GetComponent<CarouselItem>();
-		itemSnappedDelegate(component);
+		carouselContainer.AddItem(carouselElement);
+		CarouselItem carouselItem = carouselElement.GetComponent<CarouselItem>();
+		itemSnappedDelegate(carouselItem);
 		carouselContainer.OnEnable();
-		carouselContainer.ScrollToItem(component.Index, 0f);
+		carouselContainer.ScrollToItem(carouselItem.Index, 0f);
 		carouselContainer.ForceAutoScroll();
 		if (!active)
 		{
@@ -316,7 +315,7 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 	protected override bool PopupsOnScreen(object obj)
 	{
 		GameObject activePopup = ManagerFactory.Instance.PopupManager.ActivePopup;
-		if (activePopup != null && ((UnityEngine.Object)activePopup).name == "FacebookLoginPopup")
+		if (activePopup != null && activePopup.name == "FacebookLoginPopup")
 		{
 			Debug.Log("Displaying the facebook login popup");
 			return false;
@@ -399,8 +398,8 @@ public class GarageScript : BRATEVELRootBase, INextButtonHandler
 
 	private void GetDailyChallenge()
 	{
-		Transform val = ManagerFactory.Instance.PopupManager.gameObject.transform.FindChild("Daily Challenge time standard Popup Green surround(Clone)");
-		if (val == null)
+		Transform dailyChallengePopup = ManagerFactory.Instance.PopupManager.gameObject.transform.FindChild("Daily Challenge time standard Popup Green surround(Clone)");
+		if (dailyChallengePopup == null)
 		{
 			DailyChallengeController dailyChallengeController = ManagerFactory.Instance.DailyChallengeController;
 			dailyChallengeController.GetDailyChallengeFromServer(gameObject, false, false);
