@@ -190,8 +190,7 @@ public class AdvertisementManager : MonoBehaviour
 			{
 				if (dataId.Equals(this.userId))
 				{
-					double num = this.currentActivity.Call<double>("getLastReceivedDeltaOfCoins", new object[0]);
-					int drp = (int)num;
+					int drp = (int)this.currentActivity.Call<double>("getLastReceivedDeltaOfCoins", new object[0]);
 					this.AllocateDRP(drp, AdvertisingMethod.SponsorPay);
 				}
 			}
@@ -243,7 +242,6 @@ public class AdvertisementManager : MonoBehaviour
 
 	private int NumTapPointsAwarded()
 	{
-		int num = this.tapjoyConnectInstance.Call<int>("getTapPointsTotal", new object[0]);
-		return num - PlayerManager.ActiveProfile.CurrentTapPoints;
+		return this.tapjoyConnectInstance.Call<int>("getTapPointsTotal", new object[0]) - PlayerManager.ActiveProfile.CurrentTapPoints;
 	}
 }

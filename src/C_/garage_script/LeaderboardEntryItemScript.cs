@@ -22,8 +22,8 @@ public class LeaderboardEntryItemScript : MonoBehaviour
 
 	public void Init(Com.BRATEVEL.UnityLib.Community.LeaderboardTableEntry element, string leaderUnit, string leaderName)
 	{
-		long num = long.Parse(element.Value);
-		string text = ((float)num / 1000f).ToString();
+		long score = long.Parse(element.Value);
+		string scoreText = ((float)score / 1000f).ToString();
 		if (leaderUnit.Contains("sec"))
 		{
 			speedIcon.transform.localScale = Vector3.zero;
@@ -32,7 +32,7 @@ public class LeaderboardEntryItemScript : MonoBehaviour
 		{
 			timeIcon.transform.localScale = Vector3.zero;
 		}
-		scoreMesh.text = text;
+		scoreMesh.text = scoreText;
 		scoreMesh.Commit();
 		rankMesh.text = element.Rank;
 		rankMesh.Commit();

@@ -22,7 +22,7 @@ public class LeaderboardListItemScript : MonoBehaviour
 	public void Init(string leaderName)
 	{
 		this.leaderName = leaderName;
-		bool flag = ScrollListLeaderboardHelper.Instance.SetProperCarOutline(leaderName[0], carParentList);
+		bool hasCarOutline = ScrollListLeaderboardHelper.Instance.SetProperCarOutline(leaderName[0], carParentList);
 		if (leaderName.Contains("Speed"))
 		{
 			timeIcon.transform.localScale = Vector3.zero;
@@ -31,7 +31,7 @@ public class LeaderboardListItemScript : MonoBehaviour
 		{
 			speedIcon.transform.localScale = Vector3.zero;
 		}
-		if (!flag)
+		if (!hasCarOutline)
 		{
 			leaderNameMesh.text = leaderName;
 		}

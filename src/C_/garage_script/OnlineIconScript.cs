@@ -39,9 +39,9 @@ public class OnlineIconScript : MonoBehaviour
 				onlineText.text = "OFFLINE";
 			}
 			onlineText.Commit();
-			tk2dButton componentInChildren = gameObject.GetComponentInChildren<tk2dButton>();
-			componentInChildren.ButtonDisabled = !isOnline;
-			((Component)componentInChildren).GetComponent<DRWButton>().SetIsEnabled(isOnline);
+			tk2dButton button = gameObject.GetComponentInChildren<tk2dButton>();
+			button.ButtonDisabled = !isOnline;
+			button.GetComponent<DRWButton>().SetIsEnabled(isOnline);
 		}
 	}
 
