@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-// Buying (J12-J15): the dealership, the store, starter packs and fuel, driven through the screens' handlers.
+// Buying: the dealership, the store, starter packs and fuel, driven through the screens' handlers.
 public class BuyingTests
 {
 	[Fact]

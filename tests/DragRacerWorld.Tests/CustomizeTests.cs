@@ -2,7 +2,7 @@ using Com.BRATEVEL.Utility;
 using UnityEngine;
 using Xunit;
 
-// J9-J11: customizing the active car (the free starter pack's Civik, class C) from the garage's customize popup.
+// Customizing the active car (the free starter pack's Civik, class C) from the garage's customize popup.
 public class CustomizeTests
 {
 	// Garage, customize popup, then one of its buttons (UpgradeButtonPressed, TuneButtonPressed, PaintButtonPressed).

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J1/J2: the online account (Facebook sign-in, racer name, save, recovery) and the local profiles, against the
+// The online account (Facebook sign-in, racer name, save, recovery) and the local profiles, against the
 // community server stand-in started in-process.
 public class OnlineAccountTests : IDisposable
 {

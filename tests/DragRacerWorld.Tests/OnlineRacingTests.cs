@@ -8,7 +8,7 @@ using Com.BRATEVEL.UnityLib.Community;
 using UnityEngine;
 using Xunit;
 
-// J18-J21 against the community server stand-in started in-process: friends, leaderboards, race wall challenges
+// Against the community server stand-in started in-process: friends, leaderboards, race wall challenges
 // (ghost races) and online versus races; then the rules they rest on.
 public class OnlineRacingTests : IDisposable
 {
