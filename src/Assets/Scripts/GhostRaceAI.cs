@@ -89,7 +89,7 @@ public class GhostRaceAI : RaceAIScript
 		//Check for shift  event,NOS pres
 		if(dequeued && current.eventType == DRWChallenge.EVENT_TYPE_GEAR_SHIFT_STRING)
 		{
-			if(aiRacer.Gear < 6){
+			if(aiRacer.Gear < GameParameters.NUM_GEARS){
 				aiRacer.setGear(current.gear);
 				string eventName = string.Empty;
 				switch (current.shiftType)

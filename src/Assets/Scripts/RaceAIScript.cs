@@ -71,7 +71,7 @@ public class RaceAIScript : MonoBehaviour {
 				
 				//if it is at opt rpms
 				
-				if(aiRacer.RPM > shift_rpm && aiRacer.Gear < 6)
+				if(aiRacer.RPM > shift_rpm && aiRacer.Gear < GameParameters.NUM_GEARS)
 				{
 					shiftNext = true;
 					nextEvent = getDelay();

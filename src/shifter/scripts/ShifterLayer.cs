@@ -147,7 +147,7 @@ public class ShifterLayer : MonoBehaviour {
     private int ChangeGear(float x, float y){
         int curGear = this.curGear;
 		
-        int[] distance = new int[6];
+        int[] distance = new int[GameParameters.NUM_GEARS];
 		
         distance[0] = (int)Mathf.Sqrt(Mathf.Pow(x - firstGearX, 2) + Mathf.Pow((y - firstGearTop), 2));
         distance[1] = (int)Mathf.Sqrt(Mathf.Pow(x - secondGearX, 2) + Mathf.Pow((y - secondGearBottom), 2));
@@ -165,7 +165,7 @@ public class ShifterLayer : MonoBehaviour {
 
         int min = 320;
         int arrayPos = -1;
-        for(int i = 0; i < 6; i++){
+        for(int i = 0; i < GameParameters.NUM_GEARS; i++){
             if(distance[i] < min){
                 arrayPos = i;
                 min = distance[i];

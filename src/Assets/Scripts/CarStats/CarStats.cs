@@ -146,7 +146,7 @@ public class CarStats{
         this.carTuning.stabilizer = passedCarStats.carTuning.stabilizer;
         this.carTuning.tireCompound = passedCarStats.carTuning.tireCompound;
         this.carTuning.boostPressure = passedCarStats.carTuning.boostPressure;
-        for(int i=0; i<6; ++i){
+        for(int i=0; i<GameParameters.NUM_GEARS; ++i){
             this.carTuning.gearRatios[i] = passedCarStats.carTuning.gearRatios[i];
         }
         this.upgradeLevels = new UpgradeLevels();

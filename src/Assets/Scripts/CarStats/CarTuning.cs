@@ -33,7 +33,7 @@ public class CarTuning : JSONSerializable {
         this.downForce = newTuning.downForce;
         this.stabilizer = newTuning.stabilizer;
         this.tireCompound = newTuning.tireCompound;
-		for(int i=0; i<6; i++){
+		for(int i=0; i<GameParameters.NUM_GEARS; i++){
 			this.gearRatios[i] = newTuning.gearRatios[i];
 		}
 	}
@@ -44,7 +44,7 @@ public class CarTuning : JSONSerializable {
         json.AddField(DRWProtocol.CAR_STABILIZER, stabilizer);
         json.AddField(DRWProtocol.CAR_TIRE_COMPOUND, tireCompound);
         JSONObject jGearRatios = new JSONObject(JSONObject.Type.ARRAY);
-        for(int i=0; i<6; i++){
+        for(int i=0; i<GameParameters.NUM_GEARS; i++){
             jGearRatios.Add(gearRatios[i]);
         }
         json.AddField(DRWProtocol.CAR_GEAR_RATIOS, jGearRatios);

@@ -29,7 +29,7 @@ public class TuneSceneScript : BRATEVELRootBase
 
     public SliderStruct tireCompoundSliderStruct;
     public SliderStruct tuneValvesSliderStruct;
-    private UISlider[] gearSliders = new UISlider[6];
+    private UISlider[] gearSliders = new UISlider[GameParameters.NUM_GEARS];
 
     private GameObject curCar;
     private CarListEntry entry;
@@ -126,7 +126,7 @@ public class TuneSceneScript : BRATEVELRootBase
     private void resetGearRatios() {
         float[] refGearRatios = new float[] {GameParameters.GEAR1_RATIO, GameParameters.GEAR2_RATIO, GameParameters.GEAR3_RATIO, GameParameters.GEAR4_RATIO, GameParameters.GEAR5_RATIO, GameParameters.GEAR6_RATIO};
 
-        for(int i = 0; i < 6; ++i)
+        for(int i = 0; i < GameParameters.NUM_GEARS; ++i)
         {
             if(refGearRatios[i] != entry.CarStats.carTuning.gearRatios[i]) {
                 hasChangedGearRatios = true;
@@ -165,7 +165,7 @@ public class TuneSceneScript : BRATEVELRootBase
     
     private void Update () {
         if(activePopup == gearRatiosAnimationPopup.gameObject) {
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < GameParameters.NUM_GEARS; ++i)
             {
                 if(isSettingGearRatios) {
                     float curGearVal = Mathf.Clamp(gearSliders[i].Value, 0.01f, 1f);

@@ -51,10 +51,10 @@ public class RacePhysicsScript : MonoBehaviour {
 	private float carRatio;
 	
 	public void Init () {
-		redzone = new float[6];
-		slowzone = new float[6];
-		ratio = new float[6];
-		stat_ratio = new float[6];
+		redzone = new float[MAX_GEAR];
+		slowzone = new float[MAX_GEAR];
+		ratio = new float[MAX_GEAR];
+		stat_ratio = new float[MAX_GEAR];
 		//Load all the constants from the GameParameters class.
 		MAX_HP = GameParameters.MAX_HP;
 		MAX_TQ = GameParameters.MAX_TQ;

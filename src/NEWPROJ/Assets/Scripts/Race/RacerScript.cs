@@ -286,7 +286,7 @@ public class RacerScript : MonoBehaviour
         racePhysicsScript = gameObject.GetComponent<RacePhysicsScript>();        
 
         gear = 1;
-        maxGear = 6;
+        maxGear = GameParameters.NUM_GEARS;
         racerDistance = 0;
         racerVelocity = 0;
         racerT = 0;
