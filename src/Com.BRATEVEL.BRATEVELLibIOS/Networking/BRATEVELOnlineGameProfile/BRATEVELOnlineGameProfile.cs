@@ -738,9 +738,9 @@ namespace Com.BRATEVEL.BRATEVELLib.Networking
             string userName = "Guest" + GenerateNewItemId();
             string password = GenerateNewItemId();
             string email = userName + "@guest-players.example";
-            BRATEVELAccountInfo XMA = new BRATEVELAccountInfo(userName, password, email);
+            BRATEVELAccountInfo guestInfo = new BRATEVELAccountInfo(userName, password, email);
 
-            return XMA;
+            return guestInfo;
         }
 
         protected virtual void InitializeResponseHandler()
