@@ -56,15 +56,7 @@ public class CarListEntry{
         }
         set{
             this.carInfo = value;
-            JSONObject carInfoObj = new JSONObject(value);
-            JSONObject data = carInfoObj.type == JSONObject.Type.STRING ? cleanUpOldJSONData(carInfoObj) : carInfoObj.GetField(DRWProtocol.CAR_DATA);
-            if(carStats==null){
-                carStats = new CarStats();
-                carStats.CopyStats(ManagerFactory.Instance.CarDatabase.GetCarDataModelByRealName(this.nameReal).carStats);
-            }
-            if(data!=null){
-                this.carStats.Deserialize(data);
-            }
+            DeserializeCarInfo(new JSONObject(value));
             this.carStats.DeserializeUpgrades();
         }
     }
@@ -101,6 +93,10 @@ public class CarListEntry{
         this.nameFake = JSONObject.GetString(jCarObj.GetField(DRWProtocol.CAR_NAME_FAKE));
         JSONObject carInfoObj = jCarObj.GetField(DRWProtocol.CAR_INFO);
         this.carInfo = carInfoObj.ToString();
+        DeserializeCarInfo(carInfoObj);
+    }
+    //read the car's stats from its car info json object, old or new format
+    private void DeserializeCarInfo(JSONObject carInfoObj){
         JSONObject data = carInfoObj.GetField(DRWProtocol.CAR_DATA);
         if(data==null && carInfoObj.type == JSONObject.Type.STRING){
             data = cleanUpOldJSONData(carInfoObj);
