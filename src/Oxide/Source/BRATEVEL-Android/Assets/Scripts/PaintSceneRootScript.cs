@@ -64,11 +64,6 @@ public class PaintSceneRootScript : BRATEVELRootBase
 		curCar = ManagerFactory.Instance.CarManager.LoadCar(ce);
 		SetCarTransform();
 
-        if (carPositionTransform == null)
-        {
-            carPositionTransform = this.curCar.transform;
-        }
-
         //create colour-adjuster sprites for default car parts
 
         colourButtons.SetActiveRecursively(false);
