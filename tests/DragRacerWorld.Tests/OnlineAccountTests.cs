@@ -74,6 +74,24 @@ public class OnlineAccountTests : IDisposable
 		GameBoot.Start(GameBoot.PrefsDir);
 		GameBoot.RunUntil(() => GameBoot.Scenes.CurrentScene != string.Empty && !TransitionSceneScript.transitionInProgress, "the first screen");
 		Assert.Equal("Garage_Scene", GameBoot.Scenes.CurrentScene);
+		// at level 5 the racer is asked for the newsletter; yes subscribes the account
+		PlayerLoop.RunSeconds(1); // the restart's sign-in is answered
+		GameBoot.Profile.ExperiencePoints = ManagerFactory.Instance.LevelsData.levelsList[5] - 1;
+		GameBoot.Profile.RecalculateLevel();
+		GameBoot.Profile.AddExperience();
+		PlayerLoop.Frame();
+		PopupManager popups = ManagerFactory.Instance.PopupManager;
+		// the level-up popup, then those of the goals met on the way
+		for (string close = "backButtonPressed"; popups.ActivePopup.GetComponent<GenericConfirmationPopup>() == null || popups.ActivePopup.GetComponent<GenericConfirmationPopup>().okMessage == null; close = "OKPressed")
+		{
+			popups.ActivePopup.SendMessage(close);
+			PlayerLoop.Frame();
+		}
+		Assert.Equal("NewsLetterConfirm", popups.ActivePopup.GetComponent<GenericConfirmationPopup>().okMessage);
+		popups.ActivePopup.SendMessage("OKPressed");
+		GameBoot.RunUntil(() => GameBoot.Profile.HasSignedForNewsLetter, "the newsletter subscription");
+		string session = JsonDocument.Parse(Post("authenticate_fb", "fbid=" + Environment.GetEnvironmentVariable("DRW_FACEBOOK_ID") + "&at=t")).RootElement.GetProperty("bratevel_id").GetString();
+		Assert.Equal(1, JsonDocument.Parse(Post("get_profile", "bratevel_id=" + session)).RootElement.GetProperty("account_info").GetProperty("newsletter").GetInt32());
 	}
 
 	[Fact]

@@ -369,7 +369,7 @@ namespace Com.BRATEVEL.UnityLib.Community.RemoteProcedureCalls
 			};
 
 			JSONObject profileJSON = new JSONObject (JSONObject.Type.OBJECT);
-			profileJSON.AddField (BRATEVELCommunityServerConstants.NEWSLETTER_PARAM, isSubscribed ? "0" : "1");
+			profileJSON.AddField (BRATEVELCommunityServerConstants.NEWSLETTER_PARAM, isSubscribed ? "1" : "0");
 			
 			object[] parametersAndValues = new object[] {
 				BRATEVELCommunityServerConstants.BRATEVEL_ID_PARAM,
