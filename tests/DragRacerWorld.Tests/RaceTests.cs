@@ -320,6 +320,28 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void TheComputerBehindThePlayerFromThirdGearUsesItsNitrousAndAheadReleasesIt()
+	{
+		BootWithCar();
+		RaceScript race = QuickRace();
+		GameBoot.RunUntil(() => race.State == eRaceState.STARTED, "the green light");
+		RacerScript computer = race.OpponentScript;
+		GameBoot.RunUntil(() =>
+		{
+			race.PlayerScript.RacerDistance = computer.RacerDistance + 100; // the player ahead
+			return computer.IsNosPressed;
+		}, "the computer's nitrous");
+		Assert.True(computer.Gear > 2);
+
+		GameBoot.RunUntil(() =>
+		{
+			race.PlayerScript.RacerDistance = computer.RacerDistance - 100; // the computer ahead
+			return !computer.IsNosPressed;
+		}, "the computer's nitrous released");
+		Assert.True(computer.NOS > 0); // released with some left, not burnt out
+	}
+
+	[Fact]
 	public void LostRaceShowsItsOwnThirtyPercentXp()
 	{
 		DRWProfile profile = BootWithCar();

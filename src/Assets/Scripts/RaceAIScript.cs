@@ -87,6 +87,7 @@ public class RaceAIScript : MonoBehaviour {
 			if(!aiRacer.IsNosPressed && humanPlayer.RacerDistance > aiRacer.RacerDistance 
 				&& aiRacer.Gear > 2 && aiRacer.NOS > 0)
 			{
+				aiRacer.pressNos();
 				nextEvent = getDelay();
 				return;
 				
@@ -95,6 +96,7 @@ public class RaceAIScript : MonoBehaviour {
 			if(aiRacer.IsNosPressed && humanPlayer.RacerDistance < aiRacer.RacerDistance
 				&& aiRacer.Gear > 2)
 			{
+				aiRacer.releaseNos();
 				nextEvent = getDelay();
 				return;
 								

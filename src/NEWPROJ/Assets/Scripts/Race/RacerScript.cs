@@ -423,6 +423,11 @@ public class RacerScript : MonoBehaviour
         return false;
     }
 
+    public void releaseNos()
+    {
+        isNosPressed = false;
+    }
+
     public void pressGas()
     {
         bt = 0;
