@@ -52,12 +52,18 @@ public static class GameBoot
 	/// <summary>
 	/// Boots and runs until the screen (scene name, e.g. "Garage_Scene") is the current one and the transition is over;
 	/// by default as a player who did the tutorial and took the free starter pack (one car). The player then closes the
-	/// popups that only tell something (OK without an event: "Goal Completed!").
+	/// popups that only tell something.
 	/// </summary>
 	public static void StartTo(string scene = "Garage_Scene", bool tutorialDone = true, string starterPack = FREE_STARTER_PACK)
 	{
 		Start(null, tutorialDone, starterPack == null, starterPack);
 		RunUntilScene(scene);
+		CloseInfoPopups();
+	}
+
+	// The player closes the popups that only tell something (OK without an event: "Goal Completed!").
+	public static void CloseInfoPopups()
+	{
 		GenericConfirmationPopup popup;
 		while ((popup = InfoPopup()) != null)
 		{

@@ -81,12 +81,9 @@ public class OnlineAccountTests : IDisposable
 		GameBoot.Profile.AddExperience();
 		PlayerLoop.Frame();
 		PopupManager popups = ManagerFactory.Instance.PopupManager;
-		// the level-up popup, then those of the goals met on the way
-		for (string close = "backButtonPressed"; popups.ActivePopup.GetComponent<GenericConfirmationPopup>() == null || popups.ActivePopup.GetComponent<GenericConfirmationPopup>().okMessage == null; close = "OKPressed")
-		{
-			popups.ActivePopup.SendMessage(close);
-			PlayerLoop.Frame();
-		}
+		popups.ActivePopup.SendMessage("backButtonPressed"); // the level-up popup
+		PlayerLoop.Frame();
+		GameBoot.CloseInfoPopups(); // the goals met on the way
 		Assert.Equal("NewsLetterConfirm", popups.ActivePopup.GetComponent<GenericConfirmationPopup>().okMessage);
 		popups.ActivePopup.SendMessage("OKPressed");
 		GameBoot.RunUntil(() => GameBoot.Profile.HasSignedForNewsLetter, "the newsletter subscription");
